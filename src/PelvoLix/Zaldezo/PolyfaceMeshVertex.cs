@@ -1,0 +1,96 @@
+using System.Diagnostics;
+
+namespace PelvoLix.Zaldezo
+{
+  /// <summary>
+  /// Defines a vertex for a 3D polyface mesh.
+  /// </summary>
+  public class PolyfaceMeshVertex : DrawingEntity
+  {
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private Point3d point;
+    internal PolyfaceMeshVertex(Drawing drawing)
+      : base(drawing)
+    {
+      this.objectKind = ObjectType.PolyfaceMeshVertex;
+    }
+
+    /// <summary>
+    /// Returns the vertex's location.
+    /// </summary>
+    public Point3d Point
+    {
+      get
+      {
+        return point;
+      }
+    }
+    /// <summary>
+    /// R18 and R21 vertices use the same layout as R15. Unknown versions leave the point at its
+    /// default value.
+    /// </summary>
+    internal override void ReadFromBytes(byte[] file, FileVersion version)
+    {
+      if (version == FileVersion.R15)
+      {
+        this.ReadR15Data(file);
+      }
+      else if (version == FileVersion.R18)
+      {
+        this.ReadR15Data(file);
+      }
+      else if (version == FileVersion.R21)
+      {
+        this.ReadR15Data(file);
+      }
+      else if (version == FileVersion.R24)
+      {
+        this.ReadR24Data(file);
+      }
+      else
+      {
+        if (version != FileVersion.R27)
+          return;
+
+        this.ReadR24Data(file);
+      }
+    }
+    private void ReadR15Data(byte[] buffer)
+    {
+      BitReader objBitReader = new BitReader(buffer);
+      int objectBits;
+      int sizeLength;
+      objBitReader.ReadCompactInt32WithLength(out sizeLength);
+      objBitReader.ReadCompactSmallInt();
+      objectBits = objBitReader.ReadInt32();
+      ReadEntity(objBitReader);
+      // The byte before the point is read only to move past it.
+      objBitReader.ReadByte();
+      this.point = objBitReader.ReadPoint3dDouble();
+      objBitReader = SeekBitPosition(objectBits, sizeLength, buffer);
+      ReadHandles(objBitReader);
+    }
+    /// <summary>
+    /// Same as the R15 layout, except the handle stream is located from its stored bit length
+    /// rather than from an offset field.
+    /// </summary>
+    private void ReadR24Data(byte[] buffer)
+    {
+      BitReader objBitReader = new BitReader(buffer);
+      int objectSize;
+      int sizeLength;
+
+      objectSize = objBitReader.ReadCompactInt32WithLength(out sizeLength);
+      int handleLength;
+      int handleBits = (int) objBitReader.ReadVarUInt64WithLength(out handleLength);
+      int dataOffset = sizeLength + handleLength;
+      int handlePosition = objectSize * 8 - handleBits;
+      objBitReader.ReadTaggedInt();
+      this.ReadEntity(objBitReader);
+      objBitReader.ReadByte();
+      this.point = objBitReader.ReadPoint3dDouble();
+      objBitReader = SeekBitPosition(handlePosition, dataOffset, buffer);
+      ReadHandles(objBitReader);
+    }
+  }
+}
