@@ -118,7 +118,7 @@ internal sealed class ArchiveFile
          };
         if ((num = FindSignature(stream, startSentinel, startPosition)) < 0L)
         {
-            throw new FileCorruptException(StringLookup.azq(-704704816));
+            throw new FileCorruptException(StringLookup.GetString(-704704816));
         }
         byte[] buffer2 = new byte[] { 
             0xe0, 0xda, 0x92, 0xf8, 0x2b, 0xc9, 0xd7, 0xd7, 0x62, 0xa8, 0x35, 0xc0, 0x62, 0xbb, 0xef, 0xd4
@@ -126,7 +126,7 @@ internal sealed class ArchiveFile
         long num2 = FindSignature(stream, buffer2, startPosition);
         if (num2 < 0L)
         {
-            throw new FileCorruptException(StringLookup.azq(-704704851));
+            throw new FileCorruptException(StringLookup.GetString(-704704851));
         }
         offset = num;
         length = (num2 + 0x10L) - num;

@@ -12,7 +12,7 @@ internal sealed class BinarySaver
 	public static void SaveBytes(byte[] data)
 	{
 		TempFileStream file = new TempFileStream();
-		string text = StringLookup.azq(-704704705);
+		string text = StringLookup.GetString(-704704705);
 		file.CreateFile(text, FileAccess.Write);
 		file.WriteBytes(data);
 		file.CloseStream();
@@ -25,7 +25,7 @@ internal sealed class BinarySaver
 	public static void SaveBytes(byte[] data, string suffix)
 	{
 		TempFileStream file = new TempFileStream();
-		string text = StringLookup.azq(-704705289) + suffix;
+		string text = StringLookup.GetString(-704705289) + suffix;
 		file.CreateFile(text, FileAccess.Write);
 		file.WriteBytes(data);
 		file.CloseStream();

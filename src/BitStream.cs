@@ -155,7 +155,7 @@ internal sealed class BitStream
             {
                 if (this.position > this.proxy.Length)
                 {
-                    throw new PelvoLix.Zaldezo.Exceptions.FileCorruptException(StringLookup.azq(-704702994));
+                    throw new PelvoLix.Zaldezo.Exceptions.FileCorruptException(StringLookup.GetString(-704702994));
                 }
                 this.cache = proxy[this.position];
                 this.cache = (ushort)(this.cache << 8);
@@ -194,7 +194,7 @@ internal sealed class BitStream
             {
                 if (this.position > this.proxy.Length)
                 {
-                    throw new PelvoLix.Zaldezo.Exceptions.FileCorruptException(StringLookup.azq(-704702994));
+                    throw new PelvoLix.Zaldezo.Exceptions.FileCorruptException(StringLookup.GetString(-704702994));
                 }
                 // The low half already holds the old byte at the new position, loaded before the
                 // shift, and the next byte of proxy is ORed into the low half.
@@ -247,7 +247,7 @@ internal sealed class BitStream
         {
             if (this.position > this.proxy.Length)
             {
-                throw new PelvoLix.Zaldezo.Exceptions.FileCorruptException(StringLookup.azq(-704703029));
+                throw new PelvoLix.Zaldezo.Exceptions.FileCorruptException(StringLookup.GetString(-704703029));
             }
             this.cache = proxy[this.position];
             this.cache = (ushort)(this.cache << 8);

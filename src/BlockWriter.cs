@@ -300,7 +300,7 @@ internal sealed class BlockWriter : EntityWriterBase
         Crc32 ioctrl;
 
         ProfileHeader legacyheader = new ProfileHeader();
-        legacyheader.SetTag(StringLookup.Lookup(-704706004));
+        legacyheader.SetTag(StringLookup.GetString(-704706004));
         legacyheader.SetFlags(0);
         legacyheader.SetPageSize(108);
         legacyheader.SetPageCount(4);

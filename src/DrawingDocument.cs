@@ -1797,7 +1797,7 @@ internal sealed class DrawingDocument
 			int checksum2 = maCrc.aya();
 			if (checksum1 != checksum2)
 			{
-				throw new FileCorruptException(StringLookup.azq(-704704882));
+				throw new FileCorruptException(StringLookup.GetString(-704704882));
 			}
 		}
 		#endregion
@@ -2124,7 +2124,7 @@ internal sealed class DrawingDocument
 		bs.WriteDoubleTagged(1.0);
 		// The first of the four leading strings comes from StringLookup. The other three are
 		// always empty.
-		bs.WriteLengthPrefixedString(StringLookup.azq(-704704917));
+		bs.WriteLengthPrefixedString(StringLookup.GetString(-704704917));
 		bs.WriteLengthPrefixedString(string.Empty);
 		bs.WriteLengthPrefixedString(string.Empty);
 		bs.WriteLengthPrefixedString(string.Empty);
@@ -2473,7 +2473,7 @@ internal sealed class DrawingDocument
 			checksum2 = maCrc.aya();
 			if (checksum1 != checksum2)
 			{
-				throw new FileCorruptException(StringLookup.azq(-704704925));
+				throw new FileCorruptException(StringLookup.GetString(-704704925));
 			}
 		}
 		#endregion
@@ -2826,7 +2826,7 @@ internal sealed class DrawingDocument
 		bs.WriteDoubleTagged(1.0);
 		bs.WriteDoubleTagged(1.0);
 		bs.WriteDoubleTagged(1.0);
-		bs.WriteLengthPrefixedString(StringLookup.azq(-704704917));
+		bs.WriteLengthPrefixedString(StringLookup.GetString(-704704917));
 		bs.WriteLengthPrefixedString(string.Empty);
 		bs.WriteLengthPrefixedString(string.Empty);
 		bs.WriteLengthPrefixedString(string.Empty);
@@ -3280,7 +3280,7 @@ internal sealed class DrawingDocument
 			checksum2 = maCrc.aya();
 			if (checksum1 != checksum2)
 			{
-				throw new FileCorruptException(StringLookup.azq(-704704964));
+				throw new FileCorruptException(StringLookup.GetString(-704704964));
 			}
 		}
 		#endregion
@@ -3962,7 +3962,7 @@ internal sealed class DrawingDocument
 		stringStart = bs.GetBitPosition();
 		// The order of the written strings must match the reads in Process21. The four header
 		// strings come before menuName.
-		bs.WriteStringWide(StringLookup.azq(-704704917));
+		bs.WriteStringWide(StringLookup.GetString(-704704917));
 		bs.WriteStringWide(string.Empty);
 		bs.WriteStringWide(string.Empty);
 		bs.WriteStringWide(string.Empty);
@@ -4141,7 +4141,7 @@ internal sealed class DrawingDocument
 			int checksum2 = maCrc.aya();
 			if (checksum1 != checksum2)
 			{
-				throw new FileCorruptException(StringLookup.azq(-704704999));
+				throw new FileCorruptException(StringLookup.GetString(-704704999));
 			}
 		}
 		#endregion
@@ -4839,7 +4839,7 @@ internal sealed class DrawingDocument
 		bs.WriteByte((byte)cShadow);
 		bs.WriteDoubleTagged(shadowPlaneLocation);
 		stringStart = bs.GetBitPosition();
-		bs.WriteStringWide(StringLookup.azq(-704704917));
+		bs.WriteStringWide(StringLookup.GetString(-704704917));
 		bs.WriteStringWide(string.Empty);
 		bs.WriteStringWide(string.Empty);
 		bs.WriteStringWide(string.Empty);
@@ -5016,7 +5016,7 @@ internal sealed class DrawingDocument
 			int checksum2 = maCrc.aya();
 			if (checksum1 != checksum2)
 			{
-				throw new FileCorruptException(StringLookup.azq(-704704999));
+				throw new FileCorruptException(StringLookup.GetString(-704704999));
 			}
 		}
 		#endregion

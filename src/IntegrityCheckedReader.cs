@@ -47,7 +47,7 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
             actual = crc.bbm();
             if (actual != expected)
             {
-                throw new FileCorruptException(StringLookup.azq(-704704090));
+                throw new FileCorruptException(StringLookup.GetString(-704704090));
             }
         }
         Lz77Codec codec = new Lz77Codec();
@@ -75,7 +75,7 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
             actual = crc.bbm();
             if (actual != expected)
             {
-                throw new FileCorruptException(StringLookup.azq(-704704125));
+                throw new FileCorruptException(StringLookup.GetString(-704704125));
             }
         }
         Lz77Codec codec = new Lz77Codec();
@@ -132,7 +132,7 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
             uint actual = crc.bbm();
             if (actual != expected)
             {
-                throw new FileCorruptException(StringLookup.azq(-704704164));
+                throw new FileCorruptException(StringLookup.GetString(-704704164));
             }
         }
         buff = new byte[blockHeader.GetDataLength()];
@@ -143,7 +143,7 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
             uint actualData = dataCrc.bbm();
             if (actualData != blockHeader.GetCrc())
             {
-                throw new FileCorruptException(StringLookup.azq(-704704164));
+                throw new FileCorruptException(StringLookup.GetString(-704704164));
             }
         }
         if (decompress)

@@ -277,7 +277,7 @@ internal sealed class Lz77Codec
             {
                 if (source[((int) (sourcePosition))] != 0)
                 {
-                    throw new FileCorruptException(StringLookup.azq(-704703175));
+                    throw new FileCorruptException(StringLookup.GetString(-704703175));
                 }
 
                 sourcePosition++;
@@ -287,13 +287,13 @@ internal sealed class Lz77Codec
                 }
                 else
                 {
-                    throw new FileCorruptException(StringLookup.azq(-704703206));
+                    throw new FileCorruptException(StringLookup.GetString(-704703206));
                 }
             }
 
             if (outputPosition >= outputLength)
             {
-                throw new FileCorruptException(StringLookup.azq(-704703753));
+                throw new FileCorruptException(StringLookup.GetString(-704703753));
             }
 
             if (opcode >= 16 && opcode < 64)
@@ -332,7 +332,7 @@ internal sealed class Lz77Codec
     {
         if (offset <= 0 || ((uint) (offset)) > outputPosition || length < 0 || length > output.Length - ((long) (outputPosition)))
         {
-            throw new FileCorruptException(StringLookup.azq(-704703753));
+            throw new FileCorruptException(StringLookup.GetString(-704703753));
         }
 
         uint start = outputPosition - ((uint) (offset));
@@ -362,7 +362,7 @@ internal sealed class Lz77Codec
         {
             if (count < 0 || count > output.Length - ((long) (outputPosition)) || count > source.Length - ((long) (sourcePosition)))
             {
-                throw new FileCorruptException(StringLookup.azq(-704703753));
+                throw new FileCorruptException(StringLookup.GetString(-704703753));
             }
 
             CopySourceBytes(outputPosition, sourcePosition, count);
@@ -520,7 +520,7 @@ internal sealed class ObjectIndexReader
                 int computedCrc = calculator.aya();
                 if (storedCrc != computedCrc)
                 {
-                    throw new FileCorruptException(StringLookup.azq(-704703792));
+                    throw new FileCorruptException(StringLookup.GetString(-704703792));
                 }
             }
 

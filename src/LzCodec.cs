@@ -49,7 +49,7 @@ internal sealed class LzCodec
             this.length &= 7;
             if (this.length == 0)
             {
-                throw new FileCorruptException(StringLookup.azq(-704705493));
+                throw new FileCorruptException(StringLookup.GetString(-704705493));
             }
         }
         while (this.position < num2)
@@ -65,7 +65,7 @@ internal sealed class LzCodec
             // source range.
             if ((this.length < 0) || ((num3 + this.length) > num) || (this.length > (num2 - this.position)) || ((this.position + this.length) > this.input.Length))
             {
-                throw new FileCorruptException(StringLookup.azq(-704705532));
+                throw new FileCorruptException(StringLookup.GetString(-704705532));
             }
             this.CopyLiterals(num3, this.position, this.length);
             num3 += this.length;
@@ -82,7 +82,7 @@ internal sealed class LzCodec
                     // would read before the start of output.
                     if ((this.length < 0) || ((num3 + this.length) > num) || (this.offset <= 0) || (this.offset > num3))
                     {
-                        throw new FileCorruptException(StringLookup.azq(-704705055));
+                        throw new FileCorruptException(StringLookup.GetString(-704705055));
                     }
                     this.CopyMatch(num3, this.length, this.offset);
                     num3 += this.length;

@@ -72,7 +72,7 @@ internal sealed class ObjectLoader {
                 // Unknown is raised before CreateObject runs, because CreateObject would otherwise
                 // reach CreateEntity with no matching branch and fail on a null result.
                 if ((type == PelvoLix.Zaldezo.ObjectType.Unknown)) {
-                    throw new UnknownObjectTypeException(StringLookup.azq(-704701988));
+                    throw new UnknownObjectTypeException(StringLookup.GetString(-704701988));
                 }
                 result = this.CreateObject(data, type, classDefinition);
                 // Shapes are never cached, so every request for a shape handle decodes its bytes
@@ -113,7 +113,7 @@ internal sealed class ObjectLoader {
                 PelvoLix.Zaldezo.ClassDefinition classDefinition;
                 type = this.ReadObjectType(data, out classDefinition);
                 if ((type == PelvoLix.Zaldezo.ObjectType.Unknown)) {
-                    throw new UnknownObjectTypeException(StringLookup.azq(-704701988));
+                    throw new UnknownObjectTypeException(StringLookup.GetString(-704701988));
                 }
                 result = this.CreateObject(data, type, classDefinition);
                 if ((result.IsEntity == false)) {
@@ -155,7 +155,7 @@ internal sealed class ObjectLoader {
                 PelvoLix.Zaldezo.ClassDefinition classDefinition;
                 type = this.ReadObjectType(data, out classDefinition);
                 if ((type == PelvoLix.Zaldezo.ObjectType.Unknown)) {
-                    throw new UnknownObjectTypeException(StringLookup.azq(-704701988));
+                    throw new UnknownObjectTypeException(StringLookup.GetString(-704701988));
                 }
                 result = this.CreateObject(data, type, classDefinition);
                 // The type check runs before caching, so an object that fails the check is never
@@ -197,7 +197,7 @@ internal sealed class ObjectLoader {
                 PelvoLix.Zaldezo.ClassDefinition classDefinition;
                 type = this.ReadObjectType(data, out classDefinition);
                 if ((type == PelvoLix.Zaldezo.ObjectType.Unknown)) {
-                    throw new UnknownObjectTypeException(StringLookup.azq(-704701988));
+                    throw new UnknownObjectTypeException(StringLookup.GetString(-704701988));
                 }
                 result = this.CreateObject(data, type, classDefinition);
                 if ((result.ObjectType != expectedType)) {
@@ -229,7 +229,7 @@ internal sealed class ObjectLoader {
             PelvoLix.Zaldezo.ClassDefinition classDefinition;
             type = this.ReadObjectType(data, out classDefinition);
             if ((type == PelvoLix.Zaldezo.ObjectType.Unknown)) {
-                throw new UnknownObjectTypeException(StringLookup.azq(-704701988));
+                throw new UnknownObjectTypeException(StringLookup.GetString(-704701988));
             }
             // A type code that names a non-shape object reaches no branch in CreateEntity, so the
             // result is null there and the read that follows fails on it.
@@ -254,7 +254,7 @@ internal sealed class ObjectLoader {
             PelvoLix.Zaldezo.ClassDefinition classDefinition;
             type = this.ReadObjectType(data, out classDefinition);
             if ((type == PelvoLix.Zaldezo.ObjectType.Unknown)) {
-                throw new UnknownObjectTypeException(StringLookup.azq(-704701988));
+                throw new UnknownObjectTypeException(StringLookup.GetString(-704701988));
             }
             result = this.CreateEntity(data, type, classDefinition);
             if ((result.ObjectType != expectedType)) {
@@ -987,47 +987,47 @@ internal sealed class ObjectLoader {
     /// </summary>
     private PelvoLix.Zaldezo.ObjectType GetObjectTypeFromClassName(string className) {
         PelvoLix.Zaldezo.ObjectType type = PelvoLix.Zaldezo.ObjectType.Unknown;
-        if ((className == StringLookup.azq(-704702024))) {
+        if ((className == StringLookup.GetString(-704702024))) {
             type = PelvoLix.Zaldezo.ObjectType.DictionaryWithDefault;
         }
         else {
-            if ((className == StringLookup.azq(-704702056))) {
+            if ((className == StringLookup.GetString(-704702056))) {
                 type = PelvoLix.Zaldezo.ObjectType.XRecord;
             }
             else {
-                if ((className == StringLookup.azq(-704702070))) {
+                if ((className == StringLookup.GetString(-704702070))) {
                     type = PelvoLix.Zaldezo.ObjectType.PlaceHolder;
                 }
                 else {
-                    if ((className == StringLookup.azq(-704702096))) {
+                    if ((className == StringLookup.GetString(-704702096))) {
                         type = PelvoLix.Zaldezo.ObjectType.DictionaryVar;
                     }
                     else {
-                        if ((className == StringLookup.azq(-704702120))) {
+                        if ((className == StringLookup.GetString(-704702120))) {
                             type = PelvoLix.Zaldezo.ObjectType.PlotSettings;
                         }
                         else {
-                            if ((className == StringLookup.azq(-704702143))) {
+                            if ((className == StringLookup.GetString(-704702143))) {
                                 type = PelvoLix.Zaldezo.ObjectType.Layout;
                             }
                             else {
-                                if ((className == StringLookup.azq(-704702160))) {
+                                if ((className == StringLookup.GetString(-704702160))) {
                                     type = PelvoLix.Zaldezo.ObjectType.DbColor;
                                 }
                                 else {
-                                    if ((className == StringLookup.azq(-704702176))) {
+                                    if ((className == StringLookup.GetString(-704702176))) {
                                         type = PelvoLix.Zaldezo.ObjectType.JoggedDimension;
                                     }
                                     else {
-                                        if ((className == StringLookup.azq(-704702207))) {
+                                        if ((className == StringLookup.GetString(-704702207))) {
                                             type = PelvoLix.Zaldezo.ObjectType.ArcDimension;
                                         }
                                         else {
-                                            if ((className == StringLookup.azq(-704702738))) {
+                                            if ((className == StringLookup.GetString(-704702738))) {
                                                 type = PelvoLix.Zaldezo.ObjectType.RasterImageDef;
                                             }
                                             else {
-                                                if ((className == StringLookup.azq(-704702767))) {
+                                                if ((className == StringLookup.GetString(-704702767))) {
                                                     type = PelvoLix.Zaldezo.ObjectType.RasterImage;
                                                 }
                                             }

@@ -73,17 +73,17 @@ internal sealed class RecordFile : SectionBase {
     string name = String.Empty;
     
     if (index == 0) {
-      name = StringLookup.azq(-704700467);
+      name = StringLookup.GetString(-704700467);
     } else if (index == 1) {
-      name = StringLookup.azq(-704700427);
+      name = StringLookup.GetString(-704700427);
     } else if (index == 2) {
-      name = StringLookup.azq(-704700920);
+      name = StringLookup.GetString(-704700920);
     } else if (index == 3) {
-      name = StringLookup.azq(-704700876);
+      name = StringLookup.GetString(-704700876);
     } else if (index == 4) {
-      name = StringLookup.azq(-704700900);
+      name = StringLookup.GetString(-704700900);
     } else if (index == 5) {
-      name = StringLookup.azq(-704700442);
+      name = StringLookup.GetString(-704700442);
     }
     
     return name;
@@ -93,37 +93,37 @@ internal sealed class RecordFile : SectionBase {
   GetNameHash(string name){
     ulong hash = 0;
 
-    if (name == StringLookup.azq(-704700679)) {
+    if (name == StringLookup.GetString(-704700679)) {
       hash = 1241646314UL;
-    } else if (name == StringLookup.azq(-704700699)) {
+    } else if (name == StringLookup.GetString(-704700699)) {
       hash = 1816266186UL;
-    } else if (name == StringLookup.azq(-704700718)) {
+    } else if (name == StringLookup.GetString(-704700718)) {
       hash = 1483605316UL;
-    } else if (name == StringLookup.azq(-704700744)) {
+    } else if (name == StringLookup.GetString(-704700744)) {
       hash = 2531133239UL;
-    } else if (name == StringLookup.azq(-704700766)) {
+    } else if (name == StringLookup.GetString(-704700766)) {
       hash = 1067451454UL;
-    } else if (name == StringLookup.azq(-704700785)) {
+    } else if (name == StringLookup.GetString(-704700785)) {
       hash = 1084884083UL;
-    } else if (name == StringLookup.azq(-704700808)) {
+    } else if (name == StringLookup.GetString(-704700808)) {
       hash = 1903822351UL;
-    } else if (name == StringLookup.azq(-704700831)) {
+    } else if (name == StringLookup.GetString(-704700831)) {
       hash = 1621231027UL;
-    } else if (name == StringLookup.azq(-704700849)) {
+    } else if (name == StringLookup.GetString(-704700849)) {
       hash = 1733035433UL;
-    } else if (name == StringLookup.azq(-704700876)) {
+    } else if (name == StringLookup.GetString(-704700876)) {
       hash = 2011301407UL;
-    } else if (name == StringLookup.azq(-704700900)) {
+    } else if (name == StringLookup.GetString(-704700900)) {
       hash = 1242825934UL;
-    } else if (name == StringLookup.azq(-704700920)) {
+    } else if (name == StringLookup.GetString(-704700920)) {
       hash = 1064174672UL;
-    } else if (name == StringLookup.azq(-704700427)) {
+    } else if (name == StringLookup.GetString(-704700427)) {
       hash = 1062470751UL;
-    } else if (name == StringLookup.azq(-704700442)) {
+    } else if (name == StringLookup.GetString(-704700442)) {
       hash = 1425016074UL;
-    } else if (name == StringLookup.azq(-704700467)) {
+    } else if (name == StringLookup.GetString(-704700467)) {
       hash = 850920409UL;
-    } else if (name == StringLookup.azq(-704702357)) {
+    } else if (name == StringLookup.GetString(-704702357)) {
       hash = 858993459UL;
     }
     

@@ -26,7 +26,7 @@ sealed class SectionReader : ObjectReaderBase
 		int status = codec.anq(buffer, true, 3);
 		if (status == -1)
 		{
-			throw new FileCorruptException(StringLookup.azq(-704701738));
+			throw new FileCorruptException(StringLookup.GetString(-704701738));
 		}
 		return codec.anr();
 	}
@@ -47,7 +47,7 @@ sealed class SectionReader : ObjectReaderBase
 		}
 		if (!compressed && length < 272)
 		{
-			throw new FileCorruptException(StringLookup.azq(-704701773));
+			throw new FileCorruptException(StringLookup.GetString(-704701773));
 		}
 		byte[] result;
 		byte[] payload;
@@ -106,7 +106,7 @@ sealed class SectionReader : ObjectReaderBase
 		status = codec.anq(raw, true, blockCount);
 		if (status == -1)
 		{
-			throw new FileCorruptException(StringLookup.azq(-704701812));
+			throw new FileCorruptException(StringLookup.GetString(-704701812));
 		}
 		Hasher hasher;
 		ulong checksum;
@@ -117,7 +117,7 @@ sealed class SectionReader : ObjectReaderBase
 			checksum = hasher.oe();
 			if (checksum != parameters.Value03())
 			{
-				throw new FileCorruptException(StringLookup.azq(-704701847));
+				throw new FileCorruptException(StringLookup.GetString(-704701847));
 			}
 		}
 		if (parameters.Value11() != parameters.Value12())
@@ -140,7 +140,7 @@ sealed class SectionReader : ObjectReaderBase
 			checksum = hasher.oe();
 			if (checksum != parameters.Value17())
 			{
-				throw new FileCorruptException(StringLookup.azq(-704701878));
+				throw new FileCorruptException(StringLookup.GetString(-704701878));
 			}
 		}
 		return result;
@@ -174,7 +174,7 @@ sealed class SectionReader : ObjectReaderBase
 		status = codec.anq(raw, true, blockCount);
 		if (status == -1)
 		{
-			throw new FileCorruptException(StringLookup.azq(-704701913));
+			throw new FileCorruptException(StringLookup.GetString(-704701913));
 		}
 		Hasher hasher;
 		ulong checksum;
@@ -185,7 +185,7 @@ sealed class SectionReader : ObjectReaderBase
 			checksum = hasher.oe();
 			if (checksum != parameters.Value27())
 			{
-				throw new FileCorruptException(StringLookup.azq(-704701952));
+				throw new FileCorruptException(StringLookup.GetString(-704701952));
 			}
 		}
 		if (parameters.Value23() != parameters.Value26())
@@ -208,7 +208,7 @@ sealed class SectionReader : ObjectReaderBase
 			checksum = hasher.oe();
 			if (checksum != parameters.Value22())
 			{
-				throw new FileCorruptException(StringLookup.azq(-704701475));
+				throw new FileCorruptException(StringLookup.GetString(-704701475));
 			}
 		}
 		return result;
@@ -272,7 +272,7 @@ sealed class SectionReader : ObjectReaderBase
 			status = codec.DecodeAllBlocks(raw, linked, blockCount);
 			if (status == -1)
 			{
-				throw new FileCorruptException(StringLookup.azq(-704701506));
+				throw new FileCorruptException(StringLookup.GetString(-704701506));
 			}
 			decoded = codec.GetDecoded();
 		}
@@ -281,7 +281,7 @@ sealed class SectionReader : ObjectReaderBase
 			status = codec.DecodeAt(raw, blockCount, paddedSize, padSource);
 			if (status == -1)
 			{
-				throw new FileCorruptException(StringLookup.azq(-704701541));
+				throw new FileCorruptException(StringLookup.GetString(-704701541));
 			}
 			decoded = codec.GetDecoded();
 		}
@@ -294,7 +294,7 @@ sealed class SectionReader : ObjectReaderBase
 			checksum = hasher.oe();
 			if (checksum != extents.GetObjectSeed())
 			{
-				throw new FileCorruptException(StringLookup.azq(-704701580));
+				throw new FileCorruptException(StringLookup.GetString(-704701580));
 			}
 		}
 		if (extents.GetBlockSize() != extents.GetSourceLength())
@@ -316,7 +316,7 @@ sealed class SectionReader : ObjectReaderBase
 			checksum = adler.ComputeAdler32();
 			if (checksum != extents.GetObjectHandle())
 			{
-				throw new FileCorruptException(StringLookup.azq(-704701615));
+				throw new FileCorruptException(StringLookup.GetString(-704701615));
 			}
 		}
 		return result;

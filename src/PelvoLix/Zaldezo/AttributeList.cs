@@ -92,7 +92,7 @@ namespace PelvoLix.Zaldezo
             }
             catch (System.Collections.Generic.KeyNotFoundException)
             {
-                throw new PelvoLix.Zaldezo.Exceptions.KeyNotFoundException(StringLookup.azq(-704703576));
+                throw new PelvoLix.Zaldezo.Exceptions.KeyNotFoundException(StringLookup.GetString(-704703576));
             }
 
             return result;

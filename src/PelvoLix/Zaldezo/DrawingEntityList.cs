@@ -60,7 +60,7 @@ namespace PelvoLix.Zaldezo
             }
             catch (System.Collections.Generic.KeyNotFoundException)
             {
-                throw new Exceptions.KeyNotFoundException(StringLookup.azq(-704702313));
+                throw new Exceptions.KeyNotFoundException(StringLookup.GetString(-704702313));
             }
             return entity;
         }

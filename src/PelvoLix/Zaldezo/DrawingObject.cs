@@ -173,11 +173,11 @@ namespace PelvoLix.Zaldezo
 						case 2:
 							if (sr.ReadByte() == 0)
 							{
-								dataItem.SetValue(StringLookup.azq(-704700558));
+								dataItem.SetValue(StringLookup.GetString(-704700558));
 							}
 							else
 							{
-								dataItem.SetValue(StringLookup.azq(-704700566));
+								dataItem.SetValue(StringLookup.GetString(-704700566));
 							}
 							break;
 
@@ -364,7 +364,7 @@ namespace PelvoLix.Zaldezo
 						stream = new BitStream();
 						stream.StartWriting();
 						string flag = (string) items[index].Value;
-						if (flag == StringLookup.azq(-704700558))
+						if (flag == StringLookup.GetString(-704700558))
 						{
 							stream.WriteByte((byte) 0);
 						}

@@ -1846,7 +1846,7 @@ namespace PelvoLix.Zaldezo
 			{
 				if ((list[i].GetObjectType() == ObjectType.BlockReference) || (list[i].GetObjectType() == ObjectType.MInsertBlockReference))
 				{
-					if (list[i].GetLayerName() == StringLookup.Get(-704703685))
+					if (list[i].GetLayerName() == StringLookup.GetString(-704703685))
 					{
 						blockEntityIsOnLayer(list[i], layerName);
 					}
@@ -1858,7 +1858,7 @@ namespace PelvoLix.Zaldezo
 				else
 				{
 					bool onFilteredLayer;
-					if (list[i].GetLayerName() == StringLookup.Get(-704703685))
+					if (list[i].GetLayerName() == StringLookup.GetString(-704703685))
 					{
 						onFilteredLayer = isListed(layerName);
 					}

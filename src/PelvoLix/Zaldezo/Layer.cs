@@ -170,15 +170,15 @@ namespace PelvoLix.Zaldezo
                     {
                         // An empty name from the lookup, or a missing dictionary entry, both fall
                         // back to the same default plot style name.
-                        pName = ((Dictionary)this.drawing.NamedObjects[StringLookup.Get(-704701307)]).FindNameByHandle(plotStyleRef);
+                        pName = ((Dictionary)this.drawing.NamedObjects[StringLookup.GetString(-704701307)]).FindNameByHandle(plotStyleRef);
                         if (pName == String.Empty)
                         {
-                            pName = StringLookup.Get(-704701332);
+                            pName = StringLookup.GetString(-704701332);
                         }
                     }
                     catch (Exceptions.KeyNotFoundException)
                     {
-                        pName = StringLookup.Get(-704701332);
+                        pName = StringLookup.GetString(-704701332);
                     }
                     this.plotStyle.SetName(pName);
                 }
@@ -874,7 +874,7 @@ namespace PelvoLix.Zaldezo
             {
                 uint trans;
                 RegAppExtendedData tData;
-                RegAppExtendedDataList tList = this.ExtendedData.GetItemsByName(StringLookup.Get(-704701183));
+                RegAppExtendedDataList tList = this.ExtendedData.GetItemsByName(StringLookup.GetString(-704701183));
                 if (tList.Count > 0)
                 {
                     tData = tList[0];

@@ -86,7 +86,7 @@ namespace PelvoLix.Zaldezo
             }
             catch (KeyNotFoundException)
             {
-                throw new Exceptions.KeyNotFoundException(StringLookup.Get(-704701646));
+                throw new Exceptions.KeyNotFoundException(StringLookup.GetString(-704701646));
             }
             return layer;
         }
@@ -104,11 +104,11 @@ namespace PelvoLix.Zaldezo
                 LayerList found = GetItemsByName(name);
                 if (found.Count == 0)
                 {
-                    throw new Exceptions.KeyNotFoundException(StringLookup.Get(-704701646));
+                    throw new Exceptions.KeyNotFoundException(StringLookup.GetString(-704701646));
                 }
                 if (found.Count > 1)
                 {
-                    throw new Exceptions.DuplicateKeysFound(StringLookup.Get(-704701682));
+                    throw new Exceptions.DuplicateKeysFound(StringLookup.GetString(-704701682));
                 }
                 return found[0];
             }

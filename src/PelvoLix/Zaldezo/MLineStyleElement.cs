@@ -65,11 +65,11 @@ namespace PelvoLix.Zaldezo
 					switch (linetypeIndex)
 					{
 						case 32767:
-							linetype = drawing.Linetypes[StringLookup.azq(-704701258)];
+							linetype = drawing.Linetypes[StringLookup.GetString(-704701258)];
 							break;
 
 						case 32766:
-							linetype = drawing.Linetypes[StringLookup.azq(-704701276)];
+							linetype = drawing.Linetypes[StringLookup.GetString(-704701276)];
 							break;
 
 						default:

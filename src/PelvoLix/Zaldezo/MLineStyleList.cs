@@ -145,7 +145,7 @@ namespace PelvoLix.Zaldezo
 			}
 			catch (System.Collections.Generic.KeyNotFoundException)
 			{
-				throw new PelvoLix.Zaldezo.Exceptions.KeyNotFoundException(StringLookup.azq(-704706023));
+				throw new PelvoLix.Zaldezo.Exceptions.KeyNotFoundException(StringLookup.GetString(-704706023));
 			}
 
 			return(item);
@@ -164,12 +164,12 @@ namespace PelvoLix.Zaldezo
 			// Error checking
 				if (items.Count == 0)
 				{
-					throw new PelvoLix.Zaldezo.Exceptions.KeyNotFoundException(StringLookup.azq(-704706023));
+					throw new PelvoLix.Zaldezo.Exceptions.KeyNotFoundException(StringLookup.GetString(-704706023));
 				}
 
 				if (items.Count > 1)
 				{
-					throw new PelvoLix.Zaldezo.Exceptions.DuplicateKeysFound(StringLookup.azq(-704705552));
+					throw new PelvoLix.Zaldezo.Exceptions.DuplicateKeysFound(StringLookup.GetString(-704705552));
 				}
 
 			// Success, return the item

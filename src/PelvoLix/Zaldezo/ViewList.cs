@@ -71,7 +71,7 @@ namespace PelvoLix.Zaldezo
             }
             catch (KeyNotFoundException)
             {
-                throw new Exceptions.KeyNotFoundException(StringLookup.azq(-704704199));
+                throw new Exceptions.KeyNotFoundException(StringLookup.GetString(-704704199));
             }
             return result;
         }
@@ -89,9 +89,9 @@ namespace PelvoLix.Zaldezo
                 switch (itemsByName.Count)
                 {
                     case 0:
-                        throw new Exceptions.KeyNotFoundException(StringLookup.azq(-704704199));
+                        throw new Exceptions.KeyNotFoundException(StringLookup.GetString(-704704199));
                     default:
-                        throw new Exceptions.DuplicateKeysFound(StringLookup.azq(-704704230));
+                        throw new Exceptions.DuplicateKeysFound(StringLookup.GetString(-704704230));
                     case 1:
                         return itemsByName[0];
                 }
