@@ -9,7 +9,7 @@ namespace PelvoLix.Zaldezo
     /// <summary>
     /// Represents collection of attributes.
     /// </summary>
-    public class AttributeList : IObjectPool<Attribute>, IEnumerable, IObjectList<Attribute>, IEnumerable<Attribute>, IPooledList<Attribute>
+    public class AttributeList : IEntityPool<Attribute>, IEnumerable, IObjectList<Attribute>, IEnumerable<Attribute>, IPooledList<Attribute>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private List<Attribute> attributes;
@@ -50,7 +50,7 @@ namespace PelvoLix.Zaldezo
             }
         }
 
-        void IObjectPool<Attribute>.AddFromPool(Attribute attribute)
+        void IEntityPool<Attribute>.AddFromPool(Attribute attribute)
         {
             attributes.Add(attribute);
             // The list add runs first. If the UniqueId is a duplicate, Dictionary.Add throws

@@ -220,18 +220,18 @@ namespace PelvoLix.Zaldezo {
         void ReadR13(byte[] data) {
             int i, numReactors, xDataSize, numInserts, previewSize;
             int anonymousFlag, nonConstantFlag, xRefFlag, overlayFlag;
-            BitReader bitCodes;
-            HandleReader fileCodes;
+            BitStream bitCodes;
+            CompactInteger fileCodes;
             int tempInt;
             
             // The record opens with three header values. They are read only to move past them,
             // because this layout carries no separate string or handle stream to seek to.
-            bitCodes = new BitReader(data);
+            bitCodes = new BitStream(data);
             bitCodes.ReadCompactInt32();
             bitCodes.ReadCompactSmallInt();
             bitCodes.ReadInt32();
 
-            fileCodes = new HandleReader();
+            fileCodes = new CompactInteger();
             fileCodes.ReadValue(bitCodes);
             // The first handle in the record is the block's own unique id.
             uniqueId = fileCodes.GetValue();
@@ -340,16 +340,16 @@ namespace PelvoLix.Zaldezo {
             int i, numReactors, xDataSize, numInserts, previewSize, numOwned;
             int anonymousFlag, nonConstantFlag, xRefFlag, overlayFlag;
             bool xDictPresent;
-            BitReader bitCodes;
-            HandleReader fileCodes;
+            BitStream bitCodes;
+            CompactInteger fileCodes;
             int tempInt;
             
-            bitCodes = new BitReader(data);
+            bitCodes = new BitStream(data);
             bitCodes.ReadCompactInt32();
             bitCodes.ReadCompactSmallInt();
             bitCodes.ReadInt32();
 
-            fileCodes = new HandleReader();
+            fileCodes = new CompactInteger();
             fileCodes.ReadValue(bitCodes);
             uniqueId = fileCodes.GetValue();
 
@@ -451,14 +451,14 @@ namespace PelvoLix.Zaldezo {
             int i, numReactors, xDataSize, numInserts, previewSize, numOwned;
             int anonymousFlag, nonConstantFlag, xRefFlag, overlayFlag;
             bool xDictPresent;
-            BitReader bitCodes;
-            HandleReader fileCodes;
+            BitStream bitCodes;
+            CompactInteger fileCodes;
             int tempInt;
             
             int handleStreamBits;
             int sizeLength;
 
-            bitCodes = new BitReader(data);
+            bitCodes = new BitStream(data);
             
             // sizeLength is the width of the size field. The seeks below add it to reach the
             // string and handle data.
@@ -468,7 +468,7 @@ namespace PelvoLix.Zaldezo {
             // before it.
             handleStreamBits = bitCodes.ReadInt32();
             
-            fileCodes = new HandleReader();
+            fileCodes = new CompactInteger();
             fileCodes.ReadValue(bitCodes);
             uniqueId = fileCodes.GetValue();
 
@@ -574,8 +574,8 @@ namespace PelvoLix.Zaldezo {
             int i, numReactors, xDataSize, numInserts, previewSize, numOwned;
             int anonymousFlag, nonConstantFlag, xRefFlag, overlayFlag;
             bool xDictPresent;
-            BitReader bitCodes;
-            HandleReader fileCodes;
+            BitStream bitCodes;
+            CompactInteger fileCodes;
             int tempInt;
             
             int handleStreamBits;
@@ -584,7 +584,7 @@ namespace PelvoLix.Zaldezo {
             int handleBits, handleBitsLength;
             int headerLength;
 
-            bitCodes = new BitReader(data);
+            bitCodes = new BitStream(data);
             
             entityDataSize = bitCodes.ReadCompactInt32WithLength(out sizeLength);
             handleBits = (int)bitCodes.ReadVarUInt64WithLength(out handleBitsLength);
@@ -598,7 +598,7 @@ namespace PelvoLix.Zaldezo {
             // The object type is stored as a tagged integer in this layout and is skipped.
             bitCodes.ReadTaggedInt();
             
-            fileCodes = new HandleReader();
+            fileCodes = new CompactInteger();
             fileCodes.ReadValue(bitCodes);
             uniqueId = fileCodes.GetValue();
 
@@ -696,8 +696,8 @@ namespace PelvoLix.Zaldezo {
             int i, numReactors, xDataSize, numInserts, previewSize, numOwned;
             int anonymousFlag, nonConstantFlag, xRefFlag, overlayFlag;
             bool xDictPresent;
-            BitReader bitCodes;
-            HandleReader fileCodes;
+            BitStream bitCodes;
+            CompactInteger fileCodes;
             int tempInt;
             
             int handleStreamBits;
@@ -706,7 +706,7 @@ namespace PelvoLix.Zaldezo {
             int handleBits, handleBitsLength;
             int headerLength;
 
-            bitCodes = new BitReader(data);
+            bitCodes = new BitStream(data);
             
             entityDataSize = bitCodes.ReadCompactInt32WithLength(out sizeLength);
             handleBits = (int)bitCodes.ReadVarUInt64WithLength(out handleBitsLength);
@@ -717,7 +717,7 @@ namespace PelvoLix.Zaldezo {
             
             bitCodes.ReadTaggedInt();
             
-            fileCodes = new HandleReader();
+            fileCodes = new CompactInteger();
             fileCodes.ReadValue(bitCodes);
             uniqueId = fileCodes.GetValue();
 

@@ -216,15 +216,15 @@ namespace PelvoLix.Zaldezo {
         ulong AddUniqueId(int token) {
             ulong t = 0L;
             if (token == drawing.GetObjectTable().regAppIx) {
-                t = AddUniqueId(drawing.RegisteredApps.GetSpanId(), drawing.GetObjectTable().baseIx);
+                t = AddUniqueId(drawing.RegisteredApps.GetDocumentHandle(), drawing.GetObjectTable().baseIx);
             } else if (token == drawing.GetObjectTable().styleIx) {
-                t = AddUniqueId(drawing.TextStyles.GetSpanId(), drawing.GetObjectTable().styleIx12);
+                t = AddUniqueId(drawing.TextStyles.ReadHandleSeed(), drawing.GetObjectTable().styleIx12);
             } else if (token == drawing.GetObjectTable().lineIx) {
-                t = AddUniqueId(drawing.Linetypes.GetSpanId(), drawing.GetObjectTable().styleIx);
+                t = AddUniqueId(drawing.Linetypes.GetHandleSeed(), drawing.GetObjectTable().styleIx);
             } else if (token == drawing.GetObjectTable().layerIx) {
-                t = AddUniqueId(drawing.Layers.GetSpanId(), drawing.GetObjectTable().ucsIx);
+                t = AddUniqueId(drawing.Layers.GetTableSeed(), drawing.GetObjectTable().ucsIx);
             } else if (token == drawing.GetObjectTable().styleIx12) {
-                t = AddUniqueId(drawing.Views.GetSpanId(), drawing.GetObjectTable().layerIx);
+                t = AddUniqueId(drawing.Views.GetHandleSeed(), drawing.GetObjectTable().layerIx);
             } else if (token == drawing.GetObjectTable().blockIndex) {
                 t = AddUniqueId(GetNextHandle(), drawing.GetObjectTable().lineIx);
             }

@@ -246,9 +246,9 @@ namespace PelvoLix.Zaldezo {
         void ReadR13(byte[] data) {
             int handleStreamBits, sizeLength;
 
-            HandleReader fileCodes;
+            CompactInteger fileCodes;
 
-            BitReader bitCodes = new BitReader(data);
+            BitStream bitCodes = new BitStream(data);
             bitCodes.ReadCompactInt32WithLength(out sizeLength);
             bitCodes.ReadCompactSmallInt();
             handleStreamBits = bitCodes.ReadInt32();
@@ -295,7 +295,7 @@ namespace PelvoLix.Zaldezo {
             bitCodes = SeekBitPosition(handleStreamBits, sizeLength, data);
             ReadHandles(bitCodes);
 
-            fileCodes = new HandleReader();
+            fileCodes = new CompactInteger();
             fileCodes.ReadValue(bitCodes);
             blockHandle = fileCodes.GetValue();
 
@@ -317,8 +317,8 @@ namespace PelvoLix.Zaldezo {
         void ReadR18(byte[] data) {
             int handleStreamBits, sizeLength;
             int numAttributes = 0;
-            HandleReader fileCodes;
-            BitReader bitCodes = new BitReader(data);
+            CompactInteger fileCodes;
+            BitStream bitCodes = new BitStream(data);
             bitCodes.ReadCompactInt32WithLength(out sizeLength);
             bitCodes.ReadCompactSmallInt();
             handleStreamBits = bitCodes.ReadInt32();
@@ -363,7 +363,7 @@ namespace PelvoLix.Zaldezo {
             bitCodes = SeekBitPosition(handleStreamBits, sizeLength, data);
             ReadHandles(bitCodes);
 
-            fileCodes = new HandleReader();
+            fileCodes = new CompactInteger();
             fileCodes.ReadValue(bitCodes);
             blockHandle = fileCodes.GetValue();
 
@@ -384,10 +384,10 @@ namespace PelvoLix.Zaldezo {
 
         #region R24
         void ReadR24(byte[] data) {
-            HandleReader fileCodes;
+            CompactInteger fileCodes;
             int sizeLength, handleBitsLength;
             int numAttributes = 0;
-            BitReader bitCodes1 = new BitReader(data);
+            BitStream bitCodes1 = new BitStream(data);
             int mainDataSize = bitCodes1.ReadCompactInt32WithLength(out sizeLength);
             int msHandleBitSz = (int)bitCodes1.ReadVarUInt64WithLength(out handleBitsLength);
             int headerLength = sizeLength + handleBitsLength;
@@ -432,10 +432,10 @@ namespace PelvoLix.Zaldezo {
                 numAttributes = bitCodes1.ReadSmallTagged();
             }
 
-            BitReader pbc = SeekBitPosition(bitLen, headerLength, data);
+            BitStream pbc = SeekBitPosition(bitLen, headerLength, data);
             ReadHandles(pbc);
 
-            fileCodes = new HandleReader();
+            fileCodes = new CompactInteger();
             fileCodes.ReadValue(pbc);
             blockHandle = fileCodes.GetValue();
             

@@ -7,7 +7,7 @@ namespace PelvoLix.Zaldezo
 	///	<summary>
 	///	Holds the class definitions read from the classes section.
 	///	</summary>
-	public class ClassDefinitionList : IObjectPool<ClassDefinition>, IEnumerable, IObjectList<ClassDefinition>, IEnumerable<ClassDefinition>
+	public class ClassDefinitionList : IEntityPool<ClassDefinition>, IEnumerable, IObjectList<ClassDefinition>, IEnumerable<ClassDefinition>
 	{
 		private List<ClassDefinition> items;
 
@@ -36,11 +36,11 @@ namespace PelvoLix.Zaldezo
 		}
 
 		/// <summary>
-		/// This is an explicit interface member, so only code holding the IObjectPool view can add
+		/// This is an explicit interface member, so only code holding the IEntityPool view can add
 		/// items. Items keep their insertion order, which is file order, and the string pass of the
 		/// R21 and later parsers relies on that order.
 		/// </summary>
-		void IObjectPool<ClassDefinition>.AddFromPool (ClassDefinition clsdef)
+		void IEntityPool<ClassDefinition>.AddFromPool (ClassDefinition clsdef)
 		{
 			this.items.Add (clsdef);
 		}

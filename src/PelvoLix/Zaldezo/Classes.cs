@@ -30,7 +30,7 @@ namespace PelvoLix.Zaldezo
 		///	<summary>
 		///	For the API to access when adding items
 		///	</summary>
-		private IObjectPool<ClassDefinition> objList;
+		private IEntityPool<ClassDefinition> objList;
 		#endregion
 
 		/// <summary>

@@ -500,7 +500,7 @@ namespace PelvoLix.Zaldezo
     /// <summary>
     /// A collection of color objects.
     /// </summary>
-    public class ColorList : IObjectPool<Color>, IObjectList<Color>, System.Collections.Generic.IEnumerable<Color>
+    public class ColorList : IEntityPool<Color>, IObjectList<Color>, System.Collections.Generic.IEnumerable<Color>
     {
         #region private fields
 
@@ -540,7 +540,7 @@ namespace PelvoLix.Zaldezo
             }
         }
 
-        void IObjectPool<Color>.AddFromPool(Color element)
+        void IEntityPool<Color>.AddFromPool(Color element)
         {
             this.mList.Add(element);
         }

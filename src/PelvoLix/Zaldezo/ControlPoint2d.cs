@@ -58,7 +58,7 @@ namespace PelvoLix.Zaldezo
     /// <summary>
     /// A collection of 2D point objects.
     /// </summary>
-    public class ControlPoint2dList : IObjectPool<ControlPoint2d>, IObjectList<ControlPoint2d>, System.Collections.Generic.IEnumerable<ControlPoint2d>
+    public class ControlPoint2dList : IEntityPool<ControlPoint2d>, IObjectList<ControlPoint2d>, System.Collections.Generic.IEnumerable<ControlPoint2d>
     {
         #region private fields
 
@@ -98,7 +98,7 @@ namespace PelvoLix.Zaldezo
             }
         }
 
-        void IObjectPool<ControlPoint2d>.AddFromPool(ControlPoint2d element)
+        void IEntityPool<ControlPoint2d>.AddFromPool(ControlPoint2d element)
         {
             this.mList.Add(element);
         }

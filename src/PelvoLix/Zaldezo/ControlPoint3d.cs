@@ -58,7 +58,7 @@ namespace PelvoLix.Zaldezo
     /// <summary>
     /// A collection of 3D point objects.
     /// </summary>
-    public class ControlPoint3dList : IObjectPool<ControlPoint3d>, IObjectList<ControlPoint3d>, System.Collections.Generic.IEnumerable<ControlPoint3d>
+    public class ControlPoint3dList : IEntityPool<ControlPoint3d>, IObjectList<ControlPoint3d>, System.Collections.Generic.IEnumerable<ControlPoint3d>
     {
         #region private fields
 
@@ -98,7 +98,7 @@ namespace PelvoLix.Zaldezo
             }
         }
 
-        void IObjectPool<ControlPoint3d>.AddFromPool(ControlPoint3d element)
+        void IEntityPool<ControlPoint3d>.AddFromPool(ControlPoint3d element)
         {
             this.mList.Add(element);
         }

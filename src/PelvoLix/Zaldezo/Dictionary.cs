@@ -26,7 +26,7 @@ namespace PelvoLix.Zaldezo
         /// Points to the same object as keyList, so adding through the pool fills Keys.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal IObjectPool<string> keyPool;
+        internal IEntityPool<string> keyPool;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal ulong defaultHandle;

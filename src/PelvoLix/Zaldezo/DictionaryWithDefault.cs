@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PelvoLix.Zaldezo.Exceptions;
-using PelvoLix.Azov;
 
 namespace PelvoLix.Zaldezo
 {

@@ -956,14 +956,14 @@ namespace PelvoLix.Zaldezo
 			int xDataSize;
 			int reactorCount;
 			int i;
-			HandleReader handle;
-			BitReader reader = new BitReader(data);
+			CompactInteger handle;
+			BitStream reader = new BitStream(data);
 			// The first three values are the object size, the type and a 32-bit value. This reader
 			// uses none of them, but they must be read so the handle is found.
 			reader.ReadCompactInt32();
 			reader.ReadCompactSmallInt();
 			reader.ReadInt32();
-			handle = new HandleReader();
+			handle = new CompactInteger();
 			handle.ReadValue(reader);
 			// The object's own handle is kept as its unique id.
 			uniqueId = handle.GetValue();
@@ -1095,13 +1095,13 @@ namespace PelvoLix.Zaldezo
 			int xDataSize;
 			int reactorCount;
 			int i;
-			HandleReader handle;
+			CompactInteger handle;
 			bool hasDictionary;
-			BitReader reader = new BitReader(data);
+			BitStream reader = new BitStream(data);
 			reader.ReadCompactInt32();
 			reader.ReadCompactSmallInt();
 			reader.ReadInt32();
-			handle = new HandleReader();
+			handle = new CompactInteger();
 			handle.ReadValue(reader);
 			uniqueId = handle.GetValue();
 			xDataSize = reader.ReadCompactSmallInt();
@@ -1246,9 +1246,9 @@ namespace PelvoLix.Zaldezo
 			int xDataSize;
 			int reactorCount;
 			int i;
-			HandleReader handle;
+			CompactInteger handle;
 			bool hasDictionary;
-			BitReader reader = new BitReader(data);
+			BitStream reader = new BitStream(data);
 			int objectSize;
 			// Only the out value is used. The method's return value is discarded in this
 			// generation.
@@ -1257,7 +1257,7 @@ namespace PelvoLix.Zaldezo
 			// This 32-bit value is the bit position where the handle stream begins. The two seeks
 			// below use it.
 			dataBitSize = reader.ReadInt32();
-			handle = new HandleReader();
+			handle = new CompactInteger();
 			handle.ReadValue(reader);
 			uniqueId = handle.GetValue();
 			xDataSize = reader.ReadCompactSmallInt();
@@ -1434,9 +1434,9 @@ namespace PelvoLix.Zaldezo
 			int xDataSize;
 			int reactorCount;
 			int i;
-			HandleReader handle;
+			CompactInteger handle;
 			bool hasDictionary;
-			BitReader reader = new BitReader(data);
+			BitStream reader = new BitStream(data);
 			int objectSize, sizeLength;
 			// In this format the record opens with the object size followed by the handle stream
 			// size. Their encoded lengths are kept because the seek helpers below need them.
@@ -1456,7 +1456,7 @@ namespace PelvoLix.Zaldezo
 			// This value is read and discarded. It is the same slot the older readers take as a
 			// plain 32-bit value.
 			reader.ReadTaggedInt();
-			handle = new HandleReader();
+			handle = new CompactInteger();
 			handle.ReadValue(reader);
 			uniqueId = handle.GetValue();
 			xDataSize = reader.ReadCompactSmallInt();
@@ -1622,9 +1622,9 @@ namespace PelvoLix.Zaldezo
 			int xDataSize;
 			int reactorCount;
 			int i;
-			HandleReader handle;
+			CompactInteger handle;
 			bool hasDictionary;
-			BitReader reader = new BitReader(data);
+			BitStream reader = new BitStream(data);
 			int objectSize, sizeLength;
 			objectSize = reader.ReadCompactInt32WithLength(out sizeLength);
 			int handleSizeLength;
@@ -1632,7 +1632,7 @@ namespace PelvoLix.Zaldezo
 			int headerLength = sizeLength + handleSizeLength;
 			dataBitSize = objectSize * 8 - handleStreamSize;
 			reader.ReadTaggedInt();
-			handle = new HandleReader();
+			handle = new CompactInteger();
 			handle.ReadValue(reader);
 			uniqueId = handle.GetValue();
 			xDataSize = reader.ReadCompactSmallInt();

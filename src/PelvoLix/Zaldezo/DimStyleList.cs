@@ -209,27 +209,27 @@ namespace PelvoLix.Zaldezo
 			// different table entry. Any other linkType leaves the mask at 0.
 			if (linkType == drawing.GetObjectTable().RegisteredApp)
 			{
-				reqMask = CombineMask(drawing.RegisteredApps.GetStatusMask(), drawing.GetObjectTable().Viewport);
+				reqMask = CombineMask(drawing.RegisteredApps.GetDocumentHandle(), drawing.GetObjectTable().Viewport);
 			}
 			else if (linkType == drawing.GetObjectTable().TextStyle)
 			{
-				reqMask = CombineMask(drawing.TextStyles.GetStatusMask(), drawing.GetObjectTable().View);
+				reqMask = CombineMask(drawing.TextStyles.ReadHandleSeed(), drawing.GetObjectTable().View);
 			}
 			else if (linkType == drawing.GetObjectTable().Linetype)
 			{
-				reqMask = CombineMask(drawing.Linetypes.GetStatusMask(), drawing.GetObjectTable().TextStyle);
+				reqMask = CombineMask(drawing.Linetypes.GetHandleSeed(), drawing.GetObjectTable().TextStyle);
 			}
 			else if (linkType == drawing.GetObjectTable().Layer)
 			{
-				reqMask = CombineMask(drawing.Layers.GetStatusMask(), drawing.GetObjectTable().Ucs);
+				reqMask = CombineMask(drawing.Layers.GetTableSeed(), drawing.GetObjectTable().Ucs);
 			}
 			else if (linkType == drawing.GetObjectTable().View)
 			{
-				reqMask = CombineMask(drawing.Views.GetStatusMask(), drawing.GetObjectTable().Layer);
+				reqMask = CombineMask(drawing.Views.GetHandleSeed(), drawing.GetObjectTable().Layer);
 			}
 			else if (linkType == drawing.GetObjectTable().Block)
 			{
-				reqMask = CombineMask(drawing.Blocks.GetStatusMask(), drawing.GetObjectTable().Linetype);
+				reqMask = CombineMask(drawing.Blocks.GetNextHandle(), drawing.GetObjectTable().Linetype);
 			}
 			return reqMask;
 		}

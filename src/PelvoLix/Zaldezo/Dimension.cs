@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PelvoLix.Zaldezo.Exceptions;
-using PelvoLix.Azov;
 
 namespace PelvoLix.Zaldezo
 {
@@ -533,7 +532,7 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void _BuildDimStyleOverrideItem(int dxfCode, object objValue)
         {
-            IObjectPool<DimStyleOverride> coll;
+            IEntityPool<DimStyleOverride> coll;
             DimStyleOverride dimStyleOverride = new DimStyleOverride();
             dimStyleOverride.SetOverrideName(((DxfCode)dxfCode).ToString());
             dimStyleOverride.SetOverrideCode(dxfCode);

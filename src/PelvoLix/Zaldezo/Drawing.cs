@@ -779,7 +779,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eLinetypes.Count > 1)
                 {
                     ISortableList zSortable = this.eLinetypes;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -829,12 +829,12 @@ namespace PelvoLix.Zaldezo
                 if (this.eTextStyles.Count > 1)
                 {
                     zSortable = this.eTextStyles;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
                 if (this.eShapefiles.Count > 1)
                 {
                     zSortable = this.eShapefiles;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -872,7 +872,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eLayers.Count > 1)
                 {
                     ISortableList zSortable = this.eLayers;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -908,7 +908,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eRegisteredApps.Count > 1)
                 {
                     ISortableList zSortable = this.eRegisteredApps;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -946,7 +946,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eLayouts.Count > 1)
                 {
                     ISortableList zSortable = this.eLayouts;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -990,7 +990,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eBlocks.Count > 1)
                 {
                     ISortableList zSortable = this.eBlocks;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -1017,7 +1017,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eMLineStyles.Count > 1)
                 {
                     ISortableList zSortable = this.eMLineStyles;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -1051,7 +1051,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eDimensionStyles.Count > 1)
                 {
                     ISortableList zSortable = this.eDimensionStyles;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -1081,7 +1081,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eGroups.Count > 1)
                 {
                     ISortableList zSortable = this.eGroups;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -1117,7 +1117,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eViewports.Count > 1)
                 {
                     ISortableList zSortable = this.eViewports;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -1152,7 +1152,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eViews.Count > 1)
                 {
                     ISortableList zSortable = this.eViews;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }
@@ -1186,7 +1186,7 @@ namespace PelvoLix.Zaldezo
                 if (this.eucss.Count > 1)
                 {
                     ISortableList zSortable = this.eucss;
-                    zSortable.BubbleSort();
+                    zSortable.Sort();
                 }
             }
         }

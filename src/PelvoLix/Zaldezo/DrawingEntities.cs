@@ -353,13 +353,13 @@ namespace PelvoLix.Zaldezo
 		{
 			int																																		i, annotationTypeNumeric, leaderTypeNumeric, landingFlag, hookLineDirectionFlag, nPoints;
 			Point3d																																	point;
-			BitReader																																dataReader;
-			HandleReader																															handleReader;
+			BitStream																																dataReader;
+			CompactInteger																															handleReader;
 			int																																		handleAreaCurrentOffset;
 			int																																		unlimitedDataZoneOffset;
 
 			dataReader =
-				new BitReader(
+				new BitStream(
 					dataBytes);
 
 			dataReader.ReadCompactInt32WithLength(
@@ -458,7 +458,7 @@ namespace PelvoLix.Zaldezo
 				dataReader);
 
 			handleReader =
-				new HandleReader();
+				new CompactInteger();
 
 			handleReader.ReadValue(
 				dataReader);
@@ -479,13 +479,13 @@ namespace PelvoLix.Zaldezo
 		{
 			int																																		i, annotationTypeNumeric, leaderTypeNumeric, landingFlag, hookLineDirectionFlag, nPoints;
 			Point3d																																	point;
-			BitReader																																dataReader;
-			HandleReader																															handleReader;
+			BitStream																																dataReader;
+			CompactInteger																															handleReader;
 			int																																		handleAreaCurrentOffset;
 			int																																		unlimitedDataZoneOffset;
 
 			dataReader =
-				new BitReader(
+				new BitStream(
 					dataBytes);
 
 			handleAreaCurrentOffset =
@@ -593,7 +593,7 @@ namespace PelvoLix.Zaldezo
 				dataReader);
 
 			handleReader =
-				new HandleReader();
+				new CompactInteger();
 
 			handleReader.ReadValue(
 				dataReader);
@@ -1184,8 +1184,8 @@ namespace PelvoLix.Zaldezo
 			LightweightVertex																														lwVertex;
 			Point3d																																p;
 
-			BitReader																																dataReader =
-				new BitReader(
+			BitStream																																dataReader =
+				new BitStream(
 					dataBytes);
 
 			int																																		handleAreaCurrentOffset;
@@ -1469,8 +1469,8 @@ namespace PelvoLix.Zaldezo
 			LightweightVertex																														lwVertex;
 			Point3d																																p;
 
-			BitReader																																dataReader =
-				new BitReader(
+			BitStream																																dataReader =
+				new BitStream(
 					dataBytes);
 
 			int																																		handleAreaCurrentOffset;
@@ -2197,12 +2197,12 @@ namespace PelvoLix.Zaldezo
 			Double																																thick;
 			Point3d																																start;
 			Point3d																																end;
-			BitReader																																dataReader;
+			BitStream																																dataReader;
 			int																																		handleAreaCurrentOffset;
 			int																																		unlimitedDataZoneOffset;
 
 			dataReader =
-				new BitReader(
+				new BitStream(
 					dataBytes);
 
 			dataReader.ReadCompactInt32WithLength(
@@ -2321,12 +2321,12 @@ namespace PelvoLix.Zaldezo
 			Double																																thick;
 			Point3d																																start;
 			Point3d																																end;
-			BitReader																																dataReader;
+			BitStream																																dataReader;
 			int																																		handleAreaCurrentOffset;
 			int																																		unlimitedDataZoneOffset;
 
 			dataReader =
-				new BitReader(
+				new BitStream(
 					dataBytes);
 
 			handleAreaCurrentOffset =
@@ -2446,8 +2446,8 @@ namespace PelvoLix.Zaldezo
 		byte[]
 		buildByteArrayFromDrawingObject_R2007()
 		{
-			BitReader 																																dataWriter =
-				new BitReader();
+			BitStream 																																dataWriter =
+				new BitStream();
 
 			dataWriter.StartWriting();
 

@@ -6,7 +6,7 @@ namespace PelvoLix.Zaldezo
     using System.Diagnostics;
     using System.Runtime.CompilerServices;
 
-    public class DrawingEntityList : IObjectList<DrawingEntity>, IPooledList<DrawingEntity>, IObjectPool<DrawingEntity>, IEnumerable<DrawingEntity>, IEnumerable
+    public class DrawingEntityList : IObjectList<DrawingEntity>, IPooledList<DrawingEntity>, IEntityPool<DrawingEntity>, IEnumerable<DrawingEntity>, IEnumerable
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private List<DrawingEntity> items;
@@ -35,7 +35,7 @@ namespace PelvoLix.Zaldezo
             }
         }
 
-        void IObjectPool<DrawingEntity>.AddFromPool(DrawingEntity obj)
+        void IEntityPool<DrawingEntity>.AddFromPool(DrawingEntity obj)
         {
             this.items.Add(obj);
             this.itemsById.Add(obj.UniqueId, obj);

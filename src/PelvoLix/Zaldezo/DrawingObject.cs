@@ -125,14 +125,14 @@ namespace PelvoLix.Zaldezo
 			byte[] buffer;
 			byte[] buffer2;
 			this.extendedData = new RegAppExtendedDataList();
-			IObjectPool<RegAppExtendedData> list = this.extendedData;
+			IEntityPool<RegAppExtendedData> list = this.extendedData;
 			remaining = numBytes;
 			handleValue = new CompactInteger();
 			for (; remaining != 0; remaining = sr.ReadCompactSmallInt())
 			{
 				handleValue.ReadValue(sr);
 				item = new RegAppExtendedData();
-				IObjectPool<ExtendedDataItem> dataItems = item.DataItems;
+				IEntityPool<ExtendedDataItem> dataItems = item.DataItems;
 				item.SetHandle(handleValue.GetValue());
 				item.SetName(this.drawing.GetHandleName(item.GetHandle()));
 				startIndex = sr.GetByteIndex();
@@ -265,7 +265,7 @@ namespace PelvoLix.Zaldezo
 			if (this.extendedData.Count > 1)
 			{
 				ISortableList sortable = this.extendedData;
-				sortable.mb();
+				sortable.Sort();
 			}
 		}
 

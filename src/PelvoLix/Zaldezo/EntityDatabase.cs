@@ -788,7 +788,7 @@ namespace PelvoLix.Zaldezo
 			int count;
 			EntityNode currentHeadItem = current;
 			returnList = new DrawingEntityList();
-			IObjectPool<DrawingEntity> entityListLocal = returnList;
+			IEntityPool<DrawingEntity> entityListLocal = returnList;
 
 			count = 0;
 			while (true)
@@ -971,41 +971,41 @@ namespace PelvoLix.Zaldezo
 			layer = (Layer)drawing.GetObjectTable().GetObject(layerId, ObjectType.Layer);
 
 			// Create the appropriate entity object to return to the caller
-			if (drawing.Viewports.GetTypeMapIndex() == 1)
+			if (drawing.Viewports.GetLookupIndex() == 1)
 			{
-				eci = new LegacyEntity(offset, next, layer.Name, drawing.RegisteredApps.MapObjectType(oType, 7, drawing.Views.GetTypeMapContext()));
+				eci = new LegacyEntity(offset, next, layer.Name, drawing.RegisteredApps.ResolveObjectType(oType, 7, drawing.Views.GetSortKey()));
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 2)
+			else if (drawing.Viewports.GetLookupIndex() == 2)
 			{
-				eci = new LegacyEntity(offset, next, layer.Name, drawing.TextStyles.MapObjectType(oType, 4, drawing.Views.GetTypeMapContext()));
+				eci = new LegacyEntity(offset, next, layer.Name, drawing.TextStyles.ResolveObjectType(oType, 4, drawing.Views.GetSortKey()));
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 3)
+			else if (drawing.Viewports.GetLookupIndex() == 3)
 			{
-				eci = new LegacyEntity(offset, next, layer.Name, drawing.Linetypes.MapObjectType(oType, 9, drawing.Views.GetTypeMapContext()));
+				eci = new LegacyEntity(offset, next, layer.Name, drawing.Linetypes.ResolveObjectType(oType, 9, drawing.Views.GetSortKey()));
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 4)
+			else if (drawing.Viewports.GetLookupIndex() == 4)
 			{
-				eci = new LegacyEntity(offset, next, layer.Name, drawing.Layers.MapObjectType(oType, 3, drawing.Views.GetTypeMapContext()));
+				eci = new LegacyEntity(offset, next, layer.Name, drawing.Layers.ValidateObjectType(oType, 3, drawing.Views.GetSortKey()));
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 5)
+			else if (drawing.Viewports.GetLookupIndex() == 5)
 			{
-				eci = new LegacyEntity(offset, next, layer.Name, drawing.Layouts.MapObjectType(oType, 1, drawing.Views.GetTypeMapContext()));
+				eci = new LegacyEntity(offset, next, layer.Name, drawing.Layouts.ResolveObjectType(oType, 1, drawing.Views.GetSortKey()));
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 6)
+			else if (drawing.Viewports.GetLookupIndex() == 6)
 			{
-				eci = new LegacyEntity(offset, next, layer.Name, drawing.Blocks.MapObjectType(oType, 8, drawing.Views.GetTypeMapContext()));
+				eci = new LegacyEntity(offset, next, layer.Name, drawing.Blocks.ResolveType(oType, 8, drawing.Views.GetSortKey()));
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 7)
+			else if (drawing.Viewports.GetLookupIndex() == 7)
 			{
-				eci = new LegacyEntity(offset, next, layer.Name, drawing.MLineStyles.MapObjectType(oType, 5, drawing.Views.GetTypeMapContext()));
+				eci = new LegacyEntity(offset, next, layer.Name, drawing.MLineStyles.ResolveType(oType, 5, drawing.Views.GetSortKey()));
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 8)
+			else if (drawing.Viewports.GetLookupIndex() == 8)
 			{
-				eci = new LegacyEntity(offset, next, layer.Name, drawing.DimStyles.MapObjectType(oType, 2, drawing.Views.GetTypeMapContext()));
+				eci = new LegacyEntity(offset, next, layer.Name, drawing.DimStyles.FilterByVersion(oType, 2, drawing.Views.GetSortKey()));
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 9)
+			else if (drawing.Viewports.GetLookupIndex() == 9)
 			{
-				eci = new LegacyEntity(offset, next, layer.Name, drawing.Groups.MapObjectType(oType, 6, drawing.Views.GetTypeMapContext()));
+				eci = new LegacyEntity(offset, next, layer.Name, drawing.Groups.ResolveObjectType(oType, 6, drawing.Views.GetSortKey()));
 			}
 
 			// Inserts carry the handle of the block they reference
@@ -1113,41 +1113,41 @@ namespace PelvoLix.Zaldezo
 			layer = (Layer)drawing.GetObjectTable().GetObject(layerId, ObjectType.Layer);
 
 			// Create the appropriate entity object to return to the caller
-			if (drawing.Viewports.GetTypeMapIndex() == 1)
+			if (drawing.Viewports.GetLookupIndex() == 1)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.RegisteredApps.MapObjectType(oType, 7, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.RegisteredApps.ResolveObjectType(oType, 7, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 2)
+			else if (drawing.Viewports.GetLookupIndex() == 2)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.TextStyles.MapObjectType(oType, 4, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.TextStyles.ResolveObjectType(oType, 4, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 3)
+			else if (drawing.Viewports.GetLookupIndex() == 3)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Linetypes.MapObjectType(oType, 9, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Linetypes.ResolveObjectType(oType, 9, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 4)
+			else if (drawing.Viewports.GetLookupIndex() == 4)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Layers.MapObjectType(oType, 3, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Layers.ValidateObjectType(oType, 3, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 5)
+			else if (drawing.Viewports.GetLookupIndex() == 5)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Layouts.MapObjectType(oType, 1, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Layouts.ResolveObjectType(oType, 1, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 6)
+			else if (drawing.Viewports.GetLookupIndex() == 6)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Blocks.MapObjectType(oType, 8, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Blocks.ResolveType(oType, 8, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 7)
+			else if (drawing.Viewports.GetLookupIndex() == 7)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.MLineStyles.MapObjectType(oType, 5, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.MLineStyles.ResolveType(oType, 5, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 8)
+			else if (drawing.Viewports.GetLookupIndex() == 8)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.DimStyles.MapObjectType(oType, 2, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.DimStyles.FilterByVersion(oType, 2, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 9)
+			else if (drawing.Viewports.GetLookupIndex() == 9)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Groups.MapObjectType(oType, 6, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Groups.ResolveObjectType(oType, 6, drawing.Views.GetSortKey()), cursor);
 			}
 
 			// Inserts carry the handle of the block they reference
@@ -1257,41 +1257,41 @@ namespace PelvoLix.Zaldezo
 			layer = (Layer)drawing.GetObjectTable().GetObject(layerId, ObjectType.Layer);
 
 			// Create the appropriate entity object to return to the caller
-			if (drawing.Viewports.GetTypeMapIndex() == 1)
+			if (drawing.Viewports.GetLookupIndex() == 1)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.RegisteredApps.MapObjectType(oType, 7, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.RegisteredApps.ResolveObjectType(oType, 7, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 2)
+			else if (drawing.Viewports.GetLookupIndex() == 2)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.TextStyles.MapObjectType(oType, 4, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.TextStyles.ResolveObjectType(oType, 4, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 3)
+			else if (drawing.Viewports.GetLookupIndex() == 3)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Linetypes.MapObjectType(oType, 9, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Linetypes.ResolveObjectType(oType, 9, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 4)
+			else if (drawing.Viewports.GetLookupIndex() == 4)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Layers.MapObjectType(oType, 3, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Layers.ValidateObjectType(oType, 3, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 5)
+			else if (drawing.Viewports.GetLookupIndex() == 5)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Layouts.MapObjectType(oType, 1, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Layouts.ResolveObjectType(oType, 1, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 6)
+			else if (drawing.Viewports.GetLookupIndex() == 6)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Blocks.MapObjectType(oType, 8, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Blocks.ResolveType(oType, 8, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 7)
+			else if (drawing.Viewports.GetLookupIndex() == 7)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.MLineStyles.MapObjectType(oType, 5, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.MLineStyles.ResolveType(oType, 5, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 8)
+			else if (drawing.Viewports.GetLookupIndex() == 8)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.DimStyles.MapObjectType(oType, 2, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.DimStyles.FilterByVersion(oType, 2, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 9)
+			else if (drawing.Viewports.GetLookupIndex() == 9)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Groups.MapObjectType(oType, 6, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Groups.ResolveObjectType(oType, 6, drawing.Views.GetSortKey()), cursor);
 			}
 
 			// Inserts carry the handle of the block they reference
@@ -1417,41 +1417,41 @@ namespace PelvoLix.Zaldezo
 			layer = (Layer)drawing.GetObjectTable().GetObject(layerId, ObjectType.Layer);
 
 			// Create the appropriate entity object to return to the caller
-			if (drawing.Viewports.GetTypeMapIndex() == 1)
+			if (drawing.Viewports.GetLookupIndex() == 1)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.RegisteredApps.MapObjectType(oType, 7, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.RegisteredApps.ResolveObjectType(oType, 7, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 2)
+			else if (drawing.Viewports.GetLookupIndex() == 2)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.TextStyles.MapObjectType(oType, 4, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.TextStyles.ResolveObjectType(oType, 4, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 3)
+			else if (drawing.Viewports.GetLookupIndex() == 3)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Linetypes.MapObjectType(oType, 9, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Linetypes.ResolveObjectType(oType, 9, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 4)
+			else if (drawing.Viewports.GetLookupIndex() == 4)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Layers.MapObjectType(oType, 3, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Layers.ValidateObjectType(oType, 3, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 5)
+			else if (drawing.Viewports.GetLookupIndex() == 5)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Layouts.MapObjectType(oType, 1, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Layouts.ResolveObjectType(oType, 1, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 6)
+			else if (drawing.Viewports.GetLookupIndex() == 6)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Blocks.MapObjectType(oType, 8, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Blocks.ResolveType(oType, 8, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 7)
+			else if (drawing.Viewports.GetLookupIndex() == 7)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.MLineStyles.MapObjectType(oType, 5, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.MLineStyles.ResolveType(oType, 5, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 8)
+			else if (drawing.Viewports.GetLookupIndex() == 8)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.DimStyles.MapObjectType(oType, 2, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.DimStyles.FilterByVersion(oType, 2, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 9)
+			else if (drawing.Viewports.GetLookupIndex() == 9)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Groups.MapObjectType(oType, 6, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Groups.ResolveObjectType(oType, 6, drawing.Views.GetSortKey()), cursor);
 			}
 
 			// Inserts carry the handle of the block they reference
@@ -1590,41 +1590,41 @@ namespace PelvoLix.Zaldezo
 			layer = (Layer)drawing.GetObjectTable().GetObject(layerId, ObjectType.Layer);
 
 			// Create the appropriate entity object to return to the caller
-			if (drawing.Viewports.GetTypeMapIndex() == 1)
+			if (drawing.Viewports.GetLookupIndex() == 1)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.RegisteredApps.MapObjectType(oType, 7, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.RegisteredApps.ResolveObjectType(oType, 7, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 2)
+			else if (drawing.Viewports.GetLookupIndex() == 2)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.TextStyles.MapObjectType(oType, 4, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.TextStyles.ResolveObjectType(oType, 4, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 3)
+			else if (drawing.Viewports.GetLookupIndex() == 3)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Linetypes.MapObjectType(oType, 9, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Linetypes.ResolveObjectType(oType, 9, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 4)
+			else if (drawing.Viewports.GetLookupIndex() == 4)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Layers.MapObjectType(oType, 3, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Layers.ValidateObjectType(oType, 3, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 5)
+			else if (drawing.Viewports.GetLookupIndex() == 5)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Layouts.MapObjectType(oType, 1, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Layouts.ResolveObjectType(oType, 1, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 6)
+			else if (drawing.Viewports.GetLookupIndex() == 6)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Blocks.MapObjectType(oType, 8, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Blocks.ResolveType(oType, 8, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 7)
+			else if (drawing.Viewports.GetLookupIndex() == 7)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.MLineStyles.MapObjectType(oType, 5, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.MLineStyles.ResolveType(oType, 5, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 8)
+			else if (drawing.Viewports.GetLookupIndex() == 8)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.DimStyles.MapObjectType(oType, 2, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.DimStyles.FilterByVersion(oType, 2, drawing.Views.GetSortKey()), cursor);
 			}
-			else if (drawing.Viewports.GetTypeMapIndex() == 9)
+			else if (drawing.Viewports.GetLookupIndex() == 9)
 			{
-				eci = new ChainedEntity(offset, layer.Name, drawing.Groups.MapObjectType(oType, 6, drawing.Views.GetTypeMapContext()), cursor);
+				eci = new ChainedEntity(offset, layer.Name, drawing.Groups.ResolveObjectType(oType, 6, drawing.Views.GetSortKey()), cursor);
 			}
 
 			// Inserts carry the handle of the block they reference

@@ -136,7 +136,7 @@ namespace PelvoLix.Zaldezo
 		{
 			int x;
             int flagLength;
-			BitReader reader = new BitReader(data);
+			BitStream reader = new BitStream(data);
 			int totalBits;
 			int handleStream;
 
@@ -216,7 +216,7 @@ namespace PelvoLix.Zaldezo
 		{
 			int x;
             int flagLength;
-			BitReader reader = new BitReader(data);
+			BitStream reader = new BitStream(data);
 			int totalBits;
 
             int remainderFlag;

@@ -72,7 +72,7 @@ namespace PelvoLix.Zaldezo
 
 		private void R15(byte[] data)
 		{
-			BitReader SR = new BitReader(data);
+			BitStream SR = new BitStream(data);
 			int lSize;
             int totalBits;
 			
@@ -97,7 +97,7 @@ namespace PelvoLix.Zaldezo
 
 		private void R24(byte[] data)
 		{			
-			BitReader reader = new BitReader(data);
+			BitStream reader = new BitStream(data);
 			int totalBits;
             int remainderFlag;
 			

@@ -125,15 +125,15 @@ namespace PelvoLix.Zaldezo
             int numHandles;
             int i;
             int totalBits;
-            HandleReader handle;
+            CompactInteger handle;
 
-            BitReader SR = new BitReader(data);
+            BitStream SR = new BitStream(data);
             SR.ReadCompactInt32WithLength(out totalBits);
             SR.ReadCompactSmallInt();
             handleStream = SR.ReadInt32();
 
             // ------------- TOP OF OBJECT ---------------
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(SR);
             uniqueId = handle.GetValue();
 
@@ -216,15 +216,15 @@ namespace PelvoLix.Zaldezo
             int i;
             int totalBits;
             bool hasExtDictFlag;
-            HandleReader handle;
+            CompactInteger handle;
 
-            BitReader SR = new BitReader(data);
+            BitStream SR = new BitStream(data);
             SR.ReadCompactInt32WithLength(out totalBits);
             SR.ReadCompactSmallInt();
             handleStream = SR.ReadInt32();
 
             // ------------- TOP OF OBJECT ---------------
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(SR);
             uniqueId = handle.GetValue();
 
@@ -305,15 +305,15 @@ namespace PelvoLix.Zaldezo
             int i;
             int totalBits;
             bool hasExtDictFlag;
-            HandleReader handle;
+            CompactInteger handle;
 
-            BitReader SR = new BitReader(data);
+            BitStream SR = new BitStream(data);
             SR.ReadCompactInt32WithLength(out totalBits);
             SR.ReadCompactSmallInt();
             handleStream = SR.ReadInt32();
 
             // ------------- TOP OF OBJECT ---------------
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(SR);
             uniqueId = handle.GetValue();
 
@@ -390,9 +390,9 @@ namespace PelvoLix.Zaldezo
             int remainderFlag;
             int lengthSize;
 			bool hasExtDictFlag;
-			HandleReader handle;
+			CompactInteger handle;
 
-			BitReader SR = new BitReader(data);
+			BitStream SR = new BitStream(data);
 			totalBits = SR.ReadCompactInt32WithLength(out remainderFlag);
 			int handleStreamLength = (int)SR.ReadVarUInt64WithLength(out lengthSize);
             int objectStart = remainderFlag + lengthSize;
@@ -402,7 +402,7 @@ namespace PelvoLix.Zaldezo
             SR.ReadTaggedInt();
 
             // ------------- TOP OF OBJECT ---------------
-			handle = new HandleReader();
+			handle = new CompactInteger();
 			handle.ReadValue(SR);
 			uniqueId = handle.GetValue();
 
@@ -473,9 +473,9 @@ namespace PelvoLix.Zaldezo
             int remainderFlag;
             int lengthSize;
 			bool hasExtDictFlag;
-			HandleReader handle;
+			CompactInteger handle;
 
-			BitReader SR = new BitReader(data);
+			BitStream SR = new BitStream(data);
 			totalBits = SR.ReadCompactInt32WithLength(out remainderFlag);
 			int handleStreamLength = (int)SR.ReadVarUInt64WithLength(out lengthSize);
             int objectStart = remainderFlag + lengthSize;
@@ -483,7 +483,7 @@ namespace PelvoLix.Zaldezo
             SR.ReadTaggedInt();
 
             // ------------- TOP OF OBJECT ---------------
-			handle = new HandleReader();
+			handle = new CompactInteger();
 			handle.ReadValue(SR);
 			uniqueId = handle.GetValue();
 

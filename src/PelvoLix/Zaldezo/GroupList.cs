@@ -215,27 +215,27 @@ namespace PelvoLix.Zaldezo
 
             if (handleType == _pDwg.GetObjectTable().InsertHandle)
             {
-                key = CalcKey(_pDwg.RegisteredApps.GetFirstHandle(), _pDwg.GetObjectTable().RegAppHandle);
+                key = CalcKey(_pDwg.RegisteredApps.GetDocumentHandle(), _pDwg.GetObjectTable().RegAppHandle);
             }
             else if (handleType == _pDwg.GetObjectTable().TextStyleHandle)
             {
-                key = CalcKey(_pDwg.TextStyles.GetFirstHandle(), _pDwg.GetObjectTable().BlockHandle);
+                key = CalcKey(_pDwg.TextStyles.ReadHandleSeed(), _pDwg.GetObjectTable().BlockHandle);
             }
             else if (handleType == _pDwg.GetObjectTable().LayerHandle)
             {
-                key = CalcKey(_pDwg.Linetypes.GetFirstHandle(), _pDwg.GetObjectTable().TextStyleHandle);
+                key = CalcKey(_pDwg.Linetypes.GetHandleSeed(), _pDwg.GetObjectTable().TextStyleHandle);
             }
             else if (handleType == _pDwg.GetObjectTable().ViewHandle)
             {
-                key = CalcKey(_pDwg.Layers.GetFirstHandle(), _pDwg.GetObjectTable().VPortHandle);
+                key = CalcKey(_pDwg.Layers.GetTableSeed(), _pDwg.GetObjectTable().VPortHandle);
             }
             else if (handleType == _pDwg.GetObjectTable().BlockHandle)
             {
-                key = CalcKey(_pDwg.Views.GetFirstHandle(), _pDwg.GetObjectTable().ViewHandle);
+                key = CalcKey(_pDwg.Views.GetHandleSeed(), _pDwg.GetObjectTable().ViewHandle);
             }
             else if (handleType == _pDwg.GetObjectTable().LinetypeHandle)
             {
-                key = CalcKey(_pDwg.Blocks.GetFirstHandle(), _pDwg.GetObjectTable().LayerHandle);
+                key = CalcKey(_pDwg.Blocks.GetNextHandle(), _pDwg.GetObjectTable().LayerHandle);
             }
 
             return key;

@@ -17,17 +17,17 @@ namespace PelvoLix.Zaldezo
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private bool isAssociative;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private double pixelSize;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private HatchPathList paths;
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private IObjectPool<HatchPath> pathPool;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private IEntityPool<HatchPath> pathPool;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private HatchStyle style;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private PatternType patternType;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private HatchDefinitionLineList definitionLines;
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private IObjectPool<HatchDefinitionLine> definitionLinePool;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private IEntityPool<HatchDefinitionLine> definitionLinePool;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private double patternAngle;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private double patternScale;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private double patternSpacing;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private bool isDoubleHatched;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private Point2dList seedPoints;
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private IObjectPool<Point2d> seedPointPool;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private IEntityPool<Point2d> seedPointPool;
 		#endregion
 		#region Gradient
 		//gradient
@@ -38,7 +38,7 @@ namespace PelvoLix.Zaldezo
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private double gradientTint;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private string gradientName;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private ColorList gradientColors;
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private IObjectPool<Color> gradientColorPool;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private IEntityPool<Color> gradientColorPool;
 		#endregion
 		#endregion
 

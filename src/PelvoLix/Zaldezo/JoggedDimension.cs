@@ -92,7 +92,7 @@ namespace PelvoLix.Zaldezo
 
 		private void ReadR15(byte[] data)
 		{
-			BitReader reader = new BitReader(data);
+			BitStream reader = new BitStream(data);
 			int dataBits;
 			int offset;
 			// The compact size's length goes into offset, which later places the handle stream
@@ -116,7 +116,7 @@ namespace PelvoLix.Zaldezo
 
 		private void ReadR21(byte[] data)
 		{
-			BitReader reader = new BitReader(data);
+			BitStream reader = new BitStream(data);
 			int dataBits, offset;
 			reader.ReadCompactInt32WithLength(out offset);
 			reader.ReadCompactSmallInt();
@@ -141,7 +141,7 @@ namespace PelvoLix.Zaldezo
 
 		private void ReadR24(byte[] data)
 		{
-			BitReader reader = new BitReader(data);
+			BitStream reader = new BitStream(data);
 			int dataBits, sizeLength, handleBits, objectSize, offset;
 			objectSize = reader.ReadCompactInt32WithLength(out sizeLength);
 			// Here the handle stream size is stored directly; offset must also count the size

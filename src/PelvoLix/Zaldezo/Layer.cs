@@ -229,17 +229,17 @@ namespace PelvoLix.Zaldezo
         private void LayerR15(byte[] objData)
         {
             int xDataSize; int numRefs; int i;
-            HandleReader handles;
+            CompactInteger handles;
             int flags; int temp;
 
-            BitReader dataReader = new BitReader(objData);
+            BitStream dataReader = new BitStream(objData);
 
             // These values are read only to advance the reader past the object header.
             dataReader.ReadCompactInt32();
             dataReader.ReadCompactSmallInt();
             dataReader.ReadInt32();
 
-            handles = new HandleReader();
+            handles = new CompactInteger();
             handles.ReadValue(dataReader);
             // The first handle in the record is the layer's own handle. LayerList uses it as the
             // unique id.
@@ -355,17 +355,17 @@ namespace PelvoLix.Zaldezo
         private void LayerR18(byte[] objData)
         {
             int xDataSize; int numRefs; int i;
-            HandleReader handles;
+            CompactInteger handles;
             bool hasXDictionary;
             int flags; int temp;
 
-            BitReader dataReader = new BitReader(objData);
+            BitStream dataReader = new BitStream(objData);
 
             dataReader.ReadCompactInt32();
             dataReader.ReadCompactSmallInt();
             dataReader.ReadInt32();
 
-            handles = new HandleReader();
+            handles = new CompactInteger();
             handles.ReadValue(dataReader);
             this.uniqueId = handles.GetValue();
 
@@ -479,13 +479,13 @@ namespace PelvoLix.Zaldezo
         private void LayerR21(byte[] objData)
         {
             int dataBitSize; int xDataSize; int numRefs; int i;
-            HandleReader handles;
+            CompactInteger handles;
             bool hasXDictionary;
             int flags;
             int temp;
             int headerSize;
 
-            BitReader dataReader = new BitReader(objData);
+            BitStream dataReader = new BitStream(objData);
 
             // The length of the size field is kept so the string and handle areas can be located
             // relative to the data start.
@@ -494,7 +494,7 @@ namespace PelvoLix.Zaldezo
             // This is the bit length of the data area, which is where the handle stream begins.
             dataBitSize = dataReader.ReadInt32();
 
-            handles = new HandleReader();
+            handles = new CompactInteger();
             handles.ReadValue(dataReader);
             this.uniqueId = handles.GetValue();
 
@@ -605,7 +605,7 @@ namespace PelvoLix.Zaldezo
         private void LayerR24(byte[] objData)
         {
             int dataBitSize; int xDataSize; int numRefs; int i;
-            HandleReader handles;
+            CompactInteger handles;
             bool hasXDictionary;
             int flags;
             int temp;
@@ -615,7 +615,7 @@ namespace PelvoLix.Zaldezo
             int handleStreamSize;
             int headerSize;
 
-            BitReader dataReader = new BitReader(objData);
+            BitStream dataReader = new BitStream(objData);
 
             objectSize = dataReader.ReadCompactInt32WithLength(out sizeLength);
             // The handle stream size is given in bits and is taken off the object size in bits.
@@ -627,7 +627,7 @@ namespace PelvoLix.Zaldezo
             dataBitSize = objectSize * 8 - handleStreamSize;
             dataReader.ReadTaggedInt();
 
-            handles = new HandleReader();
+            handles = new CompactInteger();
             handles.ReadValue(dataReader);
             this.uniqueId = handles.GetValue();
 
@@ -739,7 +739,7 @@ namespace PelvoLix.Zaldezo
 		private void LayerR27(byte[] objData)
 		{
             int dataBitSize; int xDataSize; int numRefs; int i;
-            HandleReader handles;
+            CompactInteger handles;
             bool hasXDictionary;
             int flags;
             int temp;
@@ -749,7 +749,7 @@ namespace PelvoLix.Zaldezo
             int handleStreamSize;
             int headerSize;
 
-            BitReader dataReader = new BitReader(objData);
+            BitStream dataReader = new BitStream(objData);
 
             objectSize = dataReader.ReadCompactInt32WithLength(out sizeLength);
             handleStreamSize = (int)dataReader.ReadVarUInt64WithLength(out handleSizeLength);
@@ -757,7 +757,7 @@ namespace PelvoLix.Zaldezo
             dataBitSize = objectSize * 8 - handleStreamSize;
             dataReader.ReadTaggedInt();
 
-            handles = new HandleReader();
+            handles = new CompactInteger();
             handles.ReadValue(dataReader);
             this.uniqueId = handles.GetValue();
 

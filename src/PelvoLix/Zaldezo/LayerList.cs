@@ -58,7 +58,7 @@ namespace PelvoLix.Zaldezo
         {
             // GetItemsByName uses a binary search, so it returns correct results only after this
             // sort has run on the current contents.
-            this.layers.Sort(new LayerNameComparer());
+            this.layers.Sort(new LayerKeyComparer());
         }
 
         public IEnumerator<Layer> GetEnumerator()
@@ -123,7 +123,7 @@ namespace PelvoLix.Zaldezo
             LayerKey key = new LayerKey(name, null);
             // The key carries no layer because the comparer needs only the name. A negative index
             // means there is no match, and an empty list is returned.
-            int index = this.layers.BinarySearch(key, new LayerNameComparer());
+            int index = this.layers.BinarySearch(key, new LayerKeyComparer());
             // The result is a new list that shares the same layers, so it is not sorted by its own
             // Sort call. Its entries are already in order because they come from a contiguous run
             // of the sorted list.
@@ -215,17 +215,17 @@ namespace PelvoLix.Zaldezo
 			ulong res = 0UL;
             if (index == this.drawing.GetObjectTable().ObjHandleAppSize)
             {
-                res = ApplyMask(this.drawing.RegisteredApps.GetId(),
+                res = ApplyMask(this.drawing.RegisteredApps.GetDocumentHandle(),
                     this.drawing.GetObjectTable().ObjHandleBitsizeArea);
             }
             else if (index == this.drawing.GetObjectTable().ObjHandleTextStylesSize)
             {
-                res = ApplyMask(this.drawing.TextStyles.GetId(),
+                res = ApplyMask(this.drawing.TextStyles.ReadHandleSeed(),
                     this.drawing.GetObjectTable().ObjHandleViewsSize);
             }
             else if (index == this.drawing.GetObjectTable().ObjHandleLinetypesSize)
             {
-                res = ApplyMask(this.drawing.Linetypes.GetId(),
+                res = ApplyMask(this.drawing.Linetypes.GetHandleSeed(),
                     this.drawing.GetObjectTable().ObjHandleTextStylesSize);
             }
             else if (index == this.drawing.GetObjectTable().ObjHandleNamedObjectsDictionarySize)
@@ -235,12 +235,12 @@ namespace PelvoLix.Zaldezo
             }
             else if (index == this.drawing.GetObjectTable().ObjHandleViewsSize)
             {
-                res = ApplyMask(this.drawing.Views.GetId(),
+                res = ApplyMask(this.drawing.Views.GetHandleSeed(),
                     this.drawing.GetObjectTable().ObjHandleNamedObjectsDictionarySize);
             }
             else if (index == this.drawing.GetObjectTable().ObjHandleBlocksSize)
             {
-                res = ApplyMask(this.drawing.Blocks.GetId(),
+                res = ApplyMask(this.drawing.Blocks.GetNextHandle(),
                     this.drawing.GetObjectTable().ObjHandleLinetypesSize);
             }
 			return res;

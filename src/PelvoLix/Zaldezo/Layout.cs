@@ -159,7 +159,7 @@ namespace PelvoLix.Zaldezo
 		/// </summary>
 		/// <param name="handle"></param>
 		/// <returns></returns>
-		private ulong ResolveRelativeHandle(HandleReader handle)
+		private ulong ResolveRelativeHandle(CompactInteger handle)
 		{
 			// The handle code (width) decides how the value relates to this object's UniqueId.
 			// Codes 6 and 8 step by exactly one and ignore the stored value. Codes 10 and 12 add
@@ -192,10 +192,10 @@ namespace PelvoLix.Zaldezo
 		private void ParseFileBuffer_R15(byte[] fileBuffer)
 		{
 			//VARIABLES
-				BitReader cbr=
-					new BitReader(fileBuffer);
+				BitStream cbr=
+					new BitStream(fileBuffer);
 
-				HandleReader hanTemp;
+				CompactInteger hanTemp;
 				int iXDataSize;
 				int iReactorCount;
 				int iFlags;
@@ -206,7 +206,7 @@ namespace PelvoLix.Zaldezo
 					cbr.ReadInt32();	//skip
 
 				//2
-					hanTemp = new HandleReader();
+					hanTemp = new CompactInteger();
 					hanTemp.ReadValue(cbr);
 
 					this.uniqueId=hanTemp.GetValue();
@@ -327,10 +327,10 @@ namespace PelvoLix.Zaldezo
 		private void ParseFileBuffer_R18(byte[] fileBuffer)
 		{
 			//VARIABLES
-				BitReader cbr=
-					new BitReader(fileBuffer);
+				BitStream cbr=
+					new BitStream(fileBuffer);
 
-				HandleReader hanTemp;
+				CompactInteger hanTemp;
 				int iXDataSize;
 				int iReactorCount;
 				bool boolXDicObjData;
@@ -342,7 +342,7 @@ namespace PelvoLix.Zaldezo
 					cbr.ReadInt32();	//skip
 
 				//2
-					hanTemp = new HandleReader();
+					hanTemp = new CompactInteger();
 					hanTemp.ReadValue(cbr);
 
 					this.uniqueId=hanTemp.GetValue();
@@ -466,10 +466,10 @@ namespace PelvoLix.Zaldezo
 		private void ParseFileBuffer_R21(byte[] fileBuffer)
 		{
 			//VARIABLES
-				BitReader cbr=
-					new BitReader(fileBuffer);
+				BitStream cbr=
+					new BitStream(fileBuffer);
 
-				HandleReader hanTemp;
+				CompactInteger hanTemp;
 				int iSizeLength;
 				int iBitSize;
 				int iXDataSize;
@@ -485,7 +485,7 @@ namespace PelvoLix.Zaldezo
 					iBitSize=cbr.ReadInt32();
 
 				//2
-					hanTemp = new HandleReader();
+					hanTemp = new CompactInteger();
 					hanTemp.ReadValue(cbr);
 
 					this.uniqueId=hanTemp.GetValue();
@@ -605,10 +605,10 @@ namespace PelvoLix.Zaldezo
 		private void ParseFileBuffer_R24(byte[] fileBuffer)
 		{
 			//VARIABLES
-				BitReader cbr=
-					new BitReader(fileBuffer);
+				BitStream cbr=
+					new BitStream(fileBuffer);
 
-				HandleReader hanTemp;
+				CompactInteger hanTemp;
 				int iSizeLength;
 				int iHandleSizeLength;
 				int iBitSize;
@@ -632,7 +632,7 @@ namespace PelvoLix.Zaldezo
 					cbr.ReadTaggedInt();	//skip
 
 				//2
-					hanTemp = new HandleReader();
+					hanTemp = new CompactInteger();
 					hanTemp.ReadValue(cbr);
 
 					this.uniqueId=hanTemp.GetValue();
@@ -751,10 +751,10 @@ namespace PelvoLix.Zaldezo
 		private void ParseFileBuffer_R27(byte[] fileBuffer)
 		{
 			//VARIABLES
-				BitReader cbr=
-					new BitReader(fileBuffer);
+				BitStream cbr=
+					new BitStream(fileBuffer);
 
-				HandleReader hanTemp;
+				CompactInteger hanTemp;
 				int iSizeLength;
 				int iHandleSizeLength;
 				int iBitSize;
@@ -773,7 +773,7 @@ namespace PelvoLix.Zaldezo
 					cbr.ReadTaggedInt();	//skip
 
 				//2
-					hanTemp = new HandleReader();
+					hanTemp = new CompactInteger();
 					hanTemp.ReadValue(cbr);
 
 					this.uniqueId=hanTemp.GetValue();
@@ -947,7 +947,7 @@ namespace PelvoLix.Zaldezo
 				public Layout this[int index]
 				{
 					// The index follows the sorted name order, not the file order, once
-					// SortAfterAdd has run.
+					// Sort has run.
 					get {return this.ambi[index].GetLayout();}
 				}
 		//-----------------//
@@ -970,7 +970,7 @@ namespace PelvoLix.Zaldezo
 				/// The sort must run after adding and before any name lookup, because
 				/// GetItemsByName binary-searches ambi.
 				/// </summary>
-				void ISortableList.SortAfterAdd()
+				void ISortableList.Sort()
 				{
 					this.ambi.Sort(new LayoutKeyComparer());
 				}
@@ -1160,27 +1160,27 @@ namespace PelvoLix.Zaldezo
 
 						if(currFlat == this.dgDrawing.GetObjectTable().RegisteredAppsKey)
 						{
-							temp1=GetPreRevAfterDecrypt(this.dgDrawing.RegisteredApps.GetChecksum(), this.dgDrawing.GetObjectTable().ExtraKey2);
+							temp1=GetPreRevAfterDecrypt(this.dgDrawing.RegisteredApps.GetDocumentHandle(), this.dgDrawing.GetObjectTable().ExtraKey2);
 						}
 						else if(currFlat == this.dgDrawing.GetObjectTable().TextStylesKey)
 						{
-							temp1=GetPreRevAfterDecrypt(this.dgDrawing.TextStyles.GetChecksum(), this.dgDrawing.GetObjectTable().ViewsKey);
+							temp1=GetPreRevAfterDecrypt(this.dgDrawing.TextStyles.ReadHandleSeed(), this.dgDrawing.GetObjectTable().ViewsKey);
 						}
 						else if(currFlat == this.dgDrawing.GetObjectTable().LinetypesKey)
 						{
-							temp1=GetPreRevAfterDecrypt(this.dgDrawing.Linetypes.GetChecksum(), this.dgDrawing.GetObjectTable().TextStylesKey);
+							temp1=GetPreRevAfterDecrypt(this.dgDrawing.Linetypes.GetHandleSeed(), this.dgDrawing.GetObjectTable().TextStylesKey);
 						}
 						else if(currFlat == this.dgDrawing.GetObjectTable().LayersKey)
 						{
-							temp1=GetPreRevAfterDecrypt(this.dgDrawing.Layers.GetChecksum(), this.dgDrawing.GetObjectTable().ExtraKey1);
+							temp1=GetPreRevAfterDecrypt(this.dgDrawing.Layers.GetTableSeed(), this.dgDrawing.GetObjectTable().ExtraKey1);
 						}
 						else if(currFlat == this.dgDrawing.GetObjectTable().ViewsKey)
 						{
-							temp1=GetPreRevAfterDecrypt(this.dgDrawing.Views.GetChecksum(), this.dgDrawing.GetObjectTable().LayersKey);
+							temp1=GetPreRevAfterDecrypt(this.dgDrawing.Views.GetHandleSeed(), this.dgDrawing.GetObjectTable().LayersKey);
 						}
 						else if(currFlat == this.dgDrawing.GetObjectTable().BlocksKey)
 						{
-							temp1=GetPreRevAfterDecrypt(this.dgDrawing.Blocks.GetChecksum(), this.dgDrawing.GetObjectTable().LinetypesKey);
+							temp1=GetPreRevAfterDecrypt(this.dgDrawing.Blocks.GetNextHandle(), this.dgDrawing.GetObjectTable().LinetypesKey);
 						}
 
 					return temp1;

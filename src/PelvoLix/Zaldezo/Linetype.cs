@@ -35,7 +35,7 @@ namespace PelvoLix.Zaldezo
 		private LinetypePatternElementList pattern;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private IObjectPool<LinetypePatternElement> patternResolver;
+		private IEntityPool<LinetypePatternElement> patternResolver;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool isByLayer;
@@ -984,7 +984,7 @@ namespace PelvoLix.Zaldezo
 	/// <summary>
 	/// Represents the collection of Linetype definitions in a drawing, searchable by name and by unique id.
 	/// </summary>
-	public class LinetypeList : ISortableList, IEnumerable, IObjectPool<Linetype>, IObjectList<Linetype>,
+	public class LinetypeList : ISortableList, IEnumerable, IEntityPool<Linetype>, IObjectList<Linetype>,
 		IEnumerable<Linetype>, IPooledList<Linetype>, INamedList<Linetype, LinetypeList>
 	{
 		#region Member Variables
@@ -1034,9 +1034,9 @@ namespace PelvoLix.Zaldezo
 
 		#region Explicit Interface Implementations
 		
-		#region IObjectPool
+		#region IEntityPool
 
-		void IObjectPool<Linetype>.AddFromPool(Linetype resource)
+		void IEntityPool<Linetype>.AddFromPool(Linetype resource)
 		{
 			// Every linetype goes into both the name list and the id dictionary. A second linetype
 			// with the same unique id makes Dictionary.Add throw, while duplicate names are
@@ -1136,7 +1136,7 @@ namespace PelvoLix.Zaldezo
 			// directions to collect every entry with the same name.
 			int x = sorter.BinarySearch(s, new LinetypeNameComparer());
 			var c = new LinetypeList(drawing);
-			IObjectPool<Linetype> l = c;
+			IEntityPool<Linetype> l = c;
 
 			// A negative result means no match, and an empty list is returned instead of throwing.
 			if (x >= 0)
@@ -1233,17 +1233,17 @@ namespace PelvoLix.Zaldezo
 			ulong value = 0;
 
 			if (noteworthyIndex == drawing.GetObjectTable().AppTableIndex)
-				value = ApplyCodepage(drawing.RegisteredApps.GetHandleSeed(), drawing.GetObjectTable().OriginIndex);
+				value = ApplyCodepage(drawing.RegisteredApps.GetDocumentHandle(), drawing.GetObjectTable().OriginIndex);
 			else if (noteworthyIndex == drawing.GetObjectTable().TextStyleTableIndex)
-				value = ApplyCodepage(drawing.TextStyles.GetHandleSeed(), drawing.GetObjectTable().ViewTableIndex);
+				value = ApplyCodepage(drawing.TextStyles.ReadHandleSeed(), drawing.GetObjectTable().ViewTableIndex);
 			else if (noteworthyIndex == drawing.GetObjectTable().LinetypeTableIndex)
 				value = ApplyCodepage(GetHandleSeed(), drawing.GetObjectTable().TextStyleTableIndex);
 			else if (noteworthyIndex == drawing.GetObjectTable().LayerTableIndex)
-				value = ApplyCodepage(drawing.Layers.GetHandleSeed(), drawing.GetObjectTable().ReservedIndex);
+				value = ApplyCodepage(drawing.Layers.GetTableSeed(), drawing.GetObjectTable().ReservedIndex);
 			else if (noteworthyIndex == drawing.GetObjectTable().ViewTableIndex)
 				value = ApplyCodepage(drawing.Views.GetHandleSeed(), drawing.GetObjectTable().LayerTableIndex);
 			else if (noteworthyIndex == drawing.GetObjectTable().BlockTableIndex)
-				value = ApplyCodepage(drawing.Blocks.GetHandleSeed(), drawing.GetObjectTable().LinetypeTableIndex);
+				value = ApplyCodepage(drawing.Blocks.GetNextHandle(), drawing.GetObjectTable().LinetypeTableIndex);
 
 			return value;
 		}
@@ -1546,7 +1546,7 @@ namespace PelvoLix.Zaldezo
 	/// <summary>
 	/// Represents collection of LinetypePatternElement objects that form a complete Linetype definition.
 	/// </summary>
-	public class LinetypePatternElementList : IEnumerable, IObjectPool<LinetypePatternElement>,
+	public class LinetypePatternElementList : IEnumerable, IEntityPool<LinetypePatternElement>,
 		IObjectList<LinetypePatternElement>, IEnumerable<LinetypePatternElement>
 	{
 		#region Member Variables
@@ -1584,13 +1584,13 @@ namespace PelvoLix.Zaldezo
 
 		#region Explicit Interface Implementations
 	
-		#region IObjectPool
+		#region IEntityPool
 
 		/// <summary>
 		/// Elements keep the order in which they were added, which must match the order of their
 		/// handles in the stream.
 		/// </summary>
-		void IObjectPool<LinetypePatternElement>.AddFromPool(LinetypePatternElement resource)
+		void IEntityPool<LinetypePatternElement>.AddFromPool(LinetypePatternElement resource)
 		{ items.Add(resource); }
 		#endregion
 		#endregion

@@ -250,9 +250,9 @@ namespace PelvoLix.Zaldezo
         private void Read15Format(byte[] data)
         {
             int scaleFlag;
-            BitReader handleStream;
+            BitStream handleStream;
             int attributesFlag;
-            BitReader bitReader = new BitReader(data);
+            BitStream bitReader = new BitStream(data);
             int objectSize;
             int offset;
             bitReader.ReadCompactInt32WithLength(out offset);
@@ -302,7 +302,7 @@ namespace PelvoLix.Zaldezo
             _rowSpacing = bitReader.ReadDoubleTagged();
             handleStream = SeekBitPosition(objectSize, offset, data);
             ReadHandles(handleStream);
-            HandleReader handleReader = new HandleReader();
+            CompactInteger handleReader = new CompactInteger();
             handleReader.ReadValue(handleStream);
             _blockHandle = handleReader.GetValue();
             if (attributesFlag == 1)
@@ -318,11 +318,11 @@ namespace PelvoLix.Zaldezo
         private void Read18Format(byte[] data)
         {
             int scaleFlag;
-            BitReader handleStream;
+            BitStream handleStream;
             int attributesFlag;
             int attributeCount = 0;
             int index;
-            BitReader bitReader = new BitReader(data);
+            BitStream bitReader = new BitStream(data);
             int objectSize;
             int offset;
             bitReader.ReadCompactInt32WithLength(out offset);
@@ -373,7 +373,7 @@ namespace PelvoLix.Zaldezo
             _rowSpacing = bitReader.ReadDoubleTagged();
             handleStream = SeekBitPosition(objectSize, offset, data);
             ReadHandles(handleStream);
-            HandleReader handleReader = new HandleReader();
+            CompactInteger handleReader = new CompactInteger();
             handleReader.ReadValue(handleStream);
             _blockHandle = handleReader.GetValue();
             if (attributesFlag == 1)
@@ -390,11 +390,11 @@ namespace PelvoLix.Zaldezo
         private void Read24Format(byte[] data)
         {
             int scaleFlag;
-            BitReader handleStream;
+            BitStream handleStream;
             int attributesFlag;
             int attributeCount = 0;
             int index;
-            BitReader bitReader = new BitReader(data);
+            BitStream bitReader = new BitStream(data);
             int objectSize;
             int lengthSize;
             int handleStreamLength;
@@ -448,7 +448,7 @@ namespace PelvoLix.Zaldezo
             _rowSpacing = bitReader.ReadDoubleTagged();
             handleStream = SeekBitPosition(handleBitPosition, startPositionForHandle, data);
             ReadHandles(handleStream);
-            HandleReader handleReader = new HandleReader();
+            CompactInteger handleReader = new CompactInteger();
             handleReader.ReadValue(handleStream);
             _blockHandle = handleReader.GetValue();
             if (attributesFlag == 1)

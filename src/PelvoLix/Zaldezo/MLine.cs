@@ -127,7 +127,7 @@ namespace PelvoLix.Zaldezo
             MLineParmSet mLineParmSet;
             int vertexIndex;
             int flags = 0;
-            BitReader bitReader = new BitReader(data);
+            BitStream bitReader = new BitStream(data);
             int objectSize;
             int offset;
             bitReader.ReadCompactInt32WithLength(out offset);
@@ -176,7 +176,7 @@ namespace PelvoLix.Zaldezo
             }
             bitReader = SeekBitPosition(objectSize, offset, data);
             ReadHandles(bitReader);
-            HandleReader handleReader = new HandleReader();
+            CompactInteger handleReader = new CompactInteger();
             handleReader.ReadValue(bitReader);
             _styleHandle = handleReader.GetValue();
         }
@@ -187,7 +187,7 @@ namespace PelvoLix.Zaldezo
             MLineParmSet mLineParmSet;
             int vertexIndex;
             int flags = 0;
-            BitReader bitReader = new BitReader(data);
+            BitStream bitReader = new BitStream(data);
             int objectSize;
             int lengthSize;
             int handleStreamLength;
@@ -239,7 +239,7 @@ namespace PelvoLix.Zaldezo
             }
             bitReader = SeekBitPosition(handleBitPosition, handleStreamStart, data);
             ReadHandles(bitReader);
-            HandleReader handleReader = new HandleReader();
+            CompactInteger handleReader = new CompactInteger();
             handleReader.ReadValue(bitReader);
             _styleHandle = handleReader.GetValue();
         }

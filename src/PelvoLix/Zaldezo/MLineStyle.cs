@@ -267,21 +267,21 @@ namespace PelvoLix.Zaldezo
 		private void ReadR15(byte[] databuf)
 		{
 		// Initialize
-			BitReader br;
+			BitStream br;
 			int xdataSize, reactorCount;
-			HandleReader handles;
+			CompactInteger handles;
 			int elementCount, flags;
 			MLineStyleElement element;
 			Color elementColor;
 
-		// Create BitReader
-			br = new BitReader(databuf);
+		// Create BitStream
+			br = new BitStream(databuf);
 			// These three header values are read only to move the reader forward. Their values are
 			// not kept.
 			br.ReadCompactInt32();
 			br.ReadCompactSmallInt();
 			br.ReadInt32();
-			handles = new HandleReader();
+			handles = new CompactInteger();
 			handles.ReadValue(br);
 			uniqueId = handles.GetValue();
 
@@ -360,20 +360,20 @@ namespace PelvoLix.Zaldezo
 		private void ReadR18(byte[] databuf)
 		{
 		// Initialize
-			BitReader br;
+			BitStream br;
 			int xdataSize, reactorCount;
-			HandleReader handles;
+			CompactInteger handles;
 			int elementCount, flags;
 			bool hasDictionary;
 			MLineStyleElement element;
 			Color elementColor;
 
-		// Create BitReader
-			br = new BitReader(databuf);
+		// Create BitStream
+			br = new BitStream(databuf);
 			br.ReadCompactInt32();
 			br.ReadCompactSmallInt();
 			br.ReadInt32();
-			handles = new HandleReader();
+			handles = new CompactInteger();
 			handles.ReadValue(br);
 			uniqueId = handles.GetValue();
 
@@ -467,22 +467,22 @@ namespace PelvoLix.Zaldezo
 		private void ReadR21(byte[] databuf)
 		{
 		// Initialize
-			BitReader br;
+			BitStream br;
 			int dataBits, headerLength, xdataSize, reactorCount;
-			HandleReader handles;
+			CompactInteger handles;
 			int elementCount, flags;
 			bool hasDictionary;
 			MLineStyleElement element;
 			Color elementColor;
 
 		// Create BitReaders
-			br = new BitReader(databuf);
+			br = new BitStream(databuf);
 			// headerLength and dataBits are needed later to find the string area and the handle
 			// stream.
 			br.ReadCompactInt32WithLength(out headerLength);
 			br.ReadCompactSmallInt();
 			dataBits = br.ReadInt32();
-			handles = new HandleReader();
+			handles = new CompactInteger();
 			handles.ReadValue(br);
 			uniqueId = handles.GetValue();
 
@@ -584,16 +584,16 @@ namespace PelvoLix.Zaldezo
 		private void ReadR24(byte[] databuf)
 		{
 		// Initialize
-			BitReader br;
+			BitStream br;
 			int dataBits, headerLength, xdataSize, reactorCount;
-			HandleReader handles;
+			CompactInteger handles;
 			int elementCount, flags;
 			bool hasDictionary;
 			MLineStyleElement element;
 			Color elementColor;
 
 		// Create BitReaders
-			br = new BitReader(databuf);
+			br = new BitStream(databuf);
 			int sizeLength;
 			int objectSize = br.ReadCompactInt32WithLength(out sizeLength);
 			int handleLength;
@@ -605,7 +605,7 @@ namespace PelvoLix.Zaldezo
 			dataBits = objectSize * 8 - handleBits;
 			br.ReadTaggedInt();
 
-			handles = new HandleReader();
+			handles = new CompactInteger();
 			handles.ReadValue(br);
 			uniqueId = handles.GetValue();
 
@@ -700,16 +700,16 @@ namespace PelvoLix.Zaldezo
 		private void ReadR27(byte[] databuf)
 		{
 		// Initialize
-			BitReader br;
+			BitStream br;
 			int dataBits, headerLength, xdataSize, reactorCount;
-			HandleReader handles;
+			CompactInteger handles;
 			int elementCount, flags;
 			bool hasDictionary;
 			MLineStyleElement element;
 			Color elementColor;
 
 		// Create BitReaders
-			br = new BitReader(databuf);
+			br = new BitStream(databuf);
 			int sizeLength;
 			int objectSize = br.ReadCompactInt32WithLength(out sizeLength);
 			int handleLength;
@@ -718,7 +718,7 @@ namespace PelvoLix.Zaldezo
 			dataBits = objectSize * 8 - handleBits;
 			br.ReadTaggedInt();
 
-			handles = new HandleReader();
+			handles = new CompactInteger();
 			handles.ReadValue(br);
 			uniqueId = handles.GetValue();
 

@@ -60,7 +60,7 @@ namespace PelvoLix.Zaldezo
 		/// Must run after all styles are added and before any name lookup, because GetItemsByName
 		/// binary-searches the list.
 		/// </summary>
-		void ISortableList.mb()
+		void ISortableList.Sort()
 		{
 		// Sort the named array list
 			namedItems.Sort(new NameComparer());
@@ -274,32 +274,32 @@ namespace PelvoLix.Zaldezo
 
 			if (handle == drawing.GetObjectTable().aul)
 			{
-				n = Scramble(drawing.RegisteredApps.dec(), drawing.GetObjectTable().aut);
+				n = Scramble(drawing.RegisteredApps.GetDocumentHandle(), drawing.GetObjectTable().aut);
 			}
 			else
 			if (handle == drawing.GetObjectTable().aum)
 			{
-				n = Scramble(drawing.TextStyles.djb(), drawing.GetObjectTable().aup);
+				n = Scramble(drawing.TextStyles.ReadHandleSeed(), drawing.GetObjectTable().aup);
 			}
 			else
 			if (handle == drawing.GetObjectTable().aun)
 			{
-				n = Scramble(drawing.Linetypes.coq(), drawing.GetObjectTable().aum);
+				n = Scramble(drawing.Linetypes.GetHandleSeed(), drawing.GetObjectTable().aum);
 			}
 			else
 			if (handle == drawing.GetObjectTable().auo)
 			{
-				n = Scramble(drawing.Layers.ckx(), drawing.GetObjectTable().aur);
+				n = Scramble(drawing.Layers.GetTableSeed(), drawing.GetObjectTable().aur);
 			}
 			else
 			if (handle == drawing.GetObjectTable().aup)
 			{
-				n = Scramble(drawing.Views.eht(), drawing.GetObjectTable().auo);
+				n = Scramble(drawing.Views.GetHandleSeed(), drawing.GetObjectTable().auo);
 			}
 			else
 			if (handle == drawing.GetObjectTable().auq)
 			{
-				n = Scramble(drawing.Blocks.bnn(), drawing.GetObjectTable().aun);
+				n = Scramble(drawing.Blocks.GetNextHandle(), drawing.GetObjectTable().aun);
 			}
 
 			return(n);

@@ -8,7 +8,7 @@ namespace PelvoLix.Zaldezo
 	/// <summary>
 	/// A list of Point2d objects.
 	/// </summary>
-	public class Point2dList : IEnumerable, IObjectPool<Point2d>, IObjectList<Point2d>, IEnumerable<Point2d>
+	public class Point2dList : IEnumerable, IEntityPool<Point2d>, IObjectList<Point2d>, IEnumerable<Point2d>
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		List<Point2d> points;
@@ -41,7 +41,7 @@ namespace PelvoLix.Zaldezo
 		/// Added only through the pool interface, so callers outside the assembly see the list as
 		/// read-only.
 		/// </summary>
-		void IObjectPool<Point2d>.AddFromPool(Point2d point2d)
+		void IEntityPool<Point2d>.AddFromPool(Point2d point2d)
 		{
 			this.points.Add(point2d);
 		}

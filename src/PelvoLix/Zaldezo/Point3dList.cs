@@ -8,7 +8,7 @@ namespace PelvoLix.Zaldezo
 	/// <summary>
 	/// A list of Point3d objects.
 	/// </summary>
-	public class Point3dList : IEnumerable, IObjectPool<Point3d>, IObjectList<Point3d>, IEnumerable<Point3d>
+	public class Point3dList : IEnumerable, IEntityPool<Point3d>, IObjectList<Point3d>, IEnumerable<Point3d>
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		List<Point3d> points;
@@ -40,7 +40,7 @@ namespace PelvoLix.Zaldezo
 		/// <summary>
 		/// The pool interface is the only way to add points, so the public surface stays read-only.
 		/// </summary>
-		void IObjectPool<Point3d>.AddFromPool(Point3d point)
+		void IEntityPool<Point3d>.AddFromPool(Point3d point)
 		{
 			this.points.Add(point);
 		}

@@ -172,9 +172,9 @@ namespace PelvoLix.Zaldezo
 
     private void ReadR15Data(byte[] buffer)
     {
-      BitReader objBitReader;
+      BitStream objBitReader;
       int count;
-      BitReader reader = new BitReader(buffer);
+      BitStream reader = new BitStream(buffer);
       int objectBits;
       int sizeLength;
       // The prefix holds the object size and a compact value that is not kept, followed by a
@@ -197,7 +197,7 @@ namespace PelvoLix.Zaldezo
       // prefix.
       objBitReader = SeekBitPosition(objectBits, sizeLength, buffer);
       ReadHandles(objBitReader);
-      HandleReader handle = new HandleReader();
+      CompactInteger handle = new CompactInteger();
       handle.ReadValue(objBitReader);
       this.firstEntityHandle = handle.GetValue();
       handle.ReadValue(objBitReader);
@@ -207,10 +207,10 @@ namespace PelvoLix.Zaldezo
     }
     private void ReadR18Data(byte[] buffer)
     {
-      BitReader objBitReader;
+      BitStream objBitReader;
       int count;
       int handleCount;
-      BitReader reader = new BitReader(buffer);
+      BitStream reader = new BitStream(buffer);
       int objectBits;
       int sizeLength;
       reader.ReadCompactInt32WithLength(out sizeLength);
@@ -230,7 +230,7 @@ namespace PelvoLix.Zaldezo
       handleCount = reader.ReadSmallTagged();
       objBitReader = SeekBitPosition(objectBits, sizeLength, buffer);
       ReadHandles(objBitReader);
-      HandleReader handle = new HandleReader();
+      CompactInteger handle = new CompactInteger();
       this.entityHandles = new System.Collections.Generic.List<ulong>();
       for (int index = 0; index < handleCount; ++index)
       {
@@ -242,7 +242,7 @@ namespace PelvoLix.Zaldezo
     }
     private void ReadR24Data(byte[] buffer)
     {
-      BitReader reader = new BitReader(buffer);
+      BitStream reader = new BitStream(buffer);
       int sizeLength;
       int handleLength;
 
@@ -270,7 +270,7 @@ namespace PelvoLix.Zaldezo
       int handleCount = reader.ReadSmallTagged();
       reader = SeekBitPosition(handlePosition, dataOffset, buffer);
       ReadHandles(reader);
-      HandleReader handle = new HandleReader();
+      CompactInteger handle = new CompactInteger();
       this.entityHandles = new System.Collections.Generic.List<ulong>();
       for (int index = 0; index < handleCount; ++index)
       {

@@ -57,7 +57,7 @@ namespace PelvoLix.Zaldezo
     }
     private void ReadR15Data(byte[] buffer)
     {
-      BitReader objBitReader = new BitReader(buffer);
+      BitStream objBitReader = new BitStream(buffer);
       int objectBits;
       int sizeLength;
       objBitReader.ReadCompactInt32WithLength(out sizeLength);
@@ -76,7 +76,7 @@ namespace PelvoLix.Zaldezo
     /// </summary>
     private void ReadR24Data(byte[] buffer)
     {
-      BitReader objBitReader = new BitReader(buffer);
+      BitStream objBitReader = new BitStream(buffer);
       int objectSize;
       int sizeLength;
 

@@ -208,8 +208,8 @@ namespace PelvoLix.Zaldezo
     private void ReadR15Data(byte[] buffer)
     {
       int flags;
-      BitReader objBitReader;
-      BitReader reader = new BitReader(buffer);
+      BitStream objBitReader;
+      BitStream reader = new BitStream(buffer);
       int objectBits;
       int sizeLength;
       reader.ReadCompactInt32WithLength(out sizeLength);
@@ -242,7 +242,7 @@ namespace PelvoLix.Zaldezo
       // last handle give the two ends of the vertex chain.
       objBitReader = SeekBitPosition(objectBits, sizeLength, buffer);
       ReadHandles(objBitReader);
-      HandleReader handle = new HandleReader();
+      CompactInteger handle = new CompactInteger();
       handle.ReadValue(objBitReader);
       firstVertexHandle = handle.GetValue();
       handle.ReadValue(objBitReader);
@@ -252,9 +252,9 @@ namespace PelvoLix.Zaldezo
     }
     private void ReadR18Data(byte[] buffer)
     {
-      BitReader objBitReader;
+      BitStream objBitReader;
       int flags;
-      BitReader reader = new BitReader(buffer);
+      BitStream reader = new BitStream(buffer);
       int objectBits;
       int sizeLength;
       reader.ReadCompactInt32WithLength(out sizeLength);
@@ -289,7 +289,7 @@ namespace PelvoLix.Zaldezo
       int handleCount = reader.ReadSmallTagged();
       objBitReader = SeekBitPosition(objectBits, sizeLength, buffer);
       ReadHandles(objBitReader);
-      HandleReader handle = new HandleReader();
+      CompactInteger handle = new CompactInteger();
       // A new list is created on each read, which replaces any list set earlier.
       vertexHandles = new System.Collections.Generic.List<ulong>();
       for (int index = 0; index < handleCount; ++index)
@@ -302,8 +302,8 @@ namespace PelvoLix.Zaldezo
     private void ReadR24Data(byte[] buffer)
     {
       int flags;
-      BitReader objBitReader;
-      BitReader reader = new BitReader(buffer);
+      BitStream objBitReader;
+      BitStream reader = new BitStream(buffer);
       int sizeLength;
       int handleLength;
 
@@ -342,7 +342,7 @@ namespace PelvoLix.Zaldezo
       int handleCount = reader.ReadSmallTagged();
       objBitReader = SeekBitPosition(handlePosition, dataOffset, buffer);
       ReadHandles(objBitReader);
-      HandleReader handle = new HandleReader();
+      CompactInteger handle = new CompactInteger();
       vertexHandles = new System.Collections.Generic.List<ulong>();
       for (int index = 0; index < handleCount; ++index)
       {

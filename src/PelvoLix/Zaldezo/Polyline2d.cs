@@ -307,9 +307,9 @@ namespace PelvoLix.Zaldezo
     private void ReadR15Data(byte[] buffer)
     {
       int flags;
-      HandleReader handle;
+      CompactInteger handle;
 
-      BitReader objBitReader = new BitReader(buffer);
+      BitStream objBitReader = new BitStream(buffer);
       int objectBits;
       int sizeLength;
       objBitReader.ReadCompactInt32WithLength(out sizeLength);
@@ -348,7 +348,7 @@ namespace PelvoLix.Zaldezo
       // the ends of the vertex chain, and the third is read only to move past it.
       objBitReader = SeekBitPosition(objectBits, sizeLength, buffer);
       ReadHandles(objBitReader);
-      handle = new HandleReader();
+      handle = new CompactInteger();
       handle.ReadValue(objBitReader);
       firstVertexHandle = handle.GetValue();
       handle.ReadValue(objBitReader);
@@ -361,10 +361,10 @@ namespace PelvoLix.Zaldezo
       int objectBits;
       int handleCount;
       int flags;
-      HandleReader handle;
+      CompactInteger handle;
       int index;
 
-      BitReader objBitReader = new BitReader(buffer);
+      BitStream objBitReader = new BitStream(buffer);
       int sizeLength;
       objBitReader.ReadCompactInt32WithLength(out sizeLength);
       objBitReader.ReadCompactSmallInt();
@@ -397,7 +397,7 @@ namespace PelvoLix.Zaldezo
       handleCount = objBitReader.ReadSmallTagged();
       objBitReader = SeekBitPosition(objectBits, sizeLength, buffer);
       ReadHandles(objBitReader);
-      handle = new HandleReader();
+      handle = new CompactInteger();
       // Handles are added to the list created in the constructor, not to a new one.
       for (index = 0; index < handleCount; ++index)
       {
@@ -410,11 +410,11 @@ namespace PelvoLix.Zaldezo
     {
       int handleCount;
       int sizeLength;
-      HandleReader handle;
+      CompactInteger handle;
       int index;
       int handleLength;
 
-      BitReader objBitReader = new BitReader(buffer);
+      BitStream objBitReader = new BitStream(buffer);
       // The start of the handle stream is objectSize*8 - handleBits bits, counted from after both
       // length prefixes. For example, a 30-byte object with 40 handle bits puts it at bit 200.
       int objectSize = objBitReader.ReadCompactInt32WithLength(out sizeLength);
@@ -449,7 +449,7 @@ namespace PelvoLix.Zaldezo
       handleCount = objBitReader.ReadSmallTagged();
       objBitReader = SeekBitPosition(handlePosition, dataOffset, buffer);
       ReadHandles(objBitReader);
-      handle = new HandleReader();
+      handle = new CompactInteger();
       for (index = 0; index < handleCount; ++index)
       {
         handle.ReadValue(objBitReader);

@@ -135,7 +135,7 @@ namespace PelvoLix.Zaldezo
 			int curveType;
 			int headerLength;
 
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			dataStream.ReadCompactInt32WithLength(out headerLength);
 			dataStream.ReadCompactSmallInt();
 			int bitSize = dataStream.ReadInt32();
@@ -156,9 +156,9 @@ namespace PelvoLix.Zaldezo
 			{
 				isClosed = true;
 			}
-			BitReader handleStream = SeekBitPosition(bitSize, headerLength, bytes);
+			BitStream handleStream = SeekBitPosition(bitSize, headerLength, bytes);
 			ReadHandles(handleStream);
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			handle.ReadValue(handleStream);
 			firstVertexHandle = handle.GetValue();
 			handle.ReadValue(handleStream);
@@ -172,7 +172,7 @@ namespace PelvoLix.Zaldezo
 			int curveType;
 			int headerLength;
 
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			dataStream.ReadCompactInt32WithLength(out headerLength);
 			dataStream.ReadCompactSmallInt();
 			int bitSize = dataStream.ReadInt32();
@@ -194,9 +194,9 @@ namespace PelvoLix.Zaldezo
 				isClosed = true;
 			}
 			int count = dataStream.ReadSmallTagged();
-			BitReader handleStream = SeekBitPosition(bitSize, headerLength, bytes);
+			BitStream handleStream = SeekBitPosition(bitSize, headerLength, bytes);
 			ReadHandles(handleStream);
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			for (int i = 0; i < count; i++)
 			{
 				handle.ReadValue(handleStream);
@@ -211,7 +211,7 @@ namespace PelvoLix.Zaldezo
 			int curveType;
 			int sizeLength, handleSizeLength;
 
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			int size = dataStream.ReadCompactInt32WithLength(out sizeLength);
 			int handleBits = (int)dataStream.ReadVarUInt64WithLength(out handleSizeLength);
 			int headerLength = sizeLength + handleSizeLength;
@@ -235,9 +235,9 @@ namespace PelvoLix.Zaldezo
 				isClosed = true;
 			}
 			int count = dataStream.ReadSmallTagged();
-			BitReader handleStream = SeekBitPosition(bitSize, headerLength, bytes);
+			BitStream handleStream = SeekBitPosition(bitSize, headerLength, bytes);
 			ReadHandles(handleStream);
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			for (int i = 0; i < count; i++)
 			{
 				handle.ReadValue(handleStream);

@@ -75,11 +75,11 @@ namespace PelvoLix.Zaldezo
 
 		void ReadR15(byte[] bytes)
 		{
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			dataStream.ReadCompactInt32();
 			dataStream.ReadCompactSmallInt();
 			dataStream.ReadInt32();
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			handle.ReadValue(dataStream);
 			uniqueId = handle.GetValue();
 			int xDataSize = dataStream.ReadCompactSmallInt();
@@ -98,11 +98,11 @@ namespace PelvoLix.Zaldezo
 
 		void ReadR18(byte[] bytes)
 		{
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			dataStream.ReadCompactInt32();
 			dataStream.ReadCompactSmallInt();
 			dataStream.ReadInt32();
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			handle.ReadValue(dataStream);
 			uniqueId = handle.GetValue();
 			int xDataSize = dataStream.ReadCompactSmallInt();
@@ -122,11 +122,11 @@ namespace PelvoLix.Zaldezo
 
 		void ReadR24(byte[] bytes)
 		{
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			dataStream.ReadCompactInt32();
 			dataStream.ReadVarUInt64();
 			dataStream.ReadTaggedInt();
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			handle.ReadValue(dataStream);
 			uniqueId = handle.GetValue();
 			int xDataSize = dataStream.ReadCompactSmallInt();
@@ -146,11 +146,11 @@ namespace PelvoLix.Zaldezo
 
 		void ReadR27(byte[] bytes)
 		{
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			dataStream.ReadCompactInt32();
 			dataStream.ReadVarUInt64();
 			dataStream.ReadTaggedInt();
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			handle.ReadValue(dataStream);
 			uniqueId = handle.GetValue();
 			int xDataSize = dataStream.ReadCompactSmallInt();

@@ -499,7 +499,7 @@ namespace PelvoLix.Zaldezo
 		void ReadR15(byte[] bytes)
 		{
 			int headerLength;
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			dataStream.ReadCompactInt32WithLength(out headerLength);
 			dataStream.ReadCompactSmallInt();
 			int bitSize = dataStream.ReadInt32();
@@ -539,9 +539,9 @@ namespace PelvoLix.Zaldezo
 			orthographicViewType = (OrthographicViewType)dataStream.ReadCompactSmallInt();
 			isOrthographic = orthographicViewType != 0;
 
-			BitReader handleStream = SeekBitPosition(bitSize, headerLength, bytes);
+			BitStream handleStream = SeekBitPosition(bitSize, headerLength, bytes);
 			ReadHandles(handleStream);
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			for (int i = 0; i < frozenCount; i++)
 			{
 				handle.ReadValue(handleStream);
@@ -590,7 +590,7 @@ namespace PelvoLix.Zaldezo
 		void ReadR18(byte[] bytes)
 		{
 			int headerLength;
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			dataStream.ReadCompactInt32WithLength(out headerLength);
 			dataStream.ReadCompactSmallInt();
 			int bitSize = dataStream.ReadInt32();
@@ -631,9 +631,9 @@ namespace PelvoLix.Zaldezo
 			isOrthographic = orthographicViewType != 0;
 			shadePlotMode = (ShadePlotMode)dataStream.ReadCompactSmallInt();
 
-			BitReader handleStream = SeekBitPosition(bitSize, headerLength, bytes);
+			BitStream handleStream = SeekBitPosition(bitSize, headerLength, bytes);
 			ReadHandles(handleStream);
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			for (int i = 0; i < frozenCount; i++)
 			{
 				handle.ReadValue(handleStream);
@@ -681,7 +681,7 @@ namespace PelvoLix.Zaldezo
 		void ReadR21(byte[] bytes)
 		{
 			int headerLength;
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			dataStream.ReadCompactInt32WithLength(out headerLength);
 			dataStream.ReadCompactSmallInt();
 			int bitSize = dataStream.ReadInt32();
@@ -722,12 +722,12 @@ namespace PelvoLix.Zaldezo
 			isOrthographic = orthographicViewType != 0;
 			shadePlotMode = (ShadePlotMode)dataStream.ReadCompactSmallInt();
 
-			BitReader stringStream = SeekRecordStart(bitSize, headerLength, bytes);
+			BitStream stringStream = SeekRecordStart(bitSize, headerLength, bytes);
 			styleSheet = stringStream.ReadStringWide();
 
-			BitReader handleStream = SeekBitPosition(bitSize, headerLength, bytes);
+			BitStream handleStream = SeekBitPosition(bitSize, headerLength, bytes);
 			ReadHandles(handleStream);
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			for (int i = 0; i < frozenCount; i++)
 			{
 				handle.ReadValue(handleStream);
@@ -775,7 +775,7 @@ namespace PelvoLix.Zaldezo
 		void ReadR24(byte[] bytes)
 		{
 			int sizeLength, handleSizeLength;
-			BitReader dataStream = new BitReader(bytes);
+			BitStream dataStream = new BitStream(bytes);
 			int size = dataStream.ReadCompactInt32WithLength(out sizeLength);
 			int handleBits = (int)dataStream.ReadVarUInt64WithLength(out handleSizeLength);
 			int headerLength = sizeLength + handleSizeLength;
@@ -818,12 +818,12 @@ namespace PelvoLix.Zaldezo
 			isOrthographic = orthographicViewType != 0;
 			shadePlotMode = (ShadePlotMode)dataStream.ReadCompactSmallInt();
 
-			BitReader stringStream = SeekRecordStart(bitSize, headerLength, bytes);
+			BitStream stringStream = SeekRecordStart(bitSize, headerLength, bytes);
 			styleSheet = stringStream.ReadStringWide();
 
-			BitReader handleStream = SeekBitPosition(bitSize, headerLength, bytes);
+			BitStream handleStream = SeekBitPosition(bitSize, headerLength, bytes);
 			ReadHandles(handleStream);
-			HandleReader handle = new HandleReader();
+			CompactInteger handle = new CompactInteger();
 			for (int i = 0; i < frozenCount; i++)
 			{
 				handle.ReadValue(handleStream);

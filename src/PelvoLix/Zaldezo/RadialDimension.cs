@@ -50,7 +50,7 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R15(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			int mainHandlePosition, mainHandleSize;
 			// Only the bit length of this leading value is kept. It serves as the size argument
@@ -75,7 +75,7 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R21(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			int mainHandlePosition, mainHandleSize;
 			strmObj.ReadCompactInt32WithLength(out mainHandleSize);
@@ -101,7 +101,7 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R24(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			int dataPosition;
 			int mainHandlePosition = (int)strmObj.ReadCompactInt32WithLength(out dataPosition);

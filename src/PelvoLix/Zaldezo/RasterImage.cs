@@ -171,7 +171,7 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R15(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			int mainHandlePosition, mainHandleSize;
 			strmObj.ReadCompactInt32WithLength(out mainHandleSize);
@@ -236,7 +236,7 @@ namespace PelvoLix.Zaldezo
 			// the second is read only to advance the stream.
 			strmObj = SeekBitPosition(mainHandlePosition, mainHandleSize, dataPointer);
 			ReadHandles(strmObj);
-			HandleReader imagedef_handle = new HandleReader();
+			CompactInteger imagedef_handle = new CompactInteger();
 			imagedef_handle.ReadValue(strmObj);
 			field_ImageDefHandle = imagedef_handle.GetValue();
 			imagedef_handle.ReadValue(strmObj);
@@ -244,7 +244,7 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R24(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			int dataPosition;
 			int mainHandlePosition = (int)strmObj.ReadCompactInt32WithLength(out dataPosition);
@@ -306,7 +306,7 @@ namespace PelvoLix.Zaldezo
 
 			strmObj = SeekBitPosition(handleBitPosition, handlePosition, dataPointer);
 			ReadHandles(strmObj);
-			HandleReader imagedef_handle = new HandleReader();
+			CompactInteger imagedef_handle = new CompactInteger();
 			imagedef_handle.ReadValue(strmObj);
 			field_ImageDefHandle = imagedef_handle.GetValue();
 			imagedef_handle.ReadValue(strmObj);

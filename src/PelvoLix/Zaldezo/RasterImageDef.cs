@@ -90,12 +90,12 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R15(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			strmObj.ReadCompactInt32();
 			strmObj.ReadCompactSmallInt();
 			strmObj.ReadInt32();
-			HandleReader handleReader = new HandleReader();
+			CompactInteger handleReader = new CompactInteger();
 			handleReader.ReadValue(strmObj);
 			uniqueId = handleReader.GetValue();
 			// A size of zero means the object has no extended data, so the extended-data block is
@@ -173,12 +173,12 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R18(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			strmObj.ReadCompactInt32();
 			strmObj.ReadCompactSmallInt();
 			strmObj.ReadInt32();
-			HandleReader handleReader = new HandleReader();
+			CompactInteger handleReader = new CompactInteger();
 			handleReader.ReadValue(strmObj);
 			uniqueId = handleReader.GetValue();
 			int xdata_size = strmObj.ReadCompactSmallInt();
@@ -250,13 +250,13 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R21(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			int mainHandlePosition, mainHandleSize;
 			strmObj.ReadCompactInt32WithLength(out mainHandleSize);
 			strmObj.ReadCompactSmallInt();
 			mainHandlePosition = strmObj.ReadInt32();
-			HandleReader handleReader = new HandleReader();
+			CompactInteger handleReader = new CompactInteger();
 			handleReader.ReadValue(strmObj);
 			uniqueId = handleReader.GetValue();
 			int xdata_size = strmObj.ReadCompactSmallInt();
@@ -329,7 +329,7 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R24(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			int dataPosition;
 			int mainHandlePosition = (int)strmObj.ReadCompactInt32WithLength(out dataPosition);
@@ -341,7 +341,7 @@ namespace PelvoLix.Zaldezo
 			int handleBitPosition = mainHandlePosition * 8 - mainHandlePositionBit;
 
 			strmObj.ReadTaggedInt();
-			HandleReader handleReader = new HandleReader();
+			CompactInteger handleReader = new CompactInteger();
 			handleReader.ReadValue(strmObj);
 			uniqueId = handleReader.GetValue();
 			int xdata_size = strmObj.ReadCompactSmallInt();
@@ -412,7 +412,7 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R27(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			int dataPosition;
 			int mainHandlePosition = (int)strmObj.ReadCompactInt32WithLength(out dataPosition);
@@ -422,7 +422,7 @@ namespace PelvoLix.Zaldezo
 			int handleBitPosition = mainHandlePosition * 8 - mainHandlePositionBit;
 
 			strmObj.ReadTaggedInt();
-			HandleReader handleReader = new HandleReader();
+			CompactInteger handleReader = new CompactInteger();
 			handleReader.ReadValue(strmObj);
 			uniqueId = handleReader.GetValue();
 			int xdata_size = strmObj.ReadCompactSmallInt();

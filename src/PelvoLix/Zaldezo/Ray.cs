@@ -46,7 +46,7 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R15(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			int mainHandlePosition, mainHandleSize;
 			strmObj.ReadCompactInt32WithLength(out mainHandleSize);
@@ -66,7 +66,7 @@ namespace PelvoLix.Zaldezo
 
 		void Parse_R24(byte[] dataPointer)
 		{
-			BitReader strmObj = new BitReader(dataPointer);
+			BitStream strmObj = new BitStream(dataPointer);
 
 			int dataPosition;
 			int mainHandlePosition = (int)strmObj.ReadCompactInt32WithLength(out dataPosition);

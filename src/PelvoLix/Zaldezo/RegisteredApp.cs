@@ -57,14 +57,14 @@ namespace PelvoLix.Zaldezo
             int reactorCount;
             int xrefIndex;
             int index;
-            HandleReader objectHandleReader;
-            BitReader dataReader = new BitReader(data);
+            CompactInteger objectHandleReader;
+            BitStream dataReader = new BitStream(data);
             // The object size, type and handle-stream size are read only to advance the reader.
             // Their order must match the header layout.
             dataReader.ReadCompactInt32();
             dataReader.ReadCompactSmallInt();
             dataReader.ReadInt32();
-            objectHandleReader = new HandleReader();
+            objectHandleReader = new CompactInteger();
             objectHandleReader.ReadValue(dataReader);
             this.uniqueId = objectHandleReader.GetValue();
             // A zero size means no extended data follows. Any other value makes ReadExtendedData
@@ -121,13 +121,13 @@ namespace PelvoLix.Zaldezo
             int reactorCount;
             int xrefIndex;
             int index;
-            HandleReader objectHandleReader;
+            CompactInteger objectHandleReader;
             bool hasDictionary;
-            BitReader dataReader = new BitReader(data);
+            BitStream dataReader = new BitStream(data);
             dataReader.ReadCompactInt32();
             dataReader.ReadCompactSmallInt();
             dataReader.ReadInt32();
-            objectHandleReader = new HandleReader();
+            objectHandleReader = new CompactInteger();
             objectHandleReader.ReadValue(dataReader);
             this.uniqueId = objectHandleReader.GetValue();
             extendedDataSize = dataReader.ReadCompactSmallInt();
@@ -183,16 +183,16 @@ namespace PelvoLix.Zaldezo
             int reactorCount;
             int xrefIndex;
             int index;
-            HandleReader objectHandleReader;
+            CompactInteger objectHandleReader;
             bool hasDictionary;
-            BitReader dataReader = new BitReader(data);
+            BitStream dataReader = new BitStream(data);
             int dataStart;
             // The length out-parameter becomes dataStart. Both seek helpers need it, together with
             // handleStart, to locate the string and handle streams.
             dataReader.ReadCompactInt32WithLength(out dataStart);
             dataReader.ReadCompactSmallInt();
             handleStart = dataReader.ReadInt32();
-            objectHandleReader = new HandleReader();
+            objectHandleReader = new CompactInteger();
             objectHandleReader.ReadValue(dataReader);
             this.uniqueId = objectHandleReader.GetValue();
             extendedDataSize = dataReader.ReadCompactSmallInt();
@@ -251,9 +251,9 @@ namespace PelvoLix.Zaldezo
             int reactorCount;
             int xrefIndex;
             int index;
-            HandleReader objectHandleReader;
+            CompactInteger objectHandleReader;
             bool hasDictionary;
-            BitReader dataReader = new BitReader(data);
+            BitStream dataReader = new BitStream(data);
             int objectSize, sizeLength;
             objectSize = dataReader.ReadCompactInt32WithLength(out sizeLength);
             int handleSizeLength;
@@ -266,7 +266,7 @@ namespace PelvoLix.Zaldezo
             handleStart = objectSize * 8 - handleSize;
             // Skips the type field, which here comes after the two size fields.
             dataReader.ReadTaggedInt();
-            objectHandleReader = new HandleReader();
+            objectHandleReader = new CompactInteger();
             objectHandleReader.ReadValue(dataReader);
             this.uniqueId = objectHandleReader.GetValue();
             extendedDataSize = dataReader.ReadCompactSmallInt();
@@ -320,9 +320,9 @@ namespace PelvoLix.Zaldezo
             int reactorCount;
             int xrefIndex;
             int index;
-            HandleReader objectHandleReader;
+            CompactInteger objectHandleReader;
             bool hasDictionary;
-            BitReader dataReader = new BitReader(data);
+            BitStream dataReader = new BitStream(data);
             int objectSize, sizeLength;
             objectSize = dataReader.ReadCompactInt32WithLength(out sizeLength);
             int handleSizeLength;
@@ -330,7 +330,7 @@ namespace PelvoLix.Zaldezo
             int dataStart = sizeLength + handleSizeLength;
             handleStart = objectSize * 8 - handleSize;
             dataReader.ReadTaggedInt();
-            objectHandleReader = new HandleReader();
+            objectHandleReader = new CompactInteger();
             objectHandleReader.ReadValue(dataReader);
             this.uniqueId = objectHandleReader.GetValue();
             extendedDataSize = dataReader.ReadCompactSmallInt();

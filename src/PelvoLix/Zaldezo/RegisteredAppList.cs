@@ -238,23 +238,23 @@ namespace PelvoLix.Zaldezo
             }
             else if (value == this.drawing.GetObjectTable().TextStyleCode)
             {
-                result = ApplyKey(this.drawing.TextStyles.GetSignature(), this.drawing.GetObjectTable().ViewCode);
+                result = ApplyKey(this.drawing.TextStyles.ReadHandleSeed(), this.drawing.GetObjectTable().ViewCode);
             }
             else if (value == this.drawing.GetObjectTable().LinetypeCode)
             {
-                result = ApplyKey(this.drawing.Linetypes.GetSignature(), this.drawing.GetObjectTable().TextStyleCode);
+                result = ApplyKey(this.drawing.Linetypes.GetHandleSeed(), this.drawing.GetObjectTable().TextStyleCode);
             }
             else if (value == this.drawing.GetObjectTable().LayerCode)
             {
-                result = ApplyKey(this.drawing.Layers.GetSignature(), this.drawing.GetObjectTable().LayerKeyIndex);
+                result = ApplyKey(this.drawing.Layers.GetTableSeed(), this.drawing.GetObjectTable().LayerKeyIndex);
             }
             else if (value == this.drawing.GetObjectTable().ViewCode)
             {
-                result = ApplyKey(this.drawing.Views.GetSignature(), this.drawing.GetObjectTable().LayerCode);
+                result = ApplyKey(this.drawing.Views.GetHandleSeed(), this.drawing.GetObjectTable().LayerCode);
             }
             else if (value == this.drawing.GetObjectTable().BlockCode)
             {
-                result = ApplyKey(this.drawing.Blocks.GetSignature(), this.drawing.GetObjectTable().LinetypeCode);
+                result = ApplyKey(this.drawing.Blocks.GetNextHandle(), this.drawing.GetObjectTable().LinetypeCode);
             }
             return result;
         }

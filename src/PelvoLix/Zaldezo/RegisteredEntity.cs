@@ -57,9 +57,9 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void ReadR15(byte[] data)
         {
-            BitReader dataReader;
+            BitStream dataReader;
             int handleStart, dataStart;
-            dataReader = new BitReader(data);
+            dataReader = new BitStream(data);
             dataReader.ReadCompactInt32WithLength(out dataStart);
             dataReader.ReadCompactSmallInt();
             handleStart = dataReader.ReadInt32();
@@ -75,9 +75,9 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void ReadR24(byte[] data)
         {
-            BitReader dataReader;
+            BitStream dataReader;
             int objectSize, sizeLength;
-            objectSize = (dataReader = new BitReader(data)).ReadCompactInt32WithLength(out sizeLength);
+            objectSize = (dataReader = new BitStream(data)).ReadCompactInt32WithLength(out sizeLength);
             int handleSizeLength;
             int handleSize = (int)dataReader.ReadVarUInt64WithLength(out handleSizeLength);
             int dataStart = sizeLength + handleSizeLength;

@@ -56,12 +56,12 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void ReadR15(byte[] data)
         {
-            HandleReader objectHandleReader;
-            BitReader dataReader = new BitReader(data);
+            CompactInteger objectHandleReader;
+            BitStream dataReader = new BitStream(data);
             dataReader.ReadCompactInt32();
             dataReader.ReadCompactSmallInt();
             dataReader.ReadInt32();
-            objectHandleReader = new HandleReader();
+            objectHandleReader = new CompactInteger();
             objectHandleReader.ReadValue(dataReader);
             this.uniqueId = objectHandleReader.GetValue();
         }
@@ -71,13 +71,13 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void ReadR24(byte[] data)
         {
-            HandleReader objectHandleReader;
-            BitReader dataReader;
-            dataReader = new BitReader(data);
+            CompactInteger objectHandleReader;
+            BitStream dataReader;
+            dataReader = new BitStream(data);
             dataReader.ReadCompactInt32();
             dataReader.ReadVarUInt64();
             dataReader.ReadTaggedInt();
-            objectHandleReader = new HandleReader();
+            objectHandleReader = new CompactInteger();
             objectHandleReader.ReadValue(dataReader);
             this.uniqueId = objectHandleReader.GetValue();
             return;

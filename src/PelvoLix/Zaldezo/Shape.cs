@@ -109,10 +109,10 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void ReadR15(byte[] data)
         {
-            HandleReader objectHandleReader;
-            BitReader dataReader;
+            CompactInteger objectHandleReader;
+            BitStream dataReader;
             int handleStart, dataStart;
-            dataReader = new BitReader(data);
+            dataReader = new BitStream(data);
             dataReader.ReadCompactInt32WithLength(out dataStart);
             dataReader.ReadCompactSmallInt();
             handleStart = dataReader.ReadInt32();
@@ -129,7 +129,7 @@ namespace PelvoLix.Zaldezo
             this.ReadHandles(dataReader);
             // The shape file handle comes after the common entity handles. Zero means the shape
             // has no shape file.
-            objectHandleReader = new HandleReader();
+            objectHandleReader = new CompactInteger();
             objectHandleReader.ReadValue(dataReader);
             this.shapefileHandle = objectHandleReader.GetValue();
             if (this.shapefileHandle != 0UL)
@@ -147,10 +147,10 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void ReadR24(byte[] data)
         {
-            HandleReader objectHandleReader;
-            BitReader dataReader;
+            CompactInteger objectHandleReader;
+            BitStream dataReader;
             int sizeLength, objectSize;
-            objectSize = (dataReader = new BitReader(data)).ReadCompactInt32WithLength(out sizeLength);
+            objectSize = (dataReader = new BitStream(data)).ReadCompactInt32WithLength(out sizeLength);
             int handleSizeLength;
             int handleSize = (int)dataReader.ReadVarUInt64WithLength(out handleSizeLength);
             int dataStart = sizeLength + handleSizeLength;
@@ -167,7 +167,7 @@ namespace PelvoLix.Zaldezo
             this.normal = dataReader.ReadPoint3dDouble();
             dataReader = this.SeekBitPosition(handleStart, dataStart, data);
             this.ReadHandles(dataReader);
-            objectHandleReader = new HandleReader();
+            objectHandleReader = new CompactInteger();
             objectHandleReader.ReadValue(dataReader);
             this.shapefileHandle = objectHandleReader.GetValue();
             if (this.shapefileHandle != 0UL)

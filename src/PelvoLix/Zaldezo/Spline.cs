@@ -253,7 +253,7 @@ namespace PelvoLix.Zaldezo
             int flag;
 
 
-            BitReader r = new BitReader(data);
+            BitStream r = new BitStream(data);
             //Pass the common header sections:
             int size, startPos;
             r.ReadCompactInt32WithLength(out startPos);
@@ -358,7 +358,7 @@ namespace PelvoLix.Zaldezo
             int flag;
 
 
-            BitReader r = new BitReader(data);
+            BitStream r = new BitStream(data);
             //Pass the common header sections:
             int size, startPos;
             size = r.ReadCompactInt32WithLength(out startPos);
@@ -458,7 +458,7 @@ namespace PelvoLix.Zaldezo
             int flag;
 
 
-            BitReader r = new BitReader(data);
+            BitStream r = new BitStream(data);
             //Pass the common header sections:
             int size, startPos;
             size = r.ReadCompactInt32WithLength(out startPos);

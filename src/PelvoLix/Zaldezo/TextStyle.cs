@@ -230,8 +230,8 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void CreateObjectR14(byte[] buffer)
         {
-            BitReader or;
-            HandleReader handle;
+            BitStream or;
+            CompactInteger handle;
             int xDataSize;
             int numReactors;
             int i;
@@ -239,12 +239,12 @@ namespace PelvoLix.Zaldezo
 
             // The size, type and bit-size values in the header are read only to move past them;
             // this layout never uses them.
-            or = new BitReader(buffer);
+            or = new BitStream(buffer);
             or.ReadCompactInt32();
             or.ReadCompactSmallInt();
             or.ReadInt32();
 
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(or);
             uniqueId = handle.GetValue();
 
@@ -356,20 +356,20 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void CreateObjectR2004(byte[] buffer)
         {
-            BitReader or;
-            HandleReader handle;
+            BitStream or;
+            CompactInteger handle;
             int xDataSize;
             int numReactors;
             int i;
             int bitExtra;
             bool dictionaryPresent;
 
-            or = new BitReader(buffer);
+            or = new BitStream(buffer);
             or.ReadCompactInt32();
             or.ReadCompactSmallInt();
             or.ReadInt32();
 
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(or);
             uniqueId = handle.GetValue();
 
@@ -481,8 +481,8 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void CreateObjectR2007(byte[] buffer)
         {
-            BitReader or;
-            HandleReader handle;
+            BitStream or;
+            CompactInteger handle;
             int mainSizeInBits;
             int headerSize;
             int xDataSize;
@@ -491,7 +491,7 @@ namespace PelvoLix.Zaldezo
             int bitExtra;
             bool dictionaryPresent;
 
-            or = new BitReader(buffer);
+            or = new BitStream(buffer);
             // headerSize is the number of bytes taken by the size prefix. Both seeks below need it
             // to turn bit offsets into buffer positions.
             or.ReadCompactInt32WithLength(out headerSize);
@@ -500,7 +500,7 @@ namespace PelvoLix.Zaldezo
             // located relative to it.
             mainSizeInBits = or.ReadInt32();
 
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(or);
             uniqueId = handle.GetValue();
 
@@ -615,8 +615,8 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void CreateObjectR2010(byte[] buffer)
         {
-            BitReader or;
-            HandleReader handle;
+            BitStream or;
+            CompactInteger handle;
             int objectSize;
             int sizeLength;
             int handleStreamBits;
@@ -629,7 +629,7 @@ namespace PelvoLix.Zaldezo
             int bitExtra;
             bool dictionaryPresent;
 
-            or = new BitReader(buffer);
+            or = new BitStream(buffer);
             objectSize = or.ReadCompactInt32WithLength(out sizeLength);
             handleStreamBits = (int)or.ReadVarUInt64WithLength(out handleSizeLength);
             // Both length prefixes are counted as header, so the seeks skip the whole prefix.
@@ -639,7 +639,7 @@ namespace PelvoLix.Zaldezo
             mainBits = objectSize * 8 - handleStreamBits;
             or.ReadTaggedInt();
 
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(or);
             uniqueId = handle.GetValue();
 
@@ -748,8 +748,8 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void CreateObjectR2013(byte[] buffer)
         {
-            BitReader or;
-            HandleReader handle;
+            BitStream or;
+            CompactInteger handle;
             int objectSize;
             int sizeLength;
             int handleStreamBits;
@@ -762,14 +762,14 @@ namespace PelvoLix.Zaldezo
             int bitExtra;
             bool dictionaryPresent;
 
-            or = new BitReader(buffer);
+            or = new BitStream(buffer);
             objectSize = or.ReadCompactInt32WithLength(out sizeLength);
             handleStreamBits = (int)or.ReadVarUInt64WithLength(out handleSizeLength);
             headerSize = sizeLength + handleSizeLength;
             mainBits = objectSize * 8 - handleStreamBits;
             or.ReadTaggedInt();
 
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(or);
             uniqueId = handle.GetValue();
 

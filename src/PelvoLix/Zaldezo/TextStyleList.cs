@@ -282,7 +282,7 @@ namespace PelvoLix.Zaldezo
             UInt64 result = 0;
             if (handleref == _drawing.GetObjectTable().LastRegisteredAppHandleRef)
             {
-                result = LastItemUniqueId(_drawing.RegisteredApps.ReadHandleSeed(), _drawing.GetObjectTable().LastVPortHandleRef);
+                result = LastItemUniqueId(_drawing.RegisteredApps.GetDocumentHandle(), _drawing.GetObjectTable().LastVPortHandleRef);
             }
             else if (handleref == _drawing.GetObjectTable().LastTextStyleHandleRef)
             {
@@ -290,19 +290,19 @@ namespace PelvoLix.Zaldezo
             }
             else if (handleref == _drawing.GetObjectTable().LastLineTypeHandleRef)
             {
-                result = LastItemUniqueId(_drawing.Linetypes.ReadHandleSeed(), _drawing.GetObjectTable().LastTextStyleHandleRef);
+                result = LastItemUniqueId(_drawing.Linetypes.GetHandleSeed(), _drawing.GetObjectTable().LastTextStyleHandleRef);
             }
             else if (handleref == _drawing.GetObjectTable().LastLayerHandleRef)
             {
-                result = LastItemUniqueId(_drawing.Layers.ReadHandleSeed(), _drawing.GetObjectTable().LastUcsHandleRef);
+                result = LastItemUniqueId(_drawing.Layers.GetTableSeed(), _drawing.GetObjectTable().LastUcsHandleRef);
             }
             else if (handleref == _drawing.GetObjectTable().LastViewHandleRef)
             {
-                result = LastItemUniqueId(_drawing.Views.ReadHandleSeed(), _drawing.GetObjectTable().LastLayerHandleRef);
+                result = LastItemUniqueId(_drawing.Views.GetHandleSeed(), _drawing.GetObjectTable().LastLayerHandleRef);
             }
             else if (handleref == _drawing.GetObjectTable().LastBlockHandleRef)
             {
-                result = LastItemUniqueId(_drawing.Blocks.ReadHandleSeed(), _drawing.GetObjectTable().LastLineTypeHandleRef);
+                result = LastItemUniqueId(_drawing.Blocks.GetNextHandle(), _drawing.GetObjectTable().LastLineTypeHandleRef);
             }
 
             return result;

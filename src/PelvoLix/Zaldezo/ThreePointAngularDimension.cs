@@ -102,7 +102,7 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         private void CreateObjectR14(byte[] buffer)
         {
-            BitReader or = new BitReader(buffer);
+            BitStream or = new BitStream(buffer);
             int mainSizeInBits;
             int headerSize;
             or.ReadCompactInt32WithLength(out headerSize);
@@ -127,7 +127,7 @@ namespace PelvoLix.Zaldezo
 
         private void CreateObjectR2007(byte[] buffer)
         {
-            BitReader or = new BitReader(buffer);
+            BitStream or = new BitStream(buffer);
             int mainSizeInBits;
             int headerSize;
             or.ReadCompactInt32WithLength(out headerSize);
@@ -155,7 +155,7 @@ namespace PelvoLix.Zaldezo
 
         private void CreateObjectR2010(byte[] buffer)
         {
-            BitReader or = new BitReader(buffer);
+            BitStream or = new BitStream(buffer);
             int objectSize;
             int sizeLength;
             int handleStreamBits;

@@ -153,12 +153,12 @@ namespace PelvoLix.Zaldezo
 
         private void CreateObjectR14(byte[] buffer)
         {
-            BitReader or;
-            HandleReader handle;
+            BitStream or;
+            CompactInteger handle;
             int mainSizeInBits;
             int headerSize;
 
-            or = new BitReader(buffer);
+            or = new BitStream(buffer);
             or.ReadCompactInt32WithLength(out headerSize);
             or.ReadCompactSmallInt();
             mainSizeInBits = or.ReadInt32();
@@ -176,19 +176,19 @@ namespace PelvoLix.Zaldezo
             ReadHandles(or);
 
             // Read style handle
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(or);
             _dimensionstyleId = handle.GetValue();
         }
 
         private void CreateObjectR2007(byte[] buffer)
         {
-            BitReader or;
-            HandleReader handle;
+            BitStream or;
+            CompactInteger handle;
             int mainSizeInBits;
             int headerSize;
 
-            or = new BitReader(buffer);
+            or = new BitStream(buffer);
             or.ReadCompactInt32WithLength(out headerSize);
             or.ReadCompactSmallInt();
             mainSizeInBits = or.ReadInt32();
@@ -205,15 +205,15 @@ namespace PelvoLix.Zaldezo
             ReadHandles(or);
 
             // Read style handle
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(or);
             _dimensionstyleId = handle.GetValue();
         }
 
         private void CreateObjectR2010(byte[] buffer)
         {
-            BitReader or;
-            HandleReader handle;
+            BitStream or;
+            CompactInteger handle;
             int objectSize;
             int sizeLength;
             int handleStreamBits;
@@ -221,7 +221,7 @@ namespace PelvoLix.Zaldezo
             int headerSize;
             int mainBits;
 
-            or = new BitReader(buffer);
+            or = new BitStream(buffer);
             objectSize = or.ReadCompactInt32WithLength(out sizeLength);
             handleStreamBits = (int)or.ReadVarUInt64WithLength(out handleSizeLength);
             headerSize = sizeLength + handleSizeLength;
@@ -240,7 +240,7 @@ namespace PelvoLix.Zaldezo
             ReadHandles(or);
 
             // Read style handle
-            handle = new HandleReader();
+            handle = new CompactInteger();
             handle.ReadValue(or);
             _dimensionstyleId = handle.GetValue();
         }

@@ -135,7 +135,7 @@ namespace PelvoLix.Zaldezo
 
         private void CreateObjectR14(byte[] buffer)
         {
-            BitReader or = new BitReader(buffer);
+            BitStream or = new BitStream(buffer);
             int mainSizeInBits;
             int headerSize;
             or.ReadCompactInt32WithLength(out headerSize);
@@ -165,7 +165,7 @@ namespace PelvoLix.Zaldezo
 
         private void CreateObjectR2010(byte[] buffer)
         {
-            BitReader or = new BitReader(buffer);
+            BitStream or = new BitStream(buffer);
             int objectSize;
             int sizeLength;
             int handleStreamBits;

@@ -5,7 +5,7 @@ namespace PelvoLix.Zaldezo
     using global::System.Collections.Generic;
     using global::System.Diagnostics;
 
-    public class ViewList : ISortableList, IEnumerable<View>, IEnumerable, IObjectPool<View>, IObjectList<View>, IPooledList<View>, INamedList<View, ViewList>
+    public class ViewList : ISortableList, IEnumerable<View>, IEnumerable, IEntityPool<View>, IObjectList<View>, IPooledList<View>, INamedList<View, ViewList>
     {
         [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
         
@@ -109,7 +109,7 @@ namespace PelvoLix.Zaldezo
             // The result is a new list that shares the same View objects. An empty list is
             // returned when nothing matches.
             var viewList = new ViewList(owner);
-            IObjectPool<View> pool = viewList;
+            IEntityPool<View> pool = viewList;
             if (num >= 0)
             {
                 // The name is trimmed and upper-cased before the neighbouring keys are compared to
@@ -150,7 +150,7 @@ namespace PelvoLix.Zaldezo
         /// Adds to both the key list and the id dictionary. A duplicate unique id throws from
         /// Dictionary.Add after the key has already been appended.
         /// </summary>
-        void IObjectPool<View>.AddFromPool(View obj)
+        void IEntityPool<View>.AddFromPool(View obj)
         {
             this.keys.Add(new ViewKey(obj.Name, obj));
             this.viewsById.Add(obj.UniqueId, obj);
@@ -159,7 +159,7 @@ namespace PelvoLix.Zaldezo
         /// <summary>
         /// Must run before any name lookup, because the binary search assumes sorted keys.
         /// </summary>
-        void ISortableList.mb()
+        void ISortableList.Sort()
         {
             this.keys.Sort(new ViewKeyComparer());
         }

@@ -435,7 +435,7 @@ namespace PelvoLix.Zaldezo
             int num7;
             int num8;
             int num9;
-            BitReader reader = new BitReader(abData);
+            BitStream reader = new BitStream(abData);
             int num11;
             // num11 receives the byte length of the size prefix; it is needed later to find where
             // the handle stream starts.
@@ -444,7 +444,7 @@ namespace PelvoLix.Zaldezo
             // num12 is the record's bit size, which marks the end of the data section and the
             // start of the handle stream.
             int num12 = reader.ReadInt32();
-            HandleReader handle = new HandleReader();
+            CompactInteger handle = new CompactInteger();
             handle.ReadValue(reader);
             this.uniqueId = handle.GetValue();
             num = reader.ReadCompactSmallInt();
@@ -651,12 +651,12 @@ namespace PelvoLix.Zaldezo
             int num8;
             int num9;
             bool flag;
-            BitReader reader = new BitReader(abData);
+            BitStream reader = new BitStream(abData);
             int num11;
             reader.ReadCompactInt32WithLength(out num11);
             reader.ReadCompactSmallInt();
             int num12 = reader.ReadInt32();
-            HandleReader handle = new HandleReader();
+            CompactInteger handle = new CompactInteger();
             handle.ReadValue(reader);
             this.uniqueId = handle.GetValue();
             num = reader.ReadCompactSmallInt();
@@ -855,12 +855,12 @@ namespace PelvoLix.Zaldezo
             int num8;
             int num9;
             bool flag;
-            BitReader reader = new BitReader(abData);
+            BitStream reader = new BitStream(abData);
             int num11;
             reader.ReadCompactInt32WithLength(out num11);
             reader.ReadCompactSmallInt();
             int num12 = reader.ReadInt32();
-            HandleReader handle = new HandleReader();
+            CompactInteger handle = new CompactInteger();
             handle.ReadValue(reader);
             this.uniqueId = handle.GetValue();
             num = reader.ReadCompactSmallInt();
@@ -1067,7 +1067,7 @@ namespace PelvoLix.Zaldezo
             int num4;
             int num5;
             bool flag;
-            BitReader reader = new BitReader(abData);
+            BitStream reader = new BitStream(abData);
             int sizeLength;
             int objectSize = reader.ReadCompactInt32WithLength(out sizeLength);
             int handleLength;
@@ -1083,7 +1083,7 @@ namespace PelvoLix.Zaldezo
             int num6 = objectSize * 8 - handleBits;
             // This value replaces the R15–R21 bit size read and is discarded.
             reader.ReadTaggedInt();
-            HandleReader handle = new HandleReader();
+            CompactInteger handle = new CompactInteger();
             handle.ReadValue(reader);
             this.uniqueId = handle.GetValue();
             num = reader.ReadCompactSmallInt();
@@ -1283,7 +1283,7 @@ namespace PelvoLix.Zaldezo
             int num4;
             int num5;
             bool flag;
-            BitReader reader = new BitReader(abData);
+            BitStream reader = new BitStream(abData);
             int sizeLength;
             int objectSize = reader.ReadCompactInt32WithLength(out sizeLength);
             int handleLength;
@@ -1291,7 +1291,7 @@ namespace PelvoLix.Zaldezo
             int total = sizeLength + handleLength;
             int num6 = objectSize * 8 - handleBits;
             reader.ReadTaggedInt();
-            HandleReader handle = new HandleReader();
+            CompactInteger handle = new CompactInteger();
             handle.ReadValue(reader);
             this.uniqueId = handle.GetValue();
             num = reader.ReadCompactSmallInt();
