@@ -252,7 +252,7 @@ internal sealed class ArchiveHeader : PayloadBase
 	/// Field order and sizes must mirror the offsets in Apply. Reordering either side breaks the
 	/// round trip.
 	/// </summary>
-	public override byte[] __n30245e9f6e4aa67a2ad6ecae()
+	public override byte[] ToBytes()
 	{
 		BitStream stream = new BitStream();
 		stream.StartWriting();

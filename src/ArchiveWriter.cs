@@ -68,7 +68,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 			pageIds.Add(lastPageId += 1);
 		    // Offsets in the page map are relative to 1152 bytes past the start of the file, so
 		    // the position is reduced by 1152.
-		    pageMap.AddEntry(lastPageId, positionLog.art() - 1152, positionLog.aru(), chunks[i].Length, storedSize, adler, hash);
+		    pageMap.AddEntry(lastPageId, positionLog.GetX() - 1152, positionLog.GetY(), chunks[i].Length, storedSize, adler, hash);
 		}
 		FileRecord record = new FileRecord();
 		record.SetOffset(totalLength);
@@ -94,7 +94,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
             extents.SetObjectSeed(entry.GetHash());
             record.AddBlock(extents);
 		}
-		sectionMap.gw(record);
+		sectionMap.GetFileRecords().Add(record);
 	}
 
 	/// <summary>
@@ -129,9 +129,9 @@ internal sealed class ArchiveWriter : EntityWriterBase
 			stored = chunk;
 		}
 		storedSize = stored.Length;
-		Hasher hasher = new Hasher(stored, (ulong)stored.Length, 0);
-		hasher.dsg();
-		hash = hasher.oe();
+		Crc64 hasher = new Crc64(stored, (ulong)stored.Length, 0);
+		hasher.ComputeCrc();
+		hash = hasher.GetCrc();
 		// Pads to a multiple of 8 with zero bytes before error-correction encoding; for example 13
 		// bytes become 16.
 		int padding = GetPadding(stored.Length, 8);
@@ -243,11 +243,11 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		sectionMapHash = rawHash;
 		WriteRecordBytes(encoded);
 		lastPageId += 1;
-		pageMap.AddEntry(lastPageId, positionLog.art() - 1152, positionLog.aru());
+		pageMap.AddEntry(lastPageId, positionLog.GetX() - 1152, positionLog.GetY());
 		sectionMapPageId = lastPageId;
 		WriteRecordBytes(encoded);
 		lastPageId += 1;
-		pageMap.AddEntry(lastPageId, positionLog.art() - 1152, positionLog.aru());
+		pageMap.AddEntry(lastPageId, positionLog.GetX() - 1152, positionLog.GetY());
 		sectionMapBackupPageId = lastPageId;
 	}
 
@@ -268,11 +268,11 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		mapSize += 32;
 		ulong pageSize = GetSectionSize((ulong)mapSize);
         lastPageId += 1;
-		pageMap.AddEntry(lastPageId, positionLog.art() + positionLog.aru() - 1152, (long)pageSize);
+		pageMap.AddEntry(lastPageId, positionLog.GetX() + positionLog.GetY() - 1152, (long)pageSize);
 		pageMapPageId = lastPageId;
 		lastPageId += 1;
 		// The backup copy's page starts right after the main copy, one section size further on.
-		pageMap.AddEntry(lastPageId, positionLog.art() + positionLog.aru() - 1152 + (long)pageSize, (long)pageSize);
+		pageMap.AddEntry(lastPageId, positionLog.GetX() + positionLog.GetY() - 1152 + (long)pageSize, (long)pageSize);
 		pageMapBackupPageId = lastPageId;
 		raw = pageMap.ToBytes();
 		ulong compressedHash;
@@ -286,9 +286,9 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		pageMapSize = raw.Length;
 		pageMapHash = rawHash;
 		WriteRecordBytes(encoded);
-		pageMapOffset = positionLog.art() - 1152;
+		pageMapOffset = positionLog.GetX() - 1152;
 		WriteRecordBytes(encoded);
-		pageMapBackupOffset = positionLog.art() - 1152;
+		pageMapBackupOffset = positionLog.GetX() - 1152;
 	}
 
 	/// <summary>
@@ -299,9 +299,9 @@ internal sealed class ArchiveWriter : EntityWriterBase
 	private byte[] EncodeSection(byte[] raw, out ulong compressedHash, out int repeatCount, out long compressedSize, out ulong rawHash)
 	{
 		long sectionSize;
-		Hasher hasher = new Hasher(raw, (ulong)raw.Length, 0);
-		hasher.dsg();
-		rawHash = hasher.oe();
+		Crc64 hasher = new Crc64(raw, (ulong)raw.Length, 0);
+		hasher.ComputeCrc();
+		rawHash = hasher.GetCrc();
 		LzCodec codec = new LzCodec();
 		List<byte> compressed = codec.Compress(raw, raw.Length);
 		byte[] stored;
@@ -314,9 +314,9 @@ internal sealed class ArchiveWriter : EntityWriterBase
 			stored = raw;
 		}
 		compressedSize = stored.Length;
-		hasher = new Hasher(stored, (ulong)stored.Length, 0);
-		hasher.dsg();
-		compressedHash = hasher.oe();
+		hasher = new Crc64(stored, (ulong)stored.Length, 0);
+		hasher.ComputeCrc();
+		compressedHash = hasher.GetCrc();
 		byte[] padded;
 		List<byte> repeated;
         byte[] block;
@@ -347,8 +347,8 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		block = repeated.ToArray();
 		repeated = null;
 		ReedSolomonCodec rs = new ReedSolomonCodec(361);
-		byte[] interleaved = rs.anq(block, padSource);
-		byte[] encoded = rs.anq(interleaved, true);
+		byte[] interleaved = rs.PrepareBlocks(block, padSource);
+		byte[] encoded = rs.EncodeBlocks(interleaved, true);
 		block = null;
 		interleaved = null;
 		// The fill brings the output to exactly sectionSize; this relies on the encoded length
@@ -406,7 +406,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 	{
 		ChainParameters header = new ChainParameters();
 		header.Value01(112L);
-		header.Value02(positionLog.art() + positionLog.aru() + 1024);
+		header.Value02(positionLog.GetX() + positionLog.GetY() + 1024);
 		header.Value03(pageMapCompressedHash);
 		header.Value04(pageMapRepeatCount);
 		// Values 05, 29 and 32 are set to zero here and filled from the pad source below, once the
@@ -416,7 +416,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		header.Value07(pageMapBackupPageId);
 		header.Value08(pageMapOffset);
 		header.Value09(pageMapPageId);
-		header.Value10(positionLog.art() + positionLog.aru() - 1152);
+		header.Value10(positionLog.GetX() + positionLog.GetY() - 1152);
 		header.Value11(pageMapCompressedSize);
 		header.Value12(pageMapSize);
 		header.Value13(pageMap.GetEntryCount());
@@ -429,7 +429,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		header.Value18(63488L);
 		header.Value19(4L);
 		header.Value20(1L);
-		header.Value21(sectionMap.gw().Count + 1);
+		header.Value21(sectionMap.GetFileRecords().Count + 1);
 		header.Value22(sectionMapHash);
 		header.Value23(sectionMapCompressedSize);
 		header.Value24(sectionMapBackupPageId);
@@ -443,13 +443,13 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		header.Value32(0UL);
 		header.Value33(seed);
 		header.Value34(0UL);
-		header.Value29(padSource.dse(0));
-		header.Value05(padSource.dse(0));
+		header.Value29(padSource.ReadUInt64(0));
+		header.Value05(padSource.ReadUInt64(0));
 		// The state is loaded between pad-source draws, so moving this call changes the bytes of
 		// value 32 and everything after it.
 		HashState state = new HashState();
 		state.LoadFrom(padSource);
-		header.Value32(padSource.dse(0));
+		header.Value32(padSource.ReadUInt64(0));
 		// Value 34 is still zero when this CRC is computed; the header is then serialized again
 		// with the CRC included.
 		byte[] serialized = header.Serialize();
@@ -482,7 +482,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		crc = new Crc64(body, (ulong)body.Length, 0);
 		crc.AdvanceStateB();
 		packet.SetThirdHash(crc.ComputeCrc());
-		packet.SetSecondHash(padSource.dsa());
+		packet.SetSecondHash(padSource.NextUInt64());
 		ulong rotated = state.RotateLeft(packet.GetSecondHash(), packet.GetSecondHash());
 		ulong[] values;
 		byte[] valueBytes;
@@ -531,8 +531,8 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		blockBytes = null;
 		fill = null;
 		ReedSolomonCodec rs = new ReedSolomonCodec(361);
-		byte[] interleaved = rs.anq(message, padSource);
-		byte[] encoded = rs.anq(interleaved, true);
+		byte[] interleaved = rs.PrepareBlocks(message, padSource);
+		byte[] encoded = rs.EncodeBlocks(interleaved, true);
 		message = null;
 		interleaved = null;
 		// 219 fill bytes follow the encoded block and come before the state bytes.
@@ -545,7 +545,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		output.AddRange(stateBytes);
 		outputBytes = output.ToArray();
 		WriteRecordBytes(outputBytes);
-		context.GetReader().drh().Position = 128;
+		context.GetReader().GetStream().Position = 128;
 		WriteRecordBytes(outputBytes);
 	}
 
@@ -589,8 +589,8 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		header.SetStep(128);
 		header.SetSpan(entryFlags);
 		header.SetExtent(0);
-		bytes = header.__n30245e9f6e4aa67a2ad6ecae();
-		context.GetReader().drh().Position = 0;
+		bytes = header.ToBytes();
+		context.GetReader().GetStream().Position = 0;
 		WriteRecordBytes(bytes);
     }
 }

@@ -36,11 +36,11 @@ internal sealed class BlockWriter : EntityWriterBase
         {
             // The running position plus length is the file offset of the page, and it is the key
             // for scrambling the header.
-            long compressedSize = Write(datas[i], sectionIndex, compress, i * pageSize, (uint)(positionLog.GetPosition() + positionLog.GetLength()));
+            long compressedSize = Write(datas[i], sectionIndex, compress, i * pageSize, (uint)(positionLog.GetX() + positionLog.GetY()));
 
             // Page numbers start at 1 and rise across all sections.
             dataIndex.Add(++_index);
-            entryTable.AddEntry((long)_index, (long)positionLog.GetPosition(), (long)positionLog.GetLength(), compressedSize);
+            entryTable.AddEntry((long)_index, (long)positionLog.GetX(), (long)positionLog.GetY(), compressedSize);
         }
 
         FileRecord newSegment = new FileRecord();
@@ -123,7 +123,7 @@ internal sealed class BlockWriter : EntityWriterBase
 
         Scrambler bf = new Scrambler();
         // Only the header is scrambled, keyed by the file position; data and padding are not.
-        bf.Scramble(rgbyte, resBits);
+        bf.XorHeader(rgbyte, resBits);
         byte[] padData;
 
         List<byte> ab = new List<byte>();
@@ -131,7 +131,7 @@ internal sealed class BlockWriter : EntityWriterBase
         ab.AddRange(pageData);
         if (padding > 0)
         {
-            padData = bf.CreatePadding(1, padding);
+            padData = bf.GenerateSequence(1, padding);
             ab.AddRange(padData);
         }
 
@@ -219,7 +219,7 @@ internal sealed class BlockWriter : EntityWriterBase
         if (padding > 0)
         {
             Scrambler _bfH = new Scrambler();
-            byte[] padData = _bfH.CreatePadding(1, padding);
+            byte[] padData = _bfH.GenerateSequence(1, padding);
             bytes.AddRange(padData);
         }
 
@@ -228,7 +228,7 @@ internal sealed class BlockWriter : EntityWriterBase
         // Skips one index before the map page takes the next one, so the map's entry number is two
         // above the last data page.
         _index++;
-        entryTable.AddEntry((long)(++_index), (long)positionLog.GetPosition(), (long)positionLog.GetLength());
+        entryTable.AddEntry((long)(++_index), (long)positionLog.GetX(), (long)positionLog.GetY());
     }
 
     public override void BeginTable()
@@ -252,7 +252,7 @@ internal sealed class BlockWriter : EntityWriterBase
         }
         mapSize = total + padding;
         // The map lists itself, so its entry is added before the map is serialized.
-        entryTable.AddEntry((long)(++_index), (long)(positionLog.GetPosition() + positionLog.GetLength()), (long)mapSize);
+        entryTable.AddEntry((long)(++_index), (long)(positionLog.GetX() + positionLog.GetY()), (long)mapSize);
 
         FileHeader2 _catalog = new FileHeader2();
         _catalog.SetFirstValue(0x41630E3B);
@@ -297,7 +297,7 @@ internal sealed class BlockWriter : EntityWriterBase
     public override void Flush()
     {
         byte[] abc;
-        Crc32 ioctrl;
+        Crc32Calculator ioctrl;
 
         ProfileHeader legacyheader = new ProfileHeader();
         legacyheader.SetTag(StringLookup.GetString(-704706004));
@@ -311,7 +311,7 @@ internal sealed class BlockWriter : EntityWriterBase
         // Needs at least one map entry, or the index is -1 and the call throws.
         legacyheader.SetCapacity((int)entryTable.GetEntries()[entryTable.GetEntryCount() - 1].GetOffset());
         legacyheader.SetTimestamp(entryTable.GetEntries()[entryTable.GetEntryCount() - 1].GetSize() + entryTable.GetEntries()[entryTable.GetEntryCount() - 1].GetPaddedSize() - 256L);
-        legacyheader.SetChecksum((long)(positionLog.GetPosition() + positionLog.GetLength()));
+        legacyheader.SetChecksum((long)(positionLog.GetX() + positionLog.GetY()));
         legacyheader.SetAlignment(0);
         legacyheader.SetColumns(entryTable.GetEntryCount());
         legacyheader.SetRows(32);
@@ -327,12 +327,12 @@ internal sealed class BlockWriter : EntityWriterBase
 
         // The token is zero while the checksum is computed, then set and the header serialized
         // again.
-        ioctrl = new Crc32(abc, abc.Length, 0u);
+        ioctrl = new Crc32Calculator(abc, abc.Length, 0u);
         legacyheader.SetToken(ioctrl.Compute());
         abc = legacyheader.Serialize();
 
         Scrambler scrambler = new Scrambler();
-        scrambler.Scramble(abc, 1, abc.Length);
+        scrambler.XorWithSequence(abc, 1, abc.Length);
 
         WriteRecordBytes(abc);
 

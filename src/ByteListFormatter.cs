@@ -15,7 +15,7 @@ internal sealed class ByteListFormatter
     public ByteListFormatter(GaloisField result)
     {
         // Allocates count * 2 + 1 bytes so that index count * 2 is valid in FormatBytes.
-        m_maxValue = result.GetCounter() * 2;
+        m_maxValue = result.GetCorrectionCapacity() * 2;
         m_bArray = new byte[m_maxValue + 1];
     }
 

@@ -57,44 +57,44 @@ sealed class ChainParameters : IBitSource
     /// Reads little-endian on the usual platforms, since BitConverter follows machine byte order.
     /// The buffer must hold at least 272 bytes or the last reads throw ArgumentException.
     /// </summary>
-    protected override void Deserialize()
+    protected override void Parse()
     {
         // Offsets must stay in step with the write order in Serialize; inserting or moving a field
         // means shifting every later offset by 8.
-        MTMTime = BitConverter.ToInt64(buffer, 0);
-        Timestamp = BitConverter.ToInt64(buffer, 8);
-        FileSize = BitConverter.ToUInt64(buffer, 16);
-        WMIVersion = BitConverter.ToInt64(buffer, 24);
-        DataSize = BitConverter.ToUInt64(buffer, 32);
-        NumRecords = BitConverter.ToInt64(buffer, 40);
-        N = BitConverter.ToInt64(buffer, 48);
-        NExp = BitConverter.ToInt64(buffer, 56);
-        M = BitConverter.ToInt64(buffer, 64);
-        S = BitConverter.ToInt64(buffer, 72);
-        ManagerPortComPid = BitConverter.ToInt64(buffer, 80);
-        DefragComPid = BitConverter.ToInt64(buffer, 88);
-        LastOpTime = BitConverter.ToInt64(buffer, 96);
-        LastFilePtrIncTime = BitConverter.ToInt64(buffer, 104);
-        LastDefragKeyTime = BitConverter.ToInt64(buffer, 112);
-        GrowStartTime = BitConverter.ToInt64(buffer, 120);
-        IBTLockFlags = BitConverter.ToUInt64(buffer, 128);
-        IBTLockProcessId = BitConverter.ToInt64(buffer, 136);
-        IBTLockThreadId = BitConverter.ToInt64(buffer, 144);
-        IBTLockTime = BitConverter.ToInt64(buffer, 152);
-        IBTFlags = BitConverter.ToInt64(buffer, 160);
-        IBLockFlags = BitConverter.ToUInt64(buffer, 168);
-        IBLockProcessId = BitConverter.ToInt64(buffer, 176);
-        IBLockThreadId = BitConverter.ToInt64(buffer, 184);
-        IBLockTime = BitConverter.ToInt64(buffer, 192);
-        MaxFileSize = BitConverter.ToInt64(buffer, 200);
-        MaxBytes = BitConverter.ToUInt64(buffer, 208);
-        MaxRecords = BitConverter.ToInt64(buffer, 216);
-        Seed = BitConverter.ToUInt64(buffer, 224);
-        Unknown1 = BitConverter.ToInt64(buffer, 232);
-        Unknown2 = BitConverter.ToUInt64(buffer, 240);
-        Unknown3 = BitConverter.ToUInt64(buffer, 248);
-        Unknown4 = BitConverter.ToUInt64(buffer, 256);
-        Unknown5 = BitConverter.ToUInt64(buffer, 264);
+        MTMTime = BitConverter.ToInt64(payload, 0);
+        Timestamp = BitConverter.ToInt64(payload, 8);
+        FileSize = BitConverter.ToUInt64(payload, 16);
+        WMIVersion = BitConverter.ToInt64(payload, 24);
+        DataSize = BitConverter.ToUInt64(payload, 32);
+        NumRecords = BitConverter.ToInt64(payload, 40);
+        N = BitConverter.ToInt64(payload, 48);
+        NExp = BitConverter.ToInt64(payload, 56);
+        M = BitConverter.ToInt64(payload, 64);
+        S = BitConverter.ToInt64(payload, 72);
+        ManagerPortComPid = BitConverter.ToInt64(payload, 80);
+        DefragComPid = BitConverter.ToInt64(payload, 88);
+        LastOpTime = BitConverter.ToInt64(payload, 96);
+        LastFilePtrIncTime = BitConverter.ToInt64(payload, 104);
+        LastDefragKeyTime = BitConverter.ToInt64(payload, 112);
+        GrowStartTime = BitConverter.ToInt64(payload, 120);
+        IBTLockFlags = BitConverter.ToUInt64(payload, 128);
+        IBTLockProcessId = BitConverter.ToInt64(payload, 136);
+        IBTLockThreadId = BitConverter.ToInt64(payload, 144);
+        IBTLockTime = BitConverter.ToInt64(payload, 152);
+        IBTFlags = BitConverter.ToInt64(payload, 160);
+        IBLockFlags = BitConverter.ToUInt64(payload, 168);
+        IBLockProcessId = BitConverter.ToInt64(payload, 176);
+        IBLockThreadId = BitConverter.ToInt64(payload, 184);
+        IBLockTime = BitConverter.ToInt64(payload, 192);
+        MaxFileSize = BitConverter.ToInt64(payload, 200);
+        MaxBytes = BitConverter.ToUInt64(payload, 208);
+        MaxRecords = BitConverter.ToInt64(payload, 216);
+        Seed = BitConverter.ToUInt64(payload, 224);
+        Unknown1 = BitConverter.ToInt64(payload, 232);
+        Unknown2 = BitConverter.ToUInt64(payload, 240);
+        Unknown3 = BitConverter.ToUInt64(payload, 248);
+        Unknown4 = BitConverter.ToUInt64(payload, 256);
+        Unknown5 = BitConverter.ToUInt64(payload, 264);
     }
 
     public Int64 Value01()

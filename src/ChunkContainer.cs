@@ -98,7 +98,7 @@ internal sealed class ChunkContainer
 			Crc16Calculator sizeCrc = new Crc16Calculator(start, (long)(start.Length-2), (ushort)0xc0c1);
 			ushort crc;
 
-			crc = sizeCrc.GetCrc();
+			crc = sizeCrc.ComputeSum();
 			w = new BitStream();
 			w.StartWriting();
 			w.WriteUInt16BigEndian((int)crc);
@@ -162,7 +162,7 @@ internal sealed class ChunkContainer
 
 		for(i=0; i<section.GetEntries().Count; i++)
 		{
-			LoadPage(section.GetEntries()[i].GetHandle(), section.GetEntries()[i].GetPosition() - reductionOffset, entireFile);
+			LoadPage(section.GetEntries()[i].GetHandle(), section.GetEntries()[i].GetOffset() - reductionOffset, entireFile);
 		} // end for
 	}
 
@@ -172,7 +172,7 @@ internal sealed class ChunkContainer
 
 		for(i=0; i<section.GetEntries().Count; i++)
 		{
-			LoadPage(section.GetEntries()[i].GetHandle(), section.GetEntries()[i].GetPosition(), entireFile);
+			LoadPage(section.GetEntries()[i].GetHandle(), section.GetEntries()[i].GetOffset(), entireFile);
 		} // end for
 	}
 
@@ -182,7 +182,7 @@ internal sealed class ChunkContainer
 
 		for(i=0; i<section.GetEntries().Count; i++)
 		{
-			LoadTrailedPage(section.GetEntries()[i].GetHandle(), section.GetEntries()[i].GetPosition(), entireFile);
+			LoadTrailedPage(section.GetEntries()[i].GetHandle(), section.GetEntries()[i].GetOffset(), entireFile);
 		} // end for
 	}
 
@@ -293,7 +293,7 @@ internal sealed class ChunkContainer
 		int total = where + size;
 		Crc16Calculator check;
 		check = new Crc16Calculator(page.GetPayload(), (long)total, (ushort)0xc0c1);
-		crc = check.GetCrc();
+		crc = check.ComputeSum();
 		if(crc != checkValue) ret = true;
 
 		return ret;
@@ -333,7 +333,7 @@ internal sealed class ChunkContainer
 		int total = where + trailLength + size;
 		Crc16Calculator check;
 		check = new Crc16Calculator(page.GetPayload(), (long)total, (ushort)0xc0c1);
-		crc = check.GetCrc();
+		crc = check.ComputeSum();
 		if(crc != checkValue) ret = true;
 
 		return ret;

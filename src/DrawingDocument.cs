@@ -1794,7 +1794,7 @@ internal sealed class DrawingDocument
 			// the size field and the body: curpos + 4 bytes in all. It uses seed 0xc0c1. The
 			// writers compute it over the same span, size field included.
 			Crc16Calculator maCrc = new Crc16Calculator(data, 16L, curpos + 4, 0xc0c1);
-			int checksum2 = maCrc.aya();
+			int checksum2 = maCrc.ComputeSum();
 			if (checksum1 != checksum2)
 			{
 				throw new FileCorruptException(StringLookup.GetString(-704704882));
@@ -2407,7 +2407,7 @@ internal sealed class DrawingDocument
 		// The CRC is taken after the size patch, because the reader's CRC span includes the size
 		// field.
 		Crc16Calculator maCrc = new Crc16Calculator(body, body.Length, 0xc0c1);
-		ushort crcValue = maCrc.aya();
+		ushort crcValue = maCrc.ComputeSum();
 		bs = new BitStream();
 		bs.StartWriting();
 		bs.WriteUInt16((int)crcValue);
@@ -2470,7 +2470,7 @@ internal sealed class DrawingDocument
 			int checksum1 = bs.ReadUInt16();
 			int checksum2;
 			Crc16Calculator maCrc = new Crc16Calculator(data, 16L, curpos + 4, 0xc0c1);
-			checksum2 = maCrc.aya();
+			checksum2 = maCrc.ComputeSum();
 			if (checksum1 != checksum2)
 			{
 				throw new FileCorruptException(StringLookup.GetString(-704704925));
@@ -3114,7 +3114,7 @@ internal sealed class DrawingDocument
 		body[2] = sizeBytes[2];
 		body[3] = sizeBytes[3];
 		Crc16Calculator maCrc = new Crc16Calculator(body, body.Length, 0xc0c1);
-		ushort crcValue = maCrc.aya();
+		ushort crcValue = maCrc.ComputeSum();
 		bs = new BitStream();
 		bs.StartWriting();
 		bs.WriteUInt16((int)crcValue);
@@ -3277,7 +3277,7 @@ internal sealed class DrawingDocument
 			int checksum1 = bs.ReadUInt16();
 			int checksum2;
 			Crc16Calculator maCrc = new Crc16Calculator(data, 16L, curpos + 4, 0xc0c1);
-			checksum2 = maCrc.aya();
+			checksum2 = maCrc.ComputeSum();
 			if (checksum1 != checksum2)
 			{
 				throw new FileCorruptException(StringLookup.GetString(-704704964));
@@ -4061,7 +4061,7 @@ internal sealed class DrawingDocument
 		body[6] = bitSizeBytes[2];
 		body[7] = bitSizeBytes[3];
 		Crc16Calculator maCrc = new Crc16Calculator(body, body.Length, 0xc0c1);
-		ushort crcValue = maCrc.aya();
+		ushort crcValue = maCrc.ComputeSum();
 		bs = new BitStream();
 		bs.StartWriting();
 		bs.WriteUInt16((int)crcValue);
@@ -4138,7 +4138,7 @@ internal sealed class DrawingDocument
 			{
 				maCrc = new Crc16Calculator(data, 16L, curpos + 4, 0xc0c1);
 			}
-			int checksum2 = maCrc.aya();
+			int checksum2 = maCrc.ComputeSum();
 			if (checksum1 != checksum2)
 			{
 				throw new FileCorruptException(StringLookup.GetString(-704704999));
@@ -4938,7 +4938,7 @@ internal sealed class DrawingDocument
 		body[10] = bitSizeBytes[2];
 		body[11] = bitSizeBytes[3];
 		Crc16Calculator maCrc = new Crc16Calculator(body, body.Length, 0xc0c1);
-		ushort crcValue = maCrc.aya();
+		ushort crcValue = maCrc.ComputeSum();
 		bs = new BitStream();
 		bs.StartWriting();
 		bs.WriteUInt16((int)crcValue);
@@ -5013,7 +5013,7 @@ internal sealed class DrawingDocument
 			{
 				maCrc = new Crc16Calculator(data, 16L, curpos + 4, 0xc0c1);
 			}
-			int checksum2 = maCrc.aya();
+			int checksum2 = maCrc.ComputeSum();
 			if (checksum1 != checksum2)
 			{
 				throw new FileCorruptException(StringLookup.GetString(-704704999));

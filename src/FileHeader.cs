@@ -186,7 +186,7 @@ internal sealed class FileHeader
 			int checkValue = p.ReadUInt16();
 			int crc;
 			Crc16Calculator checker = new Crc16Calculator(bytes, 16L, (long)(where-10), (ushort)49345);
-			crc = checker.GetCrc();
+			crc = checker.ComputeSum();
 			if(checkValue != crc)
 			{
 				throw new FileCorruptException("Header Section failed CRC check.");
@@ -444,7 +444,7 @@ internal sealed class FileHeader
 
 		crc = new Crc16Calculator(info, (long)info.Length, (ushort)49345);
 		ushort crcValue;
-		crcValue = crc.GetCrc();
+		crcValue = crc.ComputeSum();
 
 		w = new BitStream();
 		w.StartWriting();

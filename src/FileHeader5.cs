@@ -6,9 +6,9 @@ internal sealed class FileHeader5 : IBitSource
     public FileHeader5(byte[] data) : base(data)
     {
     }
-    protected override void LoadFields()
+    protected override void Parse()
     {
-        this.leadingInt = BitConverter.ToInt32(this.baq, 0);
+        this.leadingInt = BitConverter.ToInt32(this.payload, 0);
         this.fixedLength = 0x19;
     }
     public int GetLeadingInt()
@@ -19,7 +19,7 @@ internal sealed class FileHeader5 : IBitSource
     {
         return this.fixedLength;
     }
-    public override byte[] GetPayload()
+    public override byte[] Serialize()
     {
         byte[] buff = null;
         return buff;

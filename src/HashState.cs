@@ -96,8 +96,8 @@ sealed class HashState
 
         var by = lb.ToArray();
 
-        var hasher = new Hasher(by, (ulong)by.Length, ~keyCRC);
-        retValue = hasher.Compute();
+        var hasher = new Crc64(by, (ulong)by.Length, ~keyCRC);
+        retValue = hasher.ComputeCrc();
         return retValue;
     }
 

@@ -24,7 +24,7 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
     public override byte[] ReadBytes(Packet packet)
     {
         Scrambler scrambler = new Scrambler();
-        scrambler.amu(packet.GetPayload(), 1, 0x6c);
+        scrambler.XorWithSequence(packet.GetPayload(), 1, 0x6c);
         return packet.GetPayload();
     }
     public override byte[] ReadBytes(IBitSource header)
@@ -42,9 +42,9 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
             sectionHeader.SetChecksum(0u);
             byte[] headerBytes = sectionHeader.ToBytes();
             Crc32Calculator crc = new Crc32Calculator(headerBytes, headerBytes.Length, 0u);
-            uint actual = crc.bbm();
+            uint actual = crc.Compute();
             crc = new Crc32Calculator(buff, buff.Length, actual);
-            actual = crc.bbm();
+            actual = crc.Compute();
             if (actual != expected)
             {
                 throw new FileCorruptException(StringLookup.GetString(-704704090));
@@ -70,9 +70,9 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
             sectionHeader.SetChecksum(0u);
             byte[] headerBytes = sectionHeader.ToBytes();
             Crc32Calculator crc = new Crc32Calculator(headerBytes, headerBytes.Length, 0u);
-            uint actual = crc.bbm();
+            uint actual = crc.Compute();
             crc = new Crc32Calculator(buff, buff.Length, actual);
-            actual = crc.bbm();
+            actual = crc.Compute();
             if (actual != expected)
             {
                 throw new FileCorruptException(StringLookup.GetString(-704704125));
@@ -84,11 +84,11 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
     public override byte[] ReadBytes(ulong crc, EntryTableBase entries, SectionBase section)
     {
         FileRecord record = null;
-        for (int i = 0; i < section.gw().Count; i++)
+        for (int i = 0; i < section.GetFileRecords().Count; i++)
         {
-            if (section.gw()[i].GetCrc() == crc)
+            if (section.GetFileRecords()[i].GetCrc() == crc)
             {
-                record = section.gw()[i];
+                record = section.GetFileRecords()[i];
                 break;
             }
         }
@@ -121,7 +121,7 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
         BlockEntry entry = entries.FindEntry(extents.GetSourceOffset());
         base.source.ReadRange(entry.GetSize(), 0x20, buff);
         Scrambler scrambler = new Scrambler();
-        scrambler.amu(buff, (uint) entry.GetSize());
+        scrambler.XorHeader(buff, (uint) entry.GetSize());
         FileHeader3 blockHeader = new FileHeader3(buff);
         if (this.checkLevel != 0)
         {
@@ -129,7 +129,7 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
             blockHeader.SetChecksum(0u);
             byte[] headerBytes = blockHeader.ToBytes();
             Crc32Calculator crc = new Crc32Calculator(headerBytes, headerBytes.Length, blockHeader.GetCrc());
-            uint actual = crc.bbm();
+            uint actual = crc.Compute();
             if (actual != expected)
             {
                 throw new FileCorruptException(StringLookup.GetString(-704704164));
@@ -140,7 +140,7 @@ internal sealed class IntegrityCheckedReader : ObjectReaderBase
         if (this.checkLevel != 0)
         {
             Crc32Calculator dataCrc = new Crc32Calculator(buff, buff.Length, 0u);
-            uint actualData = dataCrc.bbm();
+            uint actualData = dataCrc.Compute();
             if (actualData != blockHeader.GetCrc())
             {
                 throw new FileCorruptException(StringLookup.GetString(-704704164));

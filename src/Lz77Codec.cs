@@ -517,7 +517,7 @@ internal sealed class ObjectIndexReader
                 checkStream.SkipBytes(sectionSize);
                 int storedCrc = checkStream.ReadUInt16BigEndian();
                 Crc16Calculator calculator = new Crc16Calculator(data, position, sectionSize, 49345);
-                int computedCrc = calculator.aya();
+                int computedCrc = calculator.ComputeSum();
                 if (storedCrc != computedCrc)
                 {
                     throw new FileCorruptException(StringLookup.GetString(-704703792));

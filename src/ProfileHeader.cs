@@ -39,38 +39,38 @@ internal sealed class ProfileHeader : IBitSource
     {
     }
 
-	protected override void ReadFields()
+	protected override void Parse()
     {
         // Each byte becomes one char, so the tag is always 12 characters long.
-        tag = Convert.ToChar(baq[0]).ToString() + Convert.ToChar(baq[1]).ToString();
-		tag = tag + Convert.ToChar(baq[2]).ToString() + Convert.ToChar(baq[3]).ToString();
-		tag = tag + Convert.ToChar(baq[4]).ToString() + Convert.ToChar(baq[5]).ToString();
-		tag = tag + Convert.ToChar(baq[6]).ToString() + Convert.ToChar(baq[7]).ToString();
-		tag = tag + Convert.ToChar(baq[8]).ToString() + Convert.ToChar(baq[9]).ToString();
-		tag = tag + Convert.ToChar(baq[10]).ToString() + Convert.ToChar(baq[11]).ToString();
+        tag = Convert.ToChar(payload[0]).ToString() + Convert.ToChar(payload[1]).ToString();
+		tag = tag + Convert.ToChar(payload[2]).ToString() + Convert.ToChar(payload[3]).ToString();
+		tag = tag + Convert.ToChar(payload[4]).ToString() + Convert.ToChar(payload[5]).ToString();
+		tag = tag + Convert.ToChar(payload[6]).ToString() + Convert.ToChar(payload[7]).ToString();
+		tag = tag + Convert.ToChar(payload[8]).ToString() + Convert.ToChar(payload[9]).ToString();
+		tag = tag + Convert.ToChar(payload[10]).ToString() + Convert.ToChar(payload[11]).ToString();
 		// Offsets must match the write order in Serialize; the 64-bit fields sit at offsets 44, 52
 		// and 84, which are not 8-aligned.
-		flags = BitConverter.ToInt32(baq, 12);
-		pageSize = BitConverter.ToInt32(baq, 16);
-		pageCount = BitConverter.ToInt32(baq, 20);
-		depth = BitConverter.ToInt32(baq, 24);
-		stride = BitConverter.ToInt32(baq, 28);
-		offset = BitConverter.ToInt32(baq, 32);
-		length = BitConverter.ToInt32(baq, 36);
-		capacity = BitConverter.ToInt32(baq, 40);
-		timestamp = BitConverter.ToInt64(baq, 44);
-		checksum = BitConverter.ToInt64(baq, 52);
-		alignment = BitConverter.ToInt32(baq, 60);
-		columns = BitConverter.ToInt32(baq, 64);
-		rows = BitConverter.ToInt32(baq, 68);
-		layers = BitConverter.ToInt32(baq, 72);
-		channels = BitConverter.ToInt32(baq, 76);
-		mode = BitConverter.ToInt32(baq, 80);
-		extent = BitConverter.ToInt64(baq, 84);
-		level = BitConverter.ToInt32(baq, 92);
-		slot = BitConverter.ToInt32(baq, 96);
-		index = BitConverter.ToInt32(baq, 100);
-		token = BitConverter.ToUInt32(baq, 104);
+		flags = BitConverter.ToInt32(payload, 12);
+		pageSize = BitConverter.ToInt32(payload, 16);
+		pageCount = BitConverter.ToInt32(payload, 20);
+		depth = BitConverter.ToInt32(payload, 24);
+		stride = BitConverter.ToInt32(payload, 28);
+		offset = BitConverter.ToInt32(payload, 32);
+		length = BitConverter.ToInt32(payload, 36);
+		capacity = BitConverter.ToInt32(payload, 40);
+		timestamp = BitConverter.ToInt64(payload, 44);
+		checksum = BitConverter.ToInt64(payload, 52);
+		alignment = BitConverter.ToInt32(payload, 60);
+		columns = BitConverter.ToInt32(payload, 64);
+		rows = BitConverter.ToInt32(payload, 68);
+		layers = BitConverter.ToInt32(payload, 72);
+		channels = BitConverter.ToInt32(payload, 76);
+		mode = BitConverter.ToInt32(payload, 80);
+		extent = BitConverter.ToInt64(payload, 84);
+		level = BitConverter.ToInt32(payload, 92);
+		slot = BitConverter.ToInt32(payload, 96);
+		index = BitConverter.ToInt32(payload, 100);
+		token = BitConverter.ToUInt32(payload, 104);
 	}
 
 	public string GetTag()

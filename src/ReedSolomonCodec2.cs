@@ -273,7 +273,7 @@ internal sealed class ReedSolomonCodec2
         }
 
         /// <summary>
-        /// Runs a table-driven division over the data bytes, from the index returned by anh() down
+        /// Runs a table-driven division over the data bytes, from the index returned by GetDataLength() down
         /// to 0, and stores the 32-bit remainder little-endian in the four bytes after the data.
         /// </summary>
         public void ComputeParity(byte[] message)
@@ -283,7 +283,7 @@ internal sealed class ReedSolomonCodec2
                 UInt32 M = 0;
                 UInt32 word;
 
-                I = (UInt32)field.anh();
+                I = (UInt32)field.GetDataLength();
                 do
                 {
                         --I;
@@ -298,18 +298,18 @@ internal sealed class ReedSolomonCodec2
                 } while (I != 0);
 
                 word = L & 255;
-                // Parity is written little-endian starting at index anh(), so the block must hold
-                // anh() + 4 bytes.
-                message[field.anh()] = (byte)word;
+                // Parity is written little-endian starting at index GetDataLength(), so the block must hold
+                // GetDataLength() + 4 bytes.
+                message[field.GetDataLength()] = (byte)word;
                 word = L & 65280;
                 word = word >> 8;
-                message[field.anh() + 1] = (byte)word;
+                message[field.GetDataLength() + 1] = (byte)word;
                 word = L & 16711680;
                 word = word >> 16;
-                message[field.anh() + 2] = (byte)word;
+                message[field.GetDataLength() + 2] = (byte)word;
                 word = L & 4278190080;
                 word = word >> 24;
-                message[field.anh() + 3] = (byte)word;
+                message[field.GetDataLength() + 3] = (byte)word;
         }
 
         /// <summary>
@@ -331,16 +331,16 @@ internal sealed class ReedSolomonCodec2
         {
                 UInt32 part;
                 UInt32 result = 0;
-                part = field.eaq()[row, column + 3];
+                part = field.GetGeneratorTable()[row, column + 3];
                 part = part << 24;
                 result ^= part;
-                part = field.eaq()[row, column + 2];
+                part = field.GetGeneratorTable()[row, column + 2];
                 part = part << 16;
                 result ^= part;
-                part = field.eaq()[row, column + 1];
+                part = field.GetGeneratorTable()[row, column + 1];
                 part = part << 8;
                 result ^= part;
-                part = field.eaq()[row, column];
+                part = field.GetGeneratorTable()[row, column];
                 result ^= part;
                 return result;
         }
@@ -564,7 +564,7 @@ internal sealed class ReedSolomonCodec2
                 UInt32 L = 0;
                 UInt32 M = 0;
 
-                I = (UInt32)field.anh();
+                I = (UInt32)field.GetDataLength();
                 // The stored parity seeds the remainder, so a clean block leaves it at 0.
                 L = ReadWordFromBytes(I, receivedMessage);
                 UInt32 receivedMessageInt;
@@ -602,9 +602,9 @@ internal sealed class ReedSolomonCodec2
                 C = new ByteListFormatter(field);
                 // The top coefficient is set to 1 at index 2 * anf(), the number of parity
                 // symbols.
-                C.GetData()[(field.anf() * 2)] = 1;
+                C.GetData()[(field.GetCorrectionCapacity() * 2)] = 1;
 
-                Int32 K = (field.anf() * 2) - 1;
+                Int32 K = (field.GetCorrectionCapacity() * 2) - 1;
                 // Finds the degree of the syndrome polynomial, and all-zero syndromes with a
                 // nonzero remainder cannot be corrected.
                 for (; ((K >= 0) && (locatorBytes[K] == 0)); K--)
@@ -615,15 +615,15 @@ internal sealed class ReedSolomonCodec2
                         return -1;
                 }
 
-                P = new ByteListFormatter(K, (field.anf() * 2) + 1);
+                P = new ByteListFormatter(K, (field.GetCorrectionCapacity() * 2) + 1);
                 K = 0;
-                for (; K < (field.anf() * 2); K++)
+                for (; K < (field.GetCorrectionCapacity() * 2); K++)
                 {
                         P.GetData()[K] = locatorBytes[K];
                 }
 
-                S = new ByteListFormatter(-1, (field.anf() * 2) + 1);
-                U = new ByteListFormatter(0, (field.anf() * 2) + 1);
+                S = new ByteListFormatter(-1, (field.GetCorrectionCapacity() * 2) + 1);
+                U = new ByteListFormatter(0, (field.GetCorrectionCapacity() * 2) + 1);
                 U.GetData()[0] = 1;
 
                 Y = C;
@@ -631,12 +631,12 @@ internal sealed class ReedSolomonCodec2
                 X = S;
                 AB = U;
 
-                CD = new ByteListFormatter(0, (field.anf() * 2) + 1);
-                EF = new ByteListFormatter(0, (field.anf() * 2) + 1);
+                CD = new ByteListFormatter(0, (field.GetCorrectionCapacity() * 2) + 1);
+                EF = new ByteListFormatter(0, (field.GetCorrectionCapacity() * 2) + 1);
 
                 // This is the extended Euclidean loop, which keeps dividing until the remainder
                 // degree drops below anf().
-                while (Z.GetCount() >= field.anf())
+                while (Z.GetCount() >= field.GetCorrectionCapacity())
                 {
                         DividePolynomials(ref Y, ref Z, ref CD);
                         MultiplyPolynomials(ref AB, ref CD, ref EF);
@@ -655,7 +655,7 @@ internal sealed class ReedSolomonCodec2
                 errorCount = errorEvaluator.GetCount();
 
                 // More errors than anf() exceeds what the code can correct.
-                if ((errorCount < 1) || (errorCount > field.anf()))
+                if ((errorCount < 1) || (errorCount > field.GetCorrectionCapacity()))
                 {
                         return -1;
                 }
@@ -665,7 +665,7 @@ internal sealed class ReedSolomonCodec2
 
                 Int32 J, rootCount;
                 byte value, product, position, magnitude, root;
-                byte[] roots = new byte[field.anf()];
+                byte[] roots = new byte[field.GetCorrectionCapacity()];
                 rootCount = FindRoots(errorEvaluator.GetData(), errorEvaluator.GetCount(), ref roots);
                 // A root count that does not match the expected count means the error positions
                 // cannot be trusted.
@@ -683,21 +683,21 @@ internal sealed class ReedSolomonCodec2
                         J = errorLocator.GetCount() - 1;
                         for (; J >= 0; J--)
                         {
-                                value = (byte)(field.eav()[(int)value, (int)root] ^ errorLocator.GetData()[J]);
+                                value = (byte)(field.GetMultiplyTable()[(int)value, (int)root] ^ errorLocator.GetData()[J]);
                         }
-                        value = field.eav()[(int)value, (int)field.ear()[(int)errorEvaluator.GetData()[rootCount]]];
+                        value = field.GetMultiplyTable()[(int)value, (int)field.GetInverseTable()[(int)errorEvaluator.GetData()[rootCount]]];
 
                         J = 0;
                         for (; J < rootCount; J++)
                         {
                                 if (K != J)
                                 {
-                                        product = field.eav()[(int)product, roots[J] ^ root];
+                                        product = field.GetMultiplyTable()[(int)product, roots[J] ^ root];
                                 }
                         }
 
-                        position = field.eax()[(int)field.ear()[(int)root]];
-                        magnitude = field.eav()[(int)value, (int)field.ear()[(int)product]];
+                        position = field.GetLogTable()[(int)field.GetInverseTable()[(int)root]];
+                        magnitude = field.GetMultiplyTable()[(int)value, (int)field.GetInverseTable()[(int)product]];
 
                         // The correction is applied directly to the caller's array.
                         receivedMessage[(int)position] ^= magnitude;
@@ -711,7 +711,7 @@ internal sealed class ReedSolomonCodec2
         }
 
         /// <summary>
-        /// Searches for roots by trying every nonzero field element from 1 to ang(), and stops
+        /// Searches for roots by trying every nonzero field element from 1 to GetBlockLength(), and stops
         /// early once degree roots are found.
         /// </summary>
         private Int32 FindRoots(byte[] coefficients, Int32 degree, ref byte[] roots)
@@ -726,7 +726,7 @@ internal sealed class ReedSolomonCodec2
                         value = coefficients[index];
                         for ( I = 0; I < degree; I++)
                         {
-                                value = field.eav()[value, candidate];
+                                value = field.GetMultiplyTable()[value, candidate];
                                 index--;
                                 value ^= coefficients[index];
                         }
@@ -740,15 +740,15 @@ internal sealed class ReedSolomonCodec2
                                 }
                         }
                         candidate++;
-                } while (candidate <= field.ang());
+                } while (candidate <= field.GetBlockLength());
                 return found;
         }
 
         private void StoreDecoded(byte[] message)
         {
-                // Copies only the anh() data bytes and leaves out the parity.
-                decoded = new byte[field.anh()];
-                for ( Int32 I = 0; I < field.anh(); I++)
+                // Copies only the GetDataLength() data bytes and leaves out the parity.
+                decoded = new byte[field.GetDataLength()];
+                for ( Int32 I = 0; I < field.GetDataLength(); I++)
                 {
                         decoded[I] = message[I];
                 }
@@ -766,16 +766,16 @@ internal sealed class ReedSolomonCodec2
                 {
                         return;
                 }
-                byte inverse = field.ear()[(int)divisor.GetData()[divisorDegree]];
+                byte inverse = field.GetInverseTable()[(int)divisor.GetData()[divisorDegree]];
                 byte coefficient;
                 Int32 I = dividendDegree - divisorDegree;
                 quotient.SetCount(I > 0 ? I : 0);
                 for (; I >= 0; I--)
                 {
-                        coefficient = field.eav()[(int)inverse, (int)dividend.GetData()[I + divisorDegree]];
+                        coefficient = field.GetMultiplyTable()[(int)inverse, (int)dividend.GetData()[I + divisorDegree]];
                         for ( Int32 J = 0; J <= divisorDegree; J++)
                         {
-                                dividend.GetData()[I + J] ^= field.eav()[(int)coefficient, (int)divisor.GetData()[J]];
+                                dividend.GetData()[I + J] ^= field.GetMultiplyTable()[(int)coefficient, (int)divisor.GetData()[J]];
                         }
                         quotient.GetData()[I] = coefficient;
                 }
@@ -802,7 +802,7 @@ internal sealed class ReedSolomonCodec2
                         byte coefficient = left.GetData()[I];
                         for ( J = 0; J < right.GetCount() + 1; J++)
                         {
-                                product.GetData()[I + J] ^= field.eav()[(int)coefficient, (int)right.GetData()[J]];
+                                product.GetData()[I + J] ^= field.GetMultiplyTable()[(int)coefficient, (int)right.GetData()[J]];
                         }
                 }
         }
@@ -843,9 +843,9 @@ internal sealed class ReedSolomonCodec2
         /// </summary>
         private void ComputeSyndromes(UInt32 remainder, UInt32 index, UInt32 reserved, UInt32 power, UInt32 work)
         {
-                locatorBytes = new byte[field.anf() * 2];
+                locatorBytes = new byte[field.GetCorrectionCapacity() * 2];
                 UInt32 offset, part;
-                byte[] remainderBytes = new byte[field.anf() * 2];
+                byte[] remainderBytes = new byte[field.GetCorrectionCapacity() * 2];
 
                 offset = 0;
                 // The remainder bytes are stored little-endian, and Horner's method then walks
@@ -873,32 +873,32 @@ internal sealed class ReedSolomonCodec2
                         // The masks replace only the byte being updated and keep the rest of the
                         // working word.
                         work &= 4294902015;
-                        part = field.eaw()[power];
+                        part = field.GetExpTable()[power];
                         part <<= 8;
                         work |= part;
                         work &= 4294967040;
                         work |= remainderBytes[offset + 3];
                         Int32 multiplier = ((Int32)work & 65280) >> 8;
-                        part = field.eav()[(long)multiplier, (long)(work & 255)];
+                        part = field.GetMultiplyTable()[(long)multiplier, (long)(work & 255)];
                         work &= 4294967040;
                         work |= part;
                         work ^= remainderBytes[offset + 2];
-                        part = field.eav()[(long)multiplier, (long)(work & 255)];
+                        part = field.GetMultiplyTable()[(long)multiplier, (long)(work & 255)];
                         work &= 4294967040;
                         work |= part;
                         work ^= remainderBytes[offset + 1];
-                        part = field.eav()[(long)multiplier, (long)(work & 255)];
+                        part = field.GetMultiplyTable()[(long)multiplier, (long)(work & 255)];
                         work &= 4294967040;
                         work |= part;
                         work ^= remainderBytes[offset];
                         part = work & 255;
                         locatorBytes[index + power] = (byte)part;
                         power++;
-                } while (power != (field.anf() * 2));
+                } while (power != (field.GetCorrectionCapacity() * 2));
         }
 
         public String GetFieldName()
         {
-                return field.eau();
+                return field.DescribeGenerator();
         }
 }

@@ -28,4 +28,12 @@ internal abstract class SectionBase
                 // so derived fields are not yet initialised when it runs.
                 ParseData();
         }
+
+        /// <summary>
+        /// Returns the part list itself, not a copy, so callers can add to it.
+        /// </summary>
+        public List<FileRecord> GetFileRecords()
+        {
+                return parts;
+        }
 }

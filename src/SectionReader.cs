@@ -23,12 +23,12 @@ sealed class SectionReader : ObjectReaderBase
 		byte[] buffer = new byte[1024];
 		source.ReadRange(128L, 1024, buffer);
 		ReedSolomonCodec codec = new ReedSolomonCodec(361);
-		int status = codec.anq(buffer, true, 3);
+		int status = codec.DecodeBlocks(buffer, true, 3);
 		if (status == -1)
 		{
 			throw new FileCorruptException(StringLookup.GetString(-704701738));
 		}
-		return codec.anr();
+		return codec.GetDecodedData();
 	}
 
 	public override byte[] ReadBytes(Packet packet)
@@ -103,18 +103,18 @@ sealed class SectionReader : ObjectReaderBase
 		raw = new byte[readLength];
 		source.ReadRange(parameters.Value08() + 1152L, (int)readLength, raw);
 		codec = new ReedSolomonCodec(361);
-		status = codec.anq(raw, true, blockCount);
+		status = codec.DecodeBlocks(raw, true, blockCount);
 		if (status == -1)
 		{
 			throw new FileCorruptException(StringLookup.GetString(-704701812));
 		}
-		Hasher hasher;
+		Crc64 hasher;
 		ulong checksum;
 		if (integrityLevel != default(PelvoLix.Zaldezo.IntegrityCheckLevel))
 		{
-			hasher = new Hasher(codec.anr(), (ulong)parameters.Value11(), 0UL);
-			hasher.dsg();
-			checksum = hasher.oe();
+			hasher = new Crc64(codec.GetDecodedData(), (ulong)parameters.Value11(), 0UL);
+			hasher.ComputeCrc();
+			checksum = hasher.GetCrc();
 			if (checksum != parameters.Value03())
 			{
 				throw new FileCorruptException(StringLookup.GetString(-704701847));
@@ -123,21 +123,21 @@ sealed class SectionReader : ObjectReaderBase
 		if (parameters.Value11() != parameters.Value12())
 		{
 			lz = new LzCodec();
-			result = lz.Decompress(codec.anr(), (int)parameters.Value11(), (int)parameters.Value12());
+			result = lz.Decompress(codec.GetDecodedData(), (int)parameters.Value11(), (int)parameters.Value12());
 		}
 		else
 		{
 			result = new byte[parameters.Value11()];
 			for (i = 0; i < parameters.Value11(); i++)
 			{
-				result[i] = codec.anr()[i];
+				result[i] = codec.GetDecodedData()[i];
 			}
 		}
 		if (integrityLevel != default(PelvoLix.Zaldezo.IntegrityCheckLevel))
 		{
-			hasher = new Hasher(result, (ulong)result.Length, 0UL);
-			hasher.dsg();
-			checksum = hasher.oe();
+			hasher = new Crc64(result, (ulong)result.Length, 0UL);
+			hasher.ComputeCrc();
+			checksum = hasher.GetCrc();
 			if (checksum != parameters.Value17())
 			{
 				throw new FileCorruptException(StringLookup.GetString(-704701878));
@@ -171,18 +171,18 @@ sealed class SectionReader : ObjectReaderBase
 		raw = new byte[readLength];
 		source.ReadRange(offset, (int)readLength, raw);
 		codec = new ReedSolomonCodec(361);
-		status = codec.anq(raw, true, blockCount);
+		status = codec.DecodeBlocks(raw, true, blockCount);
 		if (status == -1)
 		{
 			throw new FileCorruptException(StringLookup.GetString(-704701913));
 		}
-		Hasher hasher;
+		Crc64 hasher;
 		ulong checksum;
 		if (integrityLevel != default(PelvoLix.Zaldezo.IntegrityCheckLevel))
 		{
-			hasher = new Hasher(codec.anr(), (ulong)parameters.Value23(), 0UL);
-			hasher.dsg();
-			checksum = hasher.oe();
+			hasher = new Crc64(codec.GetDecodedData(), (ulong)parameters.Value23(), 0UL);
+			hasher.ComputeCrc();
+			checksum = hasher.GetCrc();
 			if (checksum != parameters.Value27())
 			{
 				throw new FileCorruptException(StringLookup.GetString(-704701952));
@@ -191,21 +191,21 @@ sealed class SectionReader : ObjectReaderBase
 		if (parameters.Value23() != parameters.Value26())
 		{
 			lz = new LzCodec();
-			result = lz.Decompress(codec.anr(), (int)parameters.Value23(), (int)parameters.Value26());
+			result = lz.Decompress(codec.GetDecodedData(), (int)parameters.Value23(), (int)parameters.Value26());
 		}
 		else
 		{
 			result = new byte[parameters.Value23()];
 			for (i = 0; i < parameters.Value23(); i++)
 			{
-				result[i] = codec.anr()[i];
+				result[i] = codec.GetDecodedData()[i];
 			}
 		}
 		if (integrityLevel != default(PelvoLix.Zaldezo.IntegrityCheckLevel))
 		{
-			hasher = new Hasher(result, (ulong)result.Length, 0UL);
-			hasher.dsg();
-			checksum = hasher.oe();
+			hasher = new Crc64(result, (ulong)result.Length, 0UL);
+			hasher.ComputeCrc();
+			checksum = hasher.GetCrc();
 			if (checksum != parameters.Value22())
 			{
 				throw new FileCorruptException(StringLookup.GetString(-704701475));
@@ -221,11 +221,11 @@ sealed class SectionReader : ObjectReaderBase
 		byte[] block;
 		byte[] result = null;
 		i = 0;
-		for (; i < section.gw().Count; i++)
+		for (; i < section.GetFileRecords().Count; i++)
 		{
-			if (section.gw()[i].GetCrc() == id)
+			if (section.GetFileRecords()[i].GetCrc() == id)
 			{
-				record = section.gw()[i];
+				record = section.GetFileRecords()[i];
 				break;
 			}
 		}
@@ -285,13 +285,13 @@ sealed class SectionReader : ObjectReaderBase
 			}
 			decoded = codec.GetDecoded();
 		}
-		Hasher hasher;
+		Crc64 hasher;
 		ulong checksum;
 		if (integrityLevel != default(PelvoLix.Zaldezo.IntegrityCheckLevel))
 		{
-			hasher = new Hasher(decoded, (ulong)extents.GetBlockSize(), 0UL);
-			hasher.dsg();
-			checksum = hasher.oe();
+			hasher = new Crc64(decoded, (ulong)extents.GetBlockSize(), 0UL);
+			hasher.ComputeCrc();
+			checksum = hasher.GetCrc();
 			if (checksum != extents.GetObjectSeed())
 			{
 				throw new FileCorruptException(StringLookup.GetString(-704701580));

@@ -20,7 +20,7 @@ internal sealed class TableEntryWriter : EntityWriterBase
 		payload.SetPrimaryCode(29);
 		payload.SetSecondaryCode(6);
 		payload.SetTertiaryCode(30);
-		array = payload.GetBytes();
+		array = payload.ToBytes();
 		context.GetReader().GetStream().Position = 0L;
 		WriteRecordBytes(array);
 	}

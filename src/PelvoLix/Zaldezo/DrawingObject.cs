@@ -555,7 +555,7 @@ namespace PelvoLix.Zaldezo
 				position++;
 			}
 			Crc16Calculator crc = new Crc16Calculator(dest, (long) (dest.Length - 2), (ushort) 0xC0C1);
-			ushort checksum = crc.aya();
+			ushort checksum = crc.ComputeSum();
 			w = new BitStream();
 			w.StartWriting();
 			w.WriteUInt16(checksum);
