@@ -1781,7 +1781,7 @@ internal sealed class DrawingDocument
 		#region check Integrity
 		// With NoCheck the checksum is never compared. A corrupt section is then only found if the
 		// parse below fails.
-		if (this.checkLevel != IntegrityCheckLevel.NoCheck)
+		if (this.checkLevel != IntegrityCheckLevel.None)
 		{
 			BitStream bs = new BitStream(data);
 			bs.ReadUniqueId();
@@ -2461,7 +2461,7 @@ internal sealed class DrawingDocument
 		int size;
 		double afl, dividend;
 		#region check Integrity
-		if (this.checkLevel != IntegrityCheckLevel.NoCheck)
+		if (this.checkLevel != IntegrityCheckLevel.None)
 		{
 			BitStream bs = new BitStream(data);
 			bs.ReadUniqueId();
@@ -3268,7 +3268,7 @@ internal sealed class DrawingDocument
 		int dataBitSize, size;
 		double afl, dividend;
 		#region check Integrity
-		if (this.checkLevel != IntegrityCheckLevel.NoCheck)
+		if (this.checkLevel != IntegrityCheckLevel.None)
 		{
 			BitStream bs = new BitStream(data);
 			bs.ReadUniqueId();
@@ -4113,7 +4113,7 @@ internal sealed class DrawingDocument
 		int dataBitSize, size;
 		double afl, dividend;
 		#region check Integrity
-		if (this.checkLevel != IntegrityCheckLevel.NoCheck)
+		if (this.checkLevel != IntegrityCheckLevel.None)
 		{
 			BitStream bs = new BitStream(data);
 			bs.ReadUniqueId();
@@ -4990,7 +4990,7 @@ internal sealed class DrawingDocument
 		int dataBitSize, size;
 		double afl, dividend;
 		#region check Integrity
-		if (this.checkLevel != IntegrityCheckLevel.NoCheck)
+		if (this.checkLevel != IntegrityCheckLevel.None)
 		{
 			BitStream bs = new BitStream(data);
 			bs.ReadUniqueId();

@@ -176,7 +176,7 @@ internal sealed class FileHeader
 		long size;
 		int count;
 
-		if(checkLevel != IntegrityCheckLevel.none)
+		if(checkLevel != IntegrityCheckLevel.None)
 		{
 			// Check the CRC (should match what is stored)
 			p = new BitStream(bytes);

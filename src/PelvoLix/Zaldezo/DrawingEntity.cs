@@ -853,7 +853,7 @@ namespace PelvoLix.Zaldezo
 				objhan.ReadValue(reader);
 				this.linetypeHandle = objhan.GetValue();
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				objhan.ReadValue(reader);
 				this.plotStyleHandle = objhan.GetValue();
@@ -907,7 +907,7 @@ namespace PelvoLix.Zaldezo
 				objhan.ReadValue(reader);
 				this.linetypeHandle = objhan.GetValue();
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				string d = string.Empty;
 				objhan.ReadValue(reader);
@@ -967,7 +967,7 @@ namespace PelvoLix.Zaldezo
 				this.materialHandle = objhan.GetValue();
 
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				string d = string.Empty;
 				objhan.ReadValue(reader);
@@ -1027,7 +1027,7 @@ namespace PelvoLix.Zaldezo
 				this.materialHandle = objhan.GetValue();
 
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				string d = string.Empty;
 				objhan.ReadValue(reader);
@@ -1122,7 +1122,7 @@ namespace PelvoLix.Zaldezo
 				objhan.WriteValue(writer);
 			}
 
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				objhan.SetWidth(5);
 				objhan.SetValue(this.plotStyleHandle);
@@ -1163,7 +1163,7 @@ namespace PelvoLix.Zaldezo
 				objhan.SetValue(this.linetypeHandle);
 				objhan.WriteValue(writer);
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				objhan.SetWidth(5);
 				objhan.SetValue(this.plotStyleHandle);
@@ -1209,7 +1209,7 @@ namespace PelvoLix.Zaldezo
 				objhan.SetValue(this.materialHandle);
 				objhan.WriteValue(writer);
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				objhan.SetWidth(5);
 				objhan.SetValue(this.plotStyleHandle);
@@ -1255,7 +1255,7 @@ namespace PelvoLix.Zaldezo
 				objhan.SetValue(this.materialHandle);
 				objhan.WriteValue(writer);
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				objhan.SetWidth(5);
 				objhan.SetValue(this.plotStyleHandle);

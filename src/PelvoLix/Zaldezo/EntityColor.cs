@@ -1,0 +1,9 @@
+namespace PelvoLix.Zaldezo
+{
+	/// <summary>
+	/// Colour index of an entity colour.
+	/// </summary>
+	public enum EntityColor
+	{
+	}
+}

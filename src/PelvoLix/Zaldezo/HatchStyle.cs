@@ -1,0 +1,9 @@
+namespace PelvoLix.Zaldezo
+{
+	/// <summary>
+	/// Hatch style, as stored in the file.
+	/// </summary>
+	public enum HatchStyle
+	{
+	}
+}

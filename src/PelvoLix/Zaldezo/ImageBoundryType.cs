@@ -1,0 +1,9 @@
+namespace PelvoLix.Zaldezo
+{
+	/// <summary>
+	/// Clip boundary type of a raster image.
+	/// </summary>
+	public enum ImageBoundryType
+	{
+	}
+}

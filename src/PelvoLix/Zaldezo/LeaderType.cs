@@ -1,0 +1,9 @@
+namespace PelvoLix.Zaldezo
+{
+	/// <summary>
+	/// Path type of a leader.
+	/// </summary>
+	public enum LeaderType
+	{
+	}
+}

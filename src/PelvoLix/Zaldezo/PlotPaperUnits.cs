@@ -1,0 +1,9 @@
+namespace PelvoLix.Zaldezo
+{
+	/// <summary>
+	/// Paper units of a plot setting, as stored in the file.
+	/// </summary>
+	public enum PlotPaperUnits
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace PelvoLix.Zaldezo
+{
+	/// <summary>
+	/// Plot rotation of a plot setting, as stored in the file.
+	/// </summary>
+	public enum PlotRotation
+	{
+	}
+}

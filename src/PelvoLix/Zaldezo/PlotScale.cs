@@ -1,0 +1,9 @@
+namespace PelvoLix.Zaldezo
+{
+	/// <summary>
+	/// Standard scale of a plot setting, as stored in the file.
+	/// </summary>
+	public enum PlotScale
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace PelvoLix.Zaldezo
+{
+	/// <summary>
+	/// Curve type of a 3D polyline.
+	/// </summary>
+	public enum Polyline3dType
+	{
+	}
+}
