@@ -1422,7 +1422,7 @@ namespace PelvoLix.Zaldezo
 			}
 			else if ((data & 0xff000000) == 0x00000000)
 			{
-				transparency.SetValue();
+				transparency.SetByLayer();
 			}
 			else
 				transparency.SetValue(0xff);
