@@ -2050,6 +2050,36 @@ namespace PelvoLix.Zaldezo
 				this.layerName = layerName;
 				this.objectType = objectType;
 			}
+
+			internal override ulong GetHandle()
+			{
+				return this.offset;
+			}
+
+			internal override ulong GetNextHandle()
+			{
+				return this.next;
+			}
+
+			internal override string GetLayerName()
+			{
+				return this.layerName;
+			}
+
+			internal override ObjectType GetObjectType()
+			{
+				return this.objectType;
+			}
+
+			internal override ulong GetBlockHandle()
+			{
+				return this.blockHandle;
+			}
+
+			internal override void SetBlockHandle(ulong handle)
+			{
+				this.blockHandle = handle;
+			}
 		}
 
 		private sealed class ChainedEntity : EntityNode
@@ -2065,6 +2095,37 @@ namespace PelvoLix.Zaldezo
 				this.layerName = layerName;
 				this.objectType = objectType;
 				this.entityCollection = entityCollection;
+			}
+
+			internal override ulong GetHandle()
+			{
+				return this.offset;
+			}
+
+			// The next handle is the cursor's next entry, so each call moves the cursor on.
+			internal override ulong GetNextHandle()
+			{
+				return this.entityCollection.ReadNextHandle();
+			}
+
+			internal override string GetLayerName()
+			{
+				return this.layerName;
+			}
+
+			internal override ObjectType GetObjectType()
+			{
+				return this.objectType;
+			}
+
+			internal override ulong GetBlockHandle()
+			{
+				return this.blockHandle;
+			}
+
+			internal override void SetBlockHandle(ulong handle)
+			{
+				this.blockHandle = handle;
 			}
 		}
 	}
