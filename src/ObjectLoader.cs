@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 
 
-internal sealed class ObjectLoader {
+internal sealed partial class ObjectLoader {
     
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
     private PelvoLix.Zaldezo.Drawing drawing;

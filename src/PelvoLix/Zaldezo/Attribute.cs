@@ -286,7 +286,7 @@ namespace PelvoLix.Zaldezo
                 // The style is looked up on first access and cached. A null result is looked up
                 // again on the next access.
                 if (style == null)
-                    style = (TextStyle)drawing.GetObjectTable().auv(styleHandle, ObjectType.TextStyle);
+                    style = (TextStyle)drawing.GetObjectTable().GetObjectOfType(styleHandle, ObjectType.TextStyle);
                 return style;
             }
         }

@@ -283,7 +283,7 @@ namespace PelvoLix.Zaldezo
             get
             {
                 if (style == null)
-                    style = (TextStyle)drawing.GetObjectTable().auv(styleHandle, ObjectType.TextStyle);
+                    style = (TextStyle)drawing.GetObjectTable().GetObjectOfType(styleHandle, ObjectType.TextStyle);
                 return style;
             }
         }

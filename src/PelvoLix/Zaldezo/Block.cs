@@ -161,7 +161,7 @@ namespace PelvoLix.Zaldezo {
         public Layout Layout {
             get {
                 if (layout == null)
-                    layout = (Layout)drawing.GetObjectTable().LoadObject(layoutHandle, ObjectType.Layout);
+                    layout = (Layout)drawing.GetObjectTable().GetObjectOfType(layoutHandle, ObjectType.Layout);
                 return layout;
             }
         }

@@ -97,7 +97,7 @@ namespace PelvoLix.Zaldezo {
         internal void AddAttributesFromHandles() {
             Attribute r;
             for (int i = 0; i < listRefAttr.Count; i++) {
-                r = (Attribute)drawing.GetObjectTable().GetObject(listRefAttr[i], ObjectType.Attribute);
+                r = (Attribute)drawing.GetObjectTable().GetObjectOfType(listRefAttr[i], ObjectType.Attribute);
                 listAttributes.AddFromPool(r);
             }
         }
@@ -119,7 +119,7 @@ namespace PelvoLix.Zaldezo {
                     if (!visited.Add(current)) {
                         break;
                     }
-                    r = (Attribute)drawing.GetObjectTable().GetObject(current, ObjectType.Attribute);
+                    r = (Attribute)drawing.GetObjectTable().GetObjectOfType(current, ObjectType.Attribute);
                     listAttributes.AddFromPool(r);
                     crt = r.GetMaxHandle();
                 } while (current != lastAttribute && crt != 0);
@@ -135,7 +135,7 @@ namespace PelvoLix.Zaldezo {
         public Block Block {
             get {
                 if (blockRef == null) {
-                    blockRef = (Block)drawing.GetObjectTable().LoadObject(blockHandle, ObjectType.Block);
+                    blockRef = (Block)drawing.GetObjectTable().GetObjectOfType(blockHandle, ObjectType.Block);
                 }
                 return blockRef;
             }

@@ -857,7 +857,7 @@ namespace PelvoLix.Zaldezo
 				if (dimBlk == null && dimBlkHandle != 0)
 				{
 					// The result is cached, so later calls skip the object table.
-					dimBlk = (Block) drawing.GetObjectTable().GetObjectByHandle(dimBlkHandle, ObjectType.Block);
+					dimBlk = (Block) drawing.GetObjectTable().GetObjectOfType(dimBlkHandle, ObjectType.Block);
 				}
 				return dimBlk;
 			}
@@ -870,7 +870,7 @@ namespace PelvoLix.Zaldezo
 			{
 				if (dimBlk1 == null && dimBlk1Handle != 0)
 				{
-					dimBlk1 = (Block) drawing.GetObjectTable().GetObjectByHandle(dimBlk1Handle, ObjectType.Block);
+					dimBlk1 = (Block) drawing.GetObjectTable().GetObjectOfType(dimBlk1Handle, ObjectType.Block);
 				}
 				return dimBlk1;
 			}
@@ -883,7 +883,7 @@ namespace PelvoLix.Zaldezo
 			{
 				if (dimBlk2 == null && dimBlk2Handle != 0)
 				{
-					dimBlk2 = (Block) drawing.GetObjectTable().GetObjectByHandle(dimBlk2Handle, ObjectType.Block);
+					dimBlk2 = (Block) drawing.GetObjectTable().GetObjectOfType(dimBlk2Handle, ObjectType.Block);
 				}
 				return dimBlk2;
 			}
@@ -898,7 +898,7 @@ namespace PelvoLix.Zaldezo
 				// lookup runs even when no handle was read.
 				if (dimTxSty == null)
 				{
-					dimTxSty = (TextStyle) drawing.GetObjectTable().GetObjectByHandle(dimTxStyHandle, ObjectType.TextStyle);
+					dimTxSty = (TextStyle) drawing.GetObjectTable().GetObjectOfType(dimTxStyHandle, ObjectType.TextStyle);
 				}
 				return dimTxSty;
 			}
@@ -911,7 +911,7 @@ namespace PelvoLix.Zaldezo
 			{
 				if (dimLdrBlk == null && dimLdrBlkHandle != 0)
 				{
-					dimLdrBlk = (Block) drawing.GetObjectTable().GetObjectByHandle(dimLdrBlkHandle, ObjectType.Block);
+					dimLdrBlk = (Block) drawing.GetObjectTable().GetObjectOfType(dimLdrBlkHandle, ObjectType.Block);
 				}
 				return dimLdrBlk;
 			}

@@ -91,7 +91,7 @@ namespace PelvoLix.Zaldezo
                     if (_HandleDimStyle == 0)
                         _DimStyle = drawing.DimStyles[0];
                     else
-                        _DimStyle = (DimStyle)drawing.GetObjectTable().GetObjectByHandle(_HandleDimStyle, ObjectType.DimStyle);
+                        _DimStyle = (DimStyle)drawing.GetObjectTable().GetObjectOfType(_HandleDimStyle, ObjectType.DimStyle);
                 }
                 return _DimStyle;
             }
@@ -108,7 +108,7 @@ namespace PelvoLix.Zaldezo
             get
             {
                 if (_AnonymousBlock == null)
-                    _AnonymousBlock = (Block)drawing.GetObjectTable().GetObjectByHandle(_HandleAnonBlock, ObjectType.Block);
+                    _AnonymousBlock = (Block)drawing.GetObjectTable().GetObjectOfType(_HandleAnonBlock, ObjectType.Block);
                 return _AnonymousBlock;
             }
         }
@@ -558,31 +558,31 @@ namespace PelvoLix.Zaldezo
                 case 340:
                     handle = (ulong)objValue;
                     if (handle != 0)
-                        obj = (TextStyle)drawing.GetObjectTable().GetObjectByHandle(handle, ObjectType.TextStyle);
+                        obj = (TextStyle)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.TextStyle);
                     isObject = true;
                     break;
                 case 341:
                     handle = (ulong)objValue;
                     if (handle != 0)
-                        obj = (Block)drawing.GetObjectTable().GetObjectByHandle(handle, ObjectType.Block);
+                        obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     isObject = true;
                     break;
                 case 342:
                     handle = (ulong)objValue;
                     if (handle != 0)
-                        obj = (Block)drawing.GetObjectTable().GetObjectByHandle(handle, ObjectType.Block);
+                        obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     isObject = true;
                     break;
                 case 343:
                     handle = (ulong)objValue;
                     if (handle != 0)
-                        obj = (Block)drawing.GetObjectTable().GetObjectByHandle(handle, ObjectType.Block);
+                        obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     isObject = true;
                     break;
                 case 344:
                     handle = (ulong)objValue;
                     if (handle != 0)
-                        obj = (Block)drawing.GetObjectTable().GetObjectByHandle(handle, ObjectType.Block);
+                        obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     isObject = true;
                     break;
                 default:

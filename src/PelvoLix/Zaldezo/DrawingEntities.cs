@@ -157,7 +157,7 @@ namespace PelvoLix.Zaldezo
 						if(_annoBlock == null)
 						{
 							_annoBlock =
-								(BlockReference)this.drawing.GetObjectTable().GetObjectFromHandle(this._handle, ObjectType.BlockReference);
+								(BlockReference)this.drawing.GetObjectTable().GetObjectOfType(this._handle, ObjectType.BlockReference);
 						}
 
 						returnValue =
@@ -171,7 +171,7 @@ namespace PelvoLix.Zaldezo
 						if(_annoMText == null)
 						{
 							_annoMText =
-								(MText)this.drawing.GetObjectTable().GetObjectFromHandle(this._handle, ObjectType.MText);
+								(MText)this.drawing.GetObjectTable().GetObjectOfType(this._handle, ObjectType.MText);
 						}
 
 						returnValue =
@@ -185,7 +185,7 @@ namespace PelvoLix.Zaldezo
 						if(_annoTolerance == null)
 						{
 							_annoTolerance =
-								(Tolerance)this.drawing.GetObjectTable().GetObjectFromHandle(this._handle, ObjectType.Tolerance);
+								(Tolerance)this.drawing.GetObjectTable().GetObjectOfType(this._handle, ObjectType.Tolerance);
 						}
 
 						returnValue =
@@ -276,7 +276,7 @@ namespace PelvoLix.Zaldezo
 					else
 					{
 						_dimStyle =
-							(DimStyle)this.drawing.GetObjectTable().GetObjectFromHandle(this._dsHandle, ObjectType.DimStyle);
+							(DimStyle)this.drawing.GetObjectTable().GetObjectOfType(this._dsHandle, ObjectType.DimStyle);
 					}
 				}
 
@@ -861,7 +861,7 @@ namespace PelvoLix.Zaldezo
 				if(handle != 0L)
 				{
 					TextStyle																													dsTxtStyle =
-						(TextStyle)this.drawing.GetObjectTable().GetObjectFromHandle(
+						(TextStyle)this.drawing.GetObjectTable().GetObjectOfType(
 							handle,
 							PelvoLix.Zaldezo.ObjectType.TextStyle);
 
@@ -880,7 +880,7 @@ namespace PelvoLix.Zaldezo
 				if(handle != 0L)
 				{
 					Block																														dsBlockArrowFirst =
-						(Block)this.drawing.GetObjectTable().GetObjectFromHandle(
+						(Block)this.drawing.GetObjectTable().GetObjectOfType(
 							handle,
 							PelvoLix.Zaldezo.ObjectType.Block);
 
@@ -899,7 +899,7 @@ namespace PelvoLix.Zaldezo
 				if(handle != 0L)
 				{
 					Block																														dsBlockArrowSecond =
-						(Block)this.drawing.GetObjectTable().GetObjectFromHandle(
+						(Block)this.drawing.GetObjectTable().GetObjectOfType(
 							handle,
 							PelvoLix.Zaldezo.ObjectType.Block);
 
@@ -918,7 +918,7 @@ namespace PelvoLix.Zaldezo
 				if(handle != 0L)
 				{
 					Block																														dsBlockLeader =
-						(Block)this.drawing.GetObjectTable().GetObjectFromHandle(
+						(Block)this.drawing.GetObjectTable().GetObjectOfType(
 							handle,
 							PelvoLix.Zaldezo.ObjectType.Block);
 
@@ -937,7 +937,7 @@ namespace PelvoLix.Zaldezo
 				if(handle != 0L)
 				{
 					Block																														dsBlockUnnamed =
-						(Block)this.drawing.GetObjectTable().GetObjectFromHandle(
+						(Block)this.drawing.GetObjectTable().GetObjectOfType(
 							handle,
 							PelvoLix.Zaldezo.ObjectType.Block);
 

@@ -128,7 +128,7 @@ namespace PelvoLix.Zaldezo
 			{
 				if (this.layer == null)
 				{
-					this.layer = (Layer)this.drawing.GetObjectTable().Item(this.layerHandle, ObjectType.Layer);
+					this.layer = (Layer)this.drawing.GetObjectTable().GetObjectOfType(this.layerHandle, ObjectType.Layer);
 				}
 				return this.layer;
 			}
@@ -156,7 +156,7 @@ namespace PelvoLix.Zaldezo
 					}
 					else
 					{
-						this.linetype = (Linetype)this.drawing.GetObjectTable().Item(this.linetypeHandle, ObjectType.Linetype);
+						this.linetype = (Linetype)this.drawing.GetObjectTable().GetObjectOfType(this.linetypeHandle, ObjectType.Linetype);
 					}
 				}
 				return this.linetype;
@@ -897,7 +897,7 @@ namespace PelvoLix.Zaldezo
 			{
 				objhan.ReadValue(reader);
 				this.colorBookHandle = objhan.GetValue();
-				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().Item(this.colorBookHandle, ObjectType.DbColor, false);
+				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().GetObjectOfTypeCached(this.colorBookHandle, ObjectType.DbColor, false);
 				this.color = colorObject.GetColor();
 			}
 			objhan.ReadValue(reader);
@@ -951,7 +951,7 @@ namespace PelvoLix.Zaldezo
 			{
 				objhan.ReadValue(reader);
 				this.colorBookHandle = objhan.GetValue();
-				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().Item(this.colorBookHandle, ObjectType.DbColor, false);
+				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().GetObjectOfTypeCached(this.colorBookHandle, ObjectType.DbColor, false);
 				this.color = colorObject.GetColor();
 			}
 			objhan.ReadValue(reader);
@@ -1011,7 +1011,7 @@ namespace PelvoLix.Zaldezo
 			{
 				objhan.ReadValue(reader);
 				this.colorBookHandle = objhan.GetValue();
-				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().Item(this.colorBookHandle, ObjectType.DbColor, false);
+				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().GetObjectOfTypeCached(this.colorBookHandle, ObjectType.DbColor, false);
 				this.color = colorObject.GetColor();
 			}
 			objhan.ReadValue(reader);

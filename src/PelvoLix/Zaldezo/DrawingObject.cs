@@ -102,7 +102,7 @@ namespace PelvoLix.Zaldezo
 			{
 				if ((this.hasExtensionDictionary) && (this.extensionDictionary == null))
 				{
-					this.extensionDictionary = (Dictionary) this.drawing.GetObjectTable().auv(this.extensionDictionaryHandle, ObjectType.Dictionary);
+					this.extensionDictionary = (Dictionary) this.drawing.GetObjectTable().GetObjectOfType(this.extensionDictionaryHandle, ObjectType.Dictionary);
 				}
 				return this.extensionDictionary;
 			}

@@ -968,7 +968,7 @@ namespace PelvoLix.Zaldezo
 
 			reference.ReadValue(strm);
 			layerId = reference.GetValue();
-			layer = (Layer)drawing.GetObjectTable().GetObject(layerId, ObjectType.Layer);
+			layer = (Layer)drawing.GetObjectTable().GetObjectOfType(layerId, ObjectType.Layer);
 
 			// Create the appropriate entity object to return to the caller
 			if (drawing.Viewports.GetTypeMapIndex() == 1)
@@ -1110,7 +1110,7 @@ namespace PelvoLix.Zaldezo
 			}
 			reference.ReadValue(strm);
 			layerId = reference.GetValue();
-			layer = (Layer)drawing.GetObjectTable().GetObject(layerId, ObjectType.Layer);
+			layer = (Layer)drawing.GetObjectTable().GetObjectOfType(layerId, ObjectType.Layer);
 
 			// Create the appropriate entity object to return to the caller
 			if (drawing.Viewports.GetTypeMapIndex() == 1)
@@ -1254,7 +1254,7 @@ namespace PelvoLix.Zaldezo
 			}
 			reference.ReadValue(strm);
 			layerId = reference.GetValue();
-			layer = (Layer)drawing.GetObjectTable().GetObject(layerId, ObjectType.Layer);
+			layer = (Layer)drawing.GetObjectTable().GetObjectOfType(layerId, ObjectType.Layer);
 
 			// Create the appropriate entity object to return to the caller
 			if (drawing.Viewports.GetTypeMapIndex() == 1)
@@ -1414,7 +1414,7 @@ namespace PelvoLix.Zaldezo
 			}
 			reference.ReadValue(strm);
 			layerId = reference.GetValue();
-			layer = (Layer)drawing.GetObjectTable().GetObject(layerId, ObjectType.Layer);
+			layer = (Layer)drawing.GetObjectTable().GetObjectOfType(layerId, ObjectType.Layer);
 
 			// Create the appropriate entity object to return to the caller
 			if (drawing.Viewports.GetTypeMapIndex() == 1)
@@ -1587,7 +1587,7 @@ namespace PelvoLix.Zaldezo
 			}
 			reference.ReadValue(strm);
 			layerId = reference.GetValue();
-			layer = (Layer)drawing.GetObjectTable().GetObject(layerId, ObjectType.Layer);
+			layer = (Layer)drawing.GetObjectTable().GetObjectOfType(layerId, ObjectType.Layer);
 
 			// Create the appropriate entity object to return to the caller
 			if (drawing.Viewports.GetTypeMapIndex() == 1)
@@ -1988,7 +1988,7 @@ namespace PelvoLix.Zaldezo
 			EntityNode first = null;
 
 			list = new List<EntityNode>();
-			insertBlock = (Block)drawing.GetObjectTable().GetObject(parent.GetBlockHandle(), ObjectType.Block);
+			insertBlock = (Block)drawing.GetObjectTable().GetObjectOfType(parent.GetBlockHandle(), ObjectType.Block);
 			if (!((insertBlock.GetOwnerHandle() == 0) || (insertBlock.GetExtensionDictionaryHandle() == 0)))
 			{
 				first = read(insertBlock.GetOwnerHandle(), null);

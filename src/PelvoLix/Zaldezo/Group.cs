@@ -49,7 +49,7 @@ namespace PelvoLix.Zaldezo
             {
                 // Builds a new list on every call, resolving each stored handle through the
                 // drawing's object table in file order.
-                DrawingEntity cObj = drawing.GetObjectTable().GetItemByUniqueId(_hdlhObjects[i]);
+                DrawingEntity cObj = drawing.GetObjectTable().GetEntity(_hdlhObjects[i]);
                 il.AddFromPool(cObj);
             }
 

@@ -131,7 +131,7 @@ namespace PelvoLix.Zaldezo
                 if (this.linetype == null)
                 {
                     this.linetype
-                        = (Linetype)drawing.GetObjectTable().GetItemByHandle(
+                        = (Linetype)drawing.GetObjectTable().GetObjectOfType(
                             linetypeRef, ObjectType.Linetype);
                 }
                 return this.linetype;

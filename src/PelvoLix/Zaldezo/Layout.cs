@@ -76,7 +76,7 @@ namespace PelvoLix.Zaldezo
 				// by ReadFromBytes.
 				if(this.dbBlock==null)
 				{
-                    this.dbBlock = (Block)this.drawing.GetObjectTable().LookupItem(this.ulBlockUniqueId, ObjectType.Block);
+                    this.dbBlock = (Block)this.drawing.GetObjectTable().GetObjectOfType(this.ulBlockUniqueId, ObjectType.Block);
 				}
 
 				return this.dbBlock;

@@ -1184,14 +1184,14 @@ namespace PelvoLix.Zaldezo
 			else
 				currentUniqueId = uniqueId;
 
-			drawing.GetObjectTable().AppendObject(ApplyCodepage(currentUniqueId, codepageNumber));
+			drawing.GetObjectTable().SetHandle(ApplyCodepage(currentUniqueId, codepageNumber));
 		}
 
 		private ulong GenerateId() { return 669947264261168265ul; }
 
 		internal ulong GetHandleSeed()
 		{
-			return drawing.GetObjectTable().GetHandleSeed();
+			return drawing.GetObjectTable().GetHandle();
 		}
 
 		private ulong ApplyCodepage(ulong value, int codepageNumber)
@@ -1488,7 +1488,7 @@ namespace PelvoLix.Zaldezo
 				// The text style is resolved once and cached. A zero handle or a non-text element
 				// always returns null.
 				if (isText && uniqueId != 0 && textStyle == null)
-					textStyle = (TextStyle)drawing.GetObjectTable().GetConvertedObject(uniqueId, ObjectType.TextStyle);
+					textStyle = (TextStyle)drawing.GetObjectTable().GetObjectOfType(uniqueId, ObjectType.TextStyle);
 
 				return textStyle;
 			}
@@ -1505,7 +1505,7 @@ namespace PelvoLix.Zaldezo
 				// The shapefile is resolved once and cached. A zero handle or a non-shape element
 				// always returns null.
 				if (isShape && uniqueId != 0 && shapefile == null)
-					shapefile = (Shapefile)drawing.GetObjectTable().GetConvertedObject(uniqueId, ObjectType.Shapefile);
+					shapefile = (Shapefile)drawing.GetObjectTable().GetObjectOfType(uniqueId, ObjectType.Shapefile);
 
 				return shapefile;
 			}

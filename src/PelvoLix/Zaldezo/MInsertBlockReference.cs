@@ -57,7 +57,7 @@ namespace PelvoLix.Zaldezo
                 int index = 0;
                 for (; index < _attributeHandles.Count; index++)
                 {
-                    attribute = (Attribute)drawing.GetObjectTable().ReadObject(_attributeHandles[index], ObjectType.Attribute);
+                    attribute = (Attribute)drawing.GetObjectTable().GetObjectOfType(_attributeHandles[index], ObjectType.Attribute);
                     _attributePool.AddFromPool(attribute);
                 }
             }
@@ -78,7 +78,7 @@ namespace PelvoLix.Zaldezo
                     {
                         break;
                     }
-                    nextAttribute = (Attribute)drawing.GetObjectTable().ReadObject(handle, ObjectType.Attribute);
+                    nextAttribute = (Attribute)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Attribute);
                     _attributePool.AddFromPool(nextAttribute);
                     nextHandle = nextAttribute.GetMaxHandle();
                 }
@@ -92,7 +92,7 @@ namespace PelvoLix.Zaldezo
             {
                 if (_block == null)
                 {
-                    _block = (Block)drawing.GetObjectTable().GetObject(_blockHandle, ObjectType.Block);
+                    _block = (Block)drawing.GetObjectTable().GetObjectOfType(_blockHandle, ObjectType.Block);
                 }
                 return _block;
             }

@@ -82,7 +82,7 @@ namespace PelvoLix.Zaldezo
             {
                 if (_style == null)
                 {
-                    _style = (MLineStyle)drawing.GetObjectTable().GetObject(_styleHandle, ObjectType.MLineStyle);
+                    _style = (MLineStyle)drawing.GetObjectTable().GetObjectOfType(_styleHandle, ObjectType.MLineStyle);
                 }
                 return _style;
             }

@@ -69,7 +69,7 @@ namespace PelvoLix.Zaldezo
 			Vertex3d vertex;
 			for (int i = 0; i < vertexHandles.Count; i++)
 			{
-				vertex = drawing.GetObjectTable().GetTypedEntity(vertexHandles[i], ObjectType.Vertex3d) as Vertex3d;
+				vertex = drawing.GetObjectTable().GetEntityOfType(vertexHandles[i], ObjectType.Vertex3d) as Vertex3d;
 				roVertices.AddFromPool(vertex);
 			}
 		}
@@ -88,7 +88,7 @@ namespace PelvoLix.Zaldezo
 					{
 						break;
 					}
-					Vertex3d vertex = drawing.GetObjectTable().GetTypedEntity(handle, ObjectType.Vertex3d) as Vertex3d;
+					Vertex3d vertex = drawing.GetObjectTable().GetEntityOfType(handle, ObjectType.Vertex3d) as Vertex3d;
 					if (vertex == null)
 					{
 						break;

@@ -126,7 +126,7 @@ namespace PelvoLix.Zaldezo
 				ulong handle = frozenLayerHandles[i];
 				if (handle != 0)
 				{
-					var layer = drawing.GetObjectTable().GetObject(handle, ObjectType.Layer) as Layer;
+					var layer = drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Layer) as Layer;
 					if (layer != null)
 					{
 						roFrozenLayers.AddFromPool(layer);
@@ -370,7 +370,7 @@ namespace PelvoLix.Zaldezo
 			{
 				if (BaseUCSType == BaseUCSType.UCS && baseUCS == null)
 				{
-					baseUCS = drawing.GetObjectTable().GetObject(baseUCSHandle, ObjectType.UCS) as UCS;
+					baseUCS = drawing.GetObjectTable().GetObjectOfType(baseUCSHandle, ObjectType.UCS) as UCS;
 				}
 				return baseUCS;
 			}
@@ -390,7 +390,7 @@ namespace PelvoLix.Zaldezo
 			{
 				if (UCSType == UCSType.Named && namedUCS == null)
 				{
-					namedUCS = drawing.GetObjectTable().GetObject(namedUCSHandle, ObjectType.UCS) as UCS;
+					namedUCS = drawing.GetObjectTable().GetObjectOfType(namedUCSHandle, ObjectType.UCS) as UCS;
 				}
 				return namedUCS;
 			}

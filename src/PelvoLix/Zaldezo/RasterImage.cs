@@ -77,7 +77,7 @@ namespace PelvoLix.Zaldezo
 				// A null result is not cached, so a failed lookup is retried on every get.
 				if (field_ImageDef == null)
 				{
-					field_ImageDef = (RasterImageDef)drawing.GetObjectTable().FindObject(field_ImageDefHandle, ObjectType.RasterImageDef);
+					field_ImageDef = (RasterImageDef)drawing.GetObjectTable().GetObjectOfType(field_ImageDefHandle, ObjectType.RasterImageDef);
 				}
 				return field_ImageDef;
 			}

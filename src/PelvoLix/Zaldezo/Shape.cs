@@ -65,7 +65,7 @@ namespace PelvoLix.Zaldezo
             {
                 if (this.shapefile == null)
                 {
-                    this.shapefile = (Shapefile)this.drawing.GetObjectTable().GetObject(this.shapefileHandle, ObjectType.Shapefile);
+                    this.shapefile = (Shapefile)this.drawing.GetObjectTable().GetObjectOfType(this.shapefileHandle, ObjectType.Shapefile);
                 }
                 return this.shapefile;
             }

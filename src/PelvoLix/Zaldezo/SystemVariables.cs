@@ -145,7 +145,7 @@ namespace PelvoLix.Zaldezo
 					ulong handle = drawing.GetCore().ecy().duh().GetValue();
 					// The cast throws InvalidCastException if the table returns an object of
 					// another type.
-					currentLinetype = (Linetype)drawing.GetObjectTable().auv(handle, ObjectType.Linetype);
+					currentLinetype = (Linetype)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Linetype);
 				}
 				return currentLinetype;
 			}
@@ -203,7 +203,7 @@ namespace PelvoLix.Zaldezo
 				if (currentLayer == null)
 				{
 					ulong handle = drawing.GetCore().ecy().dtt().GetValue();
-					currentLayer = (Layer)drawing.GetObjectTable().auv(handle, ObjectType.Layer);
+					currentLayer = (Layer)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Layer);
 				}
 				return currentLayer;
 			}
@@ -351,7 +351,7 @@ namespace PelvoLix.Zaldezo
 				// on the next read.
 				if ((dimBlock == null) && (handle != 0))
 				{
-					dimBlock = (Block)drawing.GetObjectTable().auv(handle, ObjectType.Block);
+					dimBlock = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
 				}
 				return dimBlock;
 			}
@@ -364,7 +364,7 @@ namespace PelvoLix.Zaldezo
 				ulong handle = drawing.GetCore().ecy().dwd().GetValue();
 				if ((dimBlock1 == null) && (handle != 0))
 				{
-					dimBlock1 = (Block)drawing.GetObjectTable().auv(handle, ObjectType.Block);
+					dimBlock1 = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
 				}
 				return dimBlock1;
 			}
@@ -377,7 +377,7 @@ namespace PelvoLix.Zaldezo
 				ulong handle = drawing.GetCore().ecy().dwg().GetValue();
 				if ((dimBlock2 == null) && (handle != 0))
 				{
-					dimBlock2 = (Block)drawing.GetObjectTable().auv(handle, ObjectType.Block);
+					dimBlock2 = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
 				}
 				return dimBlock2;
 			}
@@ -506,7 +506,7 @@ namespace PelvoLix.Zaldezo
 				ulong handle = drawing.GetCore().ecy().dvx().GetValue();
 				if ((dimLeaderBlock == null) && (handle != 0))
 				{
-					dimLeaderBlock = (Block)drawing.GetObjectTable().auv(handle, ObjectType.Block);
+					dimLeaderBlock = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
 				}
 				return dimLeaderBlock;
 			}
@@ -762,7 +762,7 @@ namespace PelvoLix.Zaldezo
 				ulong handle = drawing.GetCore().ecy().dvu().GetValue();
 				if ((dimTextStyle == null) && (handle != 0))
 				{
-					dimTextStyle = (TextStyle)drawing.GetObjectTable().auv(handle, ObjectType.TextStyle);
+					dimTextStyle = (TextStyle)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.TextStyle);
 				}
 				return dimTextStyle;
 			}
@@ -1315,7 +1315,7 @@ namespace PelvoLix.Zaldezo
 				ulong handle = drawing.GetCore().ecy().dua().GetValue();
 				if ((textStyle == null) && (handle != 0))
 				{
-					textStyle = (TextStyle)drawing.GetObjectTable().auv(handle, ObjectType.TextStyle);
+					textStyle = (TextStyle)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.TextStyle);
 				}
 				return textStyle;
 			}

@@ -171,7 +171,7 @@ namespace PelvoLix.Zaldezo
 				// after the first access.
 				if (style == null)
 				{
-					style = (TextStyle)this.drawing.GetObjectTable().auv(styleHandle, ObjectType.TextStyle);
+					style = (TextStyle)this.drawing.GetObjectTable().GetObjectOfType(styleHandle, ObjectType.TextStyle);
 				}
 				return style;
 			}

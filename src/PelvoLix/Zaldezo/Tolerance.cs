@@ -94,7 +94,7 @@ namespace PelvoLix.Zaldezo
                     }
                     else
                     {
-                        _dimensionstyle = (DimStyle)drawing.GetObjectTable().RecallObject(_dimensionstyleId, ObjectType.DimStyle);
+                        _dimensionstyle = (DimStyle)drawing.GetObjectTable().GetObjectOfType(_dimensionstyleId, ObjectType.DimStyle);
                     }
                 }
                 return _dimensionstyle;
@@ -432,7 +432,7 @@ namespace PelvoLix.Zaldezo
                 handle = (UInt64)value;
                 if (handle != 0)
                 {
-                    TextStyle style = (TextStyle)drawing.GetObjectTable().RecallObject(handle, ObjectType.TextStyle);
+                    TextStyle style = (TextStyle)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.TextStyle);
                     temp = style;
                 }
                 result = true;
@@ -442,7 +442,7 @@ namespace PelvoLix.Zaldezo
                 handle = (UInt64)value;
                 if (handle != 0)
                 {
-                    Block obj = (Block)drawing.GetObjectTable().RecallObject(handle, ObjectType.Block);
+                    Block obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     temp = obj;
                 }
                 result = true;
@@ -452,7 +452,7 @@ namespace PelvoLix.Zaldezo
                 handle =(UInt64) value;
                 if (handle != 0)
                 {
-                    Block obj = (Block)drawing.GetObjectTable().RecallObject(handle, ObjectType.Block);
+                    Block obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     temp = obj;
                 }
                 result = true;
@@ -462,7 +462,7 @@ namespace PelvoLix.Zaldezo
                 handle = (UInt64)value;
                 if (handle != 0)
                 {
-                    Block obj = (Block)drawing.GetObjectTable().RecallObject(handle, ObjectType.Block);
+                    Block obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     temp = obj;
                 }
                 result = true;
@@ -472,7 +472,7 @@ namespace PelvoLix.Zaldezo
                 handle = (UInt64)value;
                 if (handle != 0)
                 {
-                    Block obj = (Block)drawing.GetObjectTable().RecallObject(handle, ObjectType.Block);
+                    Block obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     temp = obj;
                 }
                 result = true;

@@ -319,7 +319,7 @@ namespace PelvoLix.Zaldezo
             {
                 if (this.ucsType == UCSType.Named && this.namedUcs == null)
                 {
-                    this.namedUcs = (UCS)this.drawing.GetObjectTable().auv(this.namedUcsHandle, ObjectType.UCS);
+                    this.namedUcs = (UCS)this.drawing.GetObjectTable().GetObjectOfType(this.namedUcsHandle, ObjectType.UCS);
                 }
                 return this.namedUcs;
             }
@@ -345,7 +345,7 @@ namespace PelvoLix.Zaldezo
             {
                 if (this.baseUcsType == BaseUCSType.UCS && this.baseUcs == null)
                 {
-                    this.baseUcs = (UCS)this.drawing.GetObjectTable().auv(this.baseUcsHandle, ObjectType.UCS);
+                    this.baseUcs = (UCS)this.drawing.GetObjectTable().GetObjectOfType(this.baseUcsHandle, ObjectType.UCS);
                 }
                 return this.baseUcs;
             }

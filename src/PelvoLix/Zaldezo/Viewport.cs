@@ -362,7 +362,7 @@ namespace PelvoLix.Zaldezo
                 // resolve; a lookup that returns null is tried again on the next access.
                 if ((this.uCSType == UCSType.Named) && (this.namedUCS == null))
                 {
-                    this.namedUCS = (UCS) this.drawing.GetObjectTable().GetAssociatedObject(this.namedUCSHandle, ObjectType.UCS);
+                    this.namedUCS = (UCS) this.drawing.GetObjectTable().GetObjectOfType(this.namedUCSHandle, ObjectType.UCS);
                 }
                 return this.namedUCS;
             }
@@ -386,7 +386,7 @@ namespace PelvoLix.Zaldezo
             {
                 if ((this.baseUCSType == BaseUCSType.UCS) && (this.baseUCS == null))
                 {
-                    this.baseUCS = (UCS) this.drawing.GetObjectTable().GetAssociatedObject(this.baseUCSHandle, ObjectType.UCS);
+                    this.baseUCS = (UCS) this.drawing.GetObjectTable().GetObjectOfType(this.baseUCSHandle, ObjectType.UCS);
                 }
                 return this.baseUCS;
             }
