@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using PelvoLix.Zaldezo;
 
 
 internal sealed partial class ObjectLoader {
