@@ -36,7 +36,7 @@ namespace PelvoLix.Zaldezo
         private ShapefileList eShapefiles;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private ObjectTable Pool;
+        private ObjectLoader Pool;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private Dictionary eDictionary;
@@ -117,7 +117,7 @@ namespace PelvoLix.Zaldezo
             return (this.DwgService);
         }
 
-        internal ObjectTable GetObjectTable()
+        internal ObjectLoader GetObjectTable()
         {
             return (this.Pool);
         }
@@ -699,7 +699,7 @@ namespace PelvoLix.Zaldezo
         #region Functions for Readers
         private void readFile()
         {
-            this.Pool = new ObjectTable(this);
+            this.Pool = new ObjectLoader(this);
 
             // A new random key is drawn on every read, so viewport and view readers get keys that
             // differ between runs.
@@ -754,20 +754,20 @@ namespace PelvoLix.Zaldezo
 
             if (zObjectData != null)
             {
-                LinetypeReader zObject1 = new LinetypeReader(this, this.eLinetypes, this.DwgWriteAddress);
+                HandleTableObject2 zObject1 = new HandleTableObject2(this, this.eLinetypes, this.DwgWriteAddress);
                 zObject1.ReadFromBytes(zObjectData, this.DwgService.dwgGetFileFormatVersion());
 
                 Linetype zObject2 = null;
                 IEntityPool<Linetype> zPool = this.eLinetypes;
-                for (int i = 0; i < zObject1.GetHardOwnerOnlyHandles().Count; i++)
+                for (int i = 0; i < zObject1.GetHandles().Count; i++)
                 {
                     // A zero handle is skipped. Objects whose load throws ObjectLoadException are
                     // left out rather than aborting the read.
-                    if (zObject1.GetHardOwnerOnlyHandles()[i] == 0) continue;
+                    if (zObject1.GetHandles()[i] == 0) continue;
 
                     try
                     {
-                        zObject2 = (Linetype)this.Pool.GetObject(zObject1.GetHardOwnerOnlyHandles()[i], ObjectType.Linetype);
+                        zObject2 = (Linetype)this.Pool.GetObjectOfType(zObject1.GetHandles()[i], ObjectType.Linetype);
                     }
                     catch (ObjectLoadException)
                     {
@@ -792,19 +792,19 @@ namespace PelvoLix.Zaldezo
 
             if (zObjectData != null)
             {
-                TextStyleReader zObject1 = new TextStyleReader(this, this.eTextStyles, this.DwgWriteAddress);
+                SymbolTableObject2 zObject1 = new SymbolTableObject2(this, this.eTextStyles, this.DwgWriteAddress);
                 zObject1.ReadFromBytes(zObjectData, this.DwgService.dwgGetFileFormatVersion());
 
                 DrawingObject zObject2 = null;
                 IEntityPool<TextStyle> zTextStylePool = this.eTextStyles;
                 IEntityPool<Shapefile> zShapefilePool = this.eShapefiles;
-                for (int i = 0; i < zObject1.GetHardOwnerOnlyHandles().Count; i++)
+                for (int i = 0; i < zObject1.GetHashes().Count; i++)
                 {
-                    if (zObject1.GetHardOwnerOnlyHandles()[i] == 0) continue;
+                    if (zObject1.GetHashes()[i] == 0) continue;
 
                     try
                     {
-                        zObject2 = this.Pool.GetObject(zObject1.GetHardOwnerOnlyHandles()[i]);
+                        zObject2 = this.Pool.GetObject(zObject1.GetHashes()[i]);
                     }
                     catch (ObjectLoadException)
                     {
@@ -840,7 +840,7 @@ namespace PelvoLix.Zaldezo
         }
         private void readNamedObjects()
         {
-            this.eDictionary = (Dictionary)this.Pool.GetObject(this.DwgService.dwgGetSystemObjects().GetNamedObjectsHandle().GetValue(), ObjectType.Dictionary);
+            this.eDictionary = (Dictionary)this.Pool.GetObjectOfType(this.DwgService.dwgGetSystemObjects().GetNamedObjectsHandle().GetValue(), ObjectType.Dictionary);
         }
         private void readFile3()
         {
@@ -850,7 +850,7 @@ namespace PelvoLix.Zaldezo
 
             if (zObjectData != null)
             {
-                LayerReader zObject1 = new LayerReader(this, this.eLayers, this.DwgWriteAddress);
+                SymbolTableObject3 zObject1 = new SymbolTableObject3(this, this.eLayers, this.DwgWriteAddress);
                 zObject1.ReadFromBytes(zObjectData, this.DwgService.dwgGetFileFormatVersion());
 
                 Layer zObject2 = null;
@@ -861,7 +861,7 @@ namespace PelvoLix.Zaldezo
 
                     try
                     {
-                        zObject2 = (Layer)this.Pool.GetObject(zObject1.GetHardOwnerOnlyHandles()[i], ObjectType.Layer);
+                        zObject2 = (Layer)this.Pool.GetObjectOfType(zObject1.GetHardOwnerOnlyHandles()[i], ObjectType.Layer);
                     }
                     catch (ObjectLoadException)
                     {
@@ -884,20 +884,20 @@ namespace PelvoLix.Zaldezo
 
             if (zObjectData != null)
             {
-                RegisteredAppReader zObject1 = new RegisteredAppReader(this, this.eRegisteredApps, this.DwgWriteAddress);
+                ObjectMap zObject1 = new ObjectMap(this, this.eRegisteredApps, this.DwgWriteAddress);
                 zObject1.ReadFromBytes(zObjectData, this.DwgService.dwgGetFileFormatVersion());
 
-                this.eRegisteredAppNames = zObject1.GetAppIdCtrlObjNames(this.DwgService.dwgGetFileFormatVersion());
+                this.eRegisteredAppNames = zObject1.ReadNames(this.DwgService.dwgGetFileFormatVersion());
 
                 RegisteredApp zObject2 = null;
                 IEntityPool<RegisteredApp> zPool = this.eRegisteredApps;
-                for (int i = 0; i < zObject1.GetHardOwnerOnlyHandles().Count; i++)
+                for (int i = 0; i < zObject1.GetHandles().Count; i++)
                 {
-                    if (zObject1.GetHardOwnerOnlyHandles()[i] == 0) continue;
+                    if (zObject1.GetHandles()[i] == 0) continue;
 
                     try
                     {
-                        zObject2 = (RegisteredApp)this.Pool.GetObject(zObject1.GetHardOwnerOnlyHandles()[i], ObjectType.RegisteredApp);
+                        zObject2 = (RegisteredApp)this.Pool.GetObjectOfType(zObject1.GetHandles()[i], ObjectType.RegisteredApp);
                     }
                     catch (ObjectLoadException)
                     {
@@ -958,7 +958,7 @@ namespace PelvoLix.Zaldezo
 
             if (zObjectData != null)
             {
-                BlockReader zObject1 = new BlockReader(this, this.eBlocks, this.DwgWriteAddress);
+                HandleTableObject zObject1 = new HandleTableObject(this, this.eBlocks, this.DwgWriteAddress);
                 zObject1.ReadFromBytes(zObjectData, this.DwgService.dwgGetFileFormatVersion());
 
                 Block zObject2 = null;
@@ -967,19 +967,19 @@ namespace PelvoLix.Zaldezo
                 // Model space and paper space are added first and without a try block, so a
                 // failure to load either one aborts the read. Their handles can also appear among
                 // the owned handles below.
-                zObject2 = (Block)this.Pool.GetObject(zObject1.GetModelSpaceObjHandle(), ObjectType.Block);
+                zObject2 = (Block)this.Pool.GetObjectOfType(zObject1.GetPrimaryHandle(), ObjectType.Block);
                 zPool.AddFromPool(zObject2);
 
-                zObject2 = (Block)this.Pool.GetObject(zObject1.GetPaperSpaceObjHandle(), ObjectType.Block);
+                zObject2 = (Block)this.Pool.GetObjectOfType(zObject1.GetSecondaryHandle(), ObjectType.Block);
                 zPool.AddFromPool(zObject2);
 
-                for (int i = 0; i < zObject1.GetHardOwnerOnlyHandles().Count; i++)
+                for (int i = 0; i < zObject1.GetEntryHandles().Count; i++)
                 {
-                    if (zObject1.GetHardOwnerOnlyHandles()[i] == 0) continue;
+                    if (zObject1.GetEntryHandles()[i] == 0) continue;
 
                     try
                     {
-                        zObject2 = (Block)this.Pool.GetObject(zObject1.GetHardOwnerOnlyHandles()[i], ObjectType.Block);
+                        zObject2 = (Block)this.Pool.GetObjectOfType(zObject1.GetEntryHandles()[i], ObjectType.Block);
                     }
                     catch (ObjectLoadException)
                     {
@@ -1029,18 +1029,18 @@ namespace PelvoLix.Zaldezo
 
             if (zObjectData != null)
             {
-                DimStyleReader zObject1 = new DimStyleReader(this);
+                HandleListObject zObject1 = new HandleListObject(this);
                 zObject1.ReadFromBytes(zObjectData, this.DwgService.dwgGetFileFormatVersion());
 
                 DimStyle zObject2 = null;
                 IEntityPool<DimStyle> zPool = this.eDimensionStyles;
-                for (int i = 0; i < zObject1.GetHardOwnerOnlyHandles().Count; i++)
+                for (int i = 0; i < zObject1.GetHandles().Count; i++)
                 {
-                    if (zObject1.GetHardOwnerOnlyHandles()[i] == 0) continue;
+                    if (zObject1.GetHandles()[i] == 0) continue;
 
                     try
                     {
-                        zObject2 = (DimStyle)this.Pool.GetObject(zObject1.GetHardOwnerOnlyHandles()[i], ObjectType.DimStyle);
+                        zObject2 = (DimStyle)this.Pool.GetObjectOfType(zObject1.GetHandles()[i], ObjectType.DimStyle);
                     }
                     catch (ObjectLoadException)
                     {
@@ -1095,18 +1095,18 @@ namespace PelvoLix.Zaldezo
             {
                 // The viewport reader gets the random viewport key in place of the masked address
                 // that the other readers get.
-                ViewportReader zObject1 = new ViewportReader(this, this.eViewports, mi);
+                SymbolTableObject zObject1 = new SymbolTableObject(this, this.eViewports, mi);
                 zObject1.ReadFromBytes(zObjectData, this.DwgService.dwgGetFileFormatVersion());
 
                 Viewport zObject2 = null;
                 IEntityPool<Viewport> zPool = this.eViewports;
-                for (int i = 0; i < zObject1.GetHardOwnerOnlyHandles().Count; i++)
+                for (int i = 0; i < zObject1.GetSymbolHandles().Count; i++)
                 {
-                    if (zObject1.GetHardOwnerOnlyHandles()[i] == 0) continue;
+                    if (zObject1.GetSymbolHandles()[i] == 0) continue;
 
                     try
                     {
-                        zObject2 = (Viewport)this.Pool.GetObject(zObject1.GetHardOwnerOnlyHandles()[i], ObjectType.Viewport);
+                        zObject2 = (Viewport)this.Pool.GetObjectOfType(zObject1.GetSymbolHandles()[i], ObjectType.Viewport);
                     }
                     catch (ObjectLoadException)
                     {
@@ -1130,18 +1130,18 @@ namespace PelvoLix.Zaldezo
             if (zObjectData != null)
             {
                 // The view reader gets both the random view key and the masked address.
-                ViewReader zObject1 = new ViewReader(this, this.eViews, mi, this.DwgWriteAddress);
+                ObjectMapSection zObject1 = new ObjectMapSection(this, this.eViews, mi, this.DwgWriteAddress);
                 zObject1.ReadFromBytes(zObjectData, this.DwgService.dwgGetFileFormatVersion());
 
                 View zObject2 = null;
                 IEntityPool<View> zPool = this.eViews;
-                for (int i = 0; i < zObject1.GetHardOwnerOnlyHandles().Count; i++)
+                for (int i = 0; i < zObject1.GetObjectHandles().Count; i++)
                 {
-                    if (zObject1.GetHardOwnerOnlyHandles()[i] == 0) continue;
+                    if (zObject1.GetObjectHandles()[i] == 0) continue;
 
                     try
                     {
-                        zObject2 = (View)this.Pool.GetObject(zObject1.GetHardOwnerOnlyHandles()[i], ObjectType.View);
+                        zObject2 = (View)this.Pool.GetObjectOfType(zObject1.GetObjectHandles()[i], ObjectType.View);
                     }
                     catch (ObjectLoadException)
                     {
@@ -1164,18 +1164,18 @@ namespace PelvoLix.Zaldezo
 
             if (zObjectData != null)
             {
-                UcsReader zObject1 = new UcsReader(this);
+                ObjectTable zObject1 = new ObjectTable(this);
                 zObject1.ReadFromBytes(zObjectData, this.DwgService.dwgGetFileFormatVersion());
 
                 UCS zObject2 = null;
                 IEntityPool<UCS> zPool = this.eucss;
-                for (int i = 0; i < zObject1.GetHardOwnerOnlyHandles().Count; i++)
+                for (int i = 0; i < zObject1.GetHandles().Count; i++)
                 {
-                    if (zObject1.GetHardOwnerOnlyHandles()[i] == 0) continue;
+                    if (zObject1.GetHandles()[i] == 0) continue;
 
                     try
                     {
-                        zObject2 = (UCS)this.Pool.GetObject(zObject1.GetHardOwnerOnlyHandles()[i], ObjectType.UCS);
+                        zObject2 = (UCS)this.Pool.GetObjectOfType(zObject1.GetHandles()[i], ObjectType.UCS);
                     }
                     catch (ObjectLoadException)
                     {
