@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using PelvoLix.Zaldezo;
 
 
-internal sealed class ObjectLoader {
+internal sealed partial class ObjectLoader {
     
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
     private PelvoLix.Zaldezo.Drawing drawing;
