@@ -66,19 +66,19 @@ sealed class EntryCursor
 	private int ReadEntryCount(ulong handle)
 	{
 		int entryCount = 0;
-		if (drawing.GetCore().ecw() == PelvoLix.Zaldezo.FileVersion.R18)
+		if (drawing.GetCore().dwgGetFileFormatVersion() == PelvoLix.Zaldezo.FileVersion.R18)
 		{
 			entryCount = ReadEntryCountR18(handle);
 		}
-		else if (drawing.GetCore().ecw() == PelvoLix.Zaldezo.FileVersion.R21)
+		else if (drawing.GetCore().dwgGetFileFormatVersion() == PelvoLix.Zaldezo.FileVersion.R21)
 		{
 			entryCount = ReadEntryCountR21(handle);
 		}
-		else if (drawing.GetCore().ecw() == PelvoLix.Zaldezo.FileVersion.R24)
+		else if (drawing.GetCore().dwgGetFileFormatVersion() == PelvoLix.Zaldezo.FileVersion.R24)
 		{
 			entryCount = ReadEntryCountR24(handle);
 		}
-		else if (drawing.GetCore().ecw() == PelvoLix.Zaldezo.FileVersion.R27)
+		else if (drawing.GetCore().dwgGetFileFormatVersion() == PelvoLix.Zaldezo.FileVersion.R27)
 		{
 			entryCount = ReadEntryCountR27(handle);
 		}
@@ -88,7 +88,7 @@ sealed class EntryCursor
 	private int ReadEntryCountR18(ulong handle)
 	{
 		int entryCount;
-		byte[] data = drawing.GetCore().eda().ajg(handle);
+		byte[] data = drawing.GetCore().dwgGetSectionMap().GetChunkData(handle);
 		BitStream reader = new BitStream(data);
 		int headerLength;
 		reader.ReadCompactInt32WithLength(out headerLength);
@@ -154,7 +154,7 @@ sealed class EntryCursor
 	private int ReadEntryCountR21(ulong handle)
 	{
 		int entryCount;
-		byte[] data = drawing.GetCore().eda().ajg(handle);
+		byte[] data = drawing.GetCore().dwgGetSectionMap().GetChunkData(handle);
 		BitStream reader = new BitStream(data);
 		int headerLength;
 		reader.ReadCompactInt32WithLength(out headerLength);
@@ -217,7 +217,7 @@ sealed class EntryCursor
 	private int ReadEntryCountR24(ulong handle)
 	{
 		int entryCount;
-		byte[] data = drawing.GetCore().eda().ajg(handle);
+		byte[] data = drawing.GetCore().dwgGetSectionMap().GetChunkData(handle);
 		BitStream reader = new BitStream(data);
 		int dataSize, dataOffset, bitSize;
 		CompactInteger value;
@@ -286,7 +286,7 @@ sealed class EntryCursor
 	private int ReadEntryCountR27(ulong handle)
 	{
 		int entryCount;
-		byte[] data = drawing.GetCore().eda().ajg(handle);
+		byte[] data = drawing.GetCore().dwgGetSectionMap().GetChunkData(handle);
 		BitStream reader = new BitStream(data);
 		int dataSize, dataOffset, bitSize;
 		CompactInteger value;

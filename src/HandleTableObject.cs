@@ -305,6 +305,6 @@ sealed class HandleTableObject : PelvoLix.Zaldezo.DrawingObject
 
 	private ulong ComputeHandle(PelvoLix.Zaldezo.Drawing drawing)
 	{
-		return (ulong)drawing.GetCore().edk().CreationTimeUtc.Ticks - (handleMask ^ drawing.GetCore().avy(this.handleKind));
+		return (ulong)drawing.GetCore().GetFileInfo().CreationTimeUtc.Ticks - (handleMask ^ drawing.GetCore().GetKeyMask(this.handleKind));
 	}
 }

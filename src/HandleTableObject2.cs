@@ -398,7 +398,7 @@ internal sealed class HandleTableObject2 : DrawingObject
     /// </summary>
     private ulong getHandle(Drawing parentDrawing)
     {
-        ulong ticks = ((ulong)parentDrawing.GetCore().GetFileInfo().CreationTimeUtc.Ticks) - (m_ulEpochDifference ^ parentDrawing.GetCore().GetVersionKey(m_ui32R15_r18));
+        ulong ticks = ((ulong)parentDrawing.GetCore().GetFileInfo().CreationTimeUtc.Ticks) - (m_ulEpochDifference ^ parentDrawing.GetCore().GetKeyMask(m_ui32R15_r18));
         return ticks;
     }
 }

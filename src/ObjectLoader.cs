@@ -64,7 +64,7 @@ internal sealed class ObjectLoader {
         else {
             // The raw bytes come from the store for this handle; a null result means the handle
             // has no stored data and ends in MissingDataException, never in a null return.
-            data = this.drawing.GetCore().eda().ajg(handle);
+            data = this.drawing.GetCore().dwgGetSectionMap().GetChunkData(handle);
             if ((data != null)) {
                 PelvoLix.Zaldezo.ObjectType type;
                 PelvoLix.Zaldezo.ClassDefinition classDefinition;
@@ -107,7 +107,7 @@ internal sealed class ObjectLoader {
         catch (System.Collections.Generic.KeyNotFoundException ) {
             // Reached only on a cache miss; an exception thrown here or below propagates out of
             // the catch block, and nothing is added to the cache.
-            data = this.drawing.GetCore().eda().ajg(handle);
+            data = this.drawing.GetCore().dwgGetSectionMap().GetChunkData(handle);
             if ((data != null)) {
                 PelvoLix.Zaldezo.ObjectType type;
                 PelvoLix.Zaldezo.ClassDefinition classDefinition;
@@ -149,7 +149,7 @@ internal sealed class ObjectLoader {
             }
         }
         else {
-            data = this.drawing.GetCore().eda().ajg(handle);
+            data = this.drawing.GetCore().dwgGetSectionMap().GetChunkData(handle);
             if ((data != null)) {
                 PelvoLix.Zaldezo.ObjectType type;
                 PelvoLix.Zaldezo.ClassDefinition classDefinition;
@@ -191,7 +191,7 @@ internal sealed class ObjectLoader {
             }
         }
         catch (System.Collections.Generic.KeyNotFoundException ) {
-            data = this.drawing.GetCore().eda().ajg(handle);
+            data = this.drawing.GetCore().dwgGetSectionMap().GetChunkData(handle);
             if ((data != null)) {
                 PelvoLix.Zaldezo.ObjectType type;
                 PelvoLix.Zaldezo.ClassDefinition classDefinition;
@@ -223,7 +223,7 @@ internal sealed class ObjectLoader {
     public PelvoLix.Zaldezo.DrawingEntity GetEntity(ulong handle) {
         PelvoLix.Zaldezo.DrawingEntity result = null;
         byte[] data = null;
-        data = this.drawing.GetCore().eda().ajg(handle);
+        data = this.drawing.GetCore().dwgGetSectionMap().GetChunkData(handle);
         if ((data != null)) {
             PelvoLix.Zaldezo.ObjectType type;
             PelvoLix.Zaldezo.ClassDefinition classDefinition;
@@ -248,7 +248,7 @@ internal sealed class ObjectLoader {
     public PelvoLix.Zaldezo.DrawingEntity GetEntityOfType(ulong handle, PelvoLix.Zaldezo.ObjectType expectedType) {
         PelvoLix.Zaldezo.DrawingEntity result = null;
         byte[] data = null;
-        data = this.drawing.GetCore().eda().ajg(handle);
+        data = this.drawing.GetCore().dwgGetSectionMap().GetChunkData(handle);
         if ((data != null)) {
             PelvoLix.Zaldezo.ObjectType type;
             PelvoLix.Zaldezo.ClassDefinition classDefinition;
@@ -280,8 +280,8 @@ internal sealed class ObjectLoader {
         stream.ReadCompactInt32();
         // R24 and R27 carry an extra variable-length 64-bit field before the type code; skipping
         // it for other versions would misread the type code.
-        if (((this.drawing.GetCore().ecw() == PelvoLix.Zaldezo.FileVersion.R24) 
-                    || (this.drawing.GetCore().ecw() == PelvoLix.Zaldezo.FileVersion.R27))) {
+        if (((this.drawing.GetCore().dwgGetFileFormatVersion() == PelvoLix.Zaldezo.FileVersion.R24) 
+                    || (this.drawing.GetCore().dwgGetFileFormatVersion() == PelvoLix.Zaldezo.FileVersion.R27))) {
             stream.ReadVarUInt64();
         }
         typeCode = this.ReadTypeCode(stream);
@@ -299,7 +299,7 @@ internal sealed class ObjectLoader {
         if ((typeCode > 499)) {
             // A code past the end of the definitions list throws from the indexer; no range check
             // is made here.
-            PelvoLix.Zaldezo.ClassDefinition definition = this.drawing.GetCore().ecx().Definitions[(typeCode - 500)];
+            PelvoLix.Zaldezo.ClassDefinition definition = this.drawing.GetCore().dwgGetDrawingClasses().Definitions[(typeCode - 500)];
             type = this.GetObjectTypeFromClassName(definition.ClassName);
             // A class name with no built-in mapping falls back to a registered type, and only then
             // is classDefinition set, so known class names return it as null.
@@ -447,7 +447,7 @@ internal sealed class ObjectLoader {
         // Non-shape objects are constructed empty and filled here from the bytes for the drawing's
         // file version.
         if ((result.IsEntity == false)) {
-            result.ReadFromBytes(data, this.drawing.GetCore().ecw());
+            result.ReadFromBytes(data, this.drawing.GetCore().dwgGetFileFormatVersion());
         }
         // A text style flagged as a shape file is wrapped in a Shapefile after it has been read,
         // so callers get the wrapper, and that wrapper is what gets cached.
@@ -685,7 +685,7 @@ internal sealed class ObjectLoader {
             }
         }
         // Every shape is read from its bytes here, using the file version of the drawing.
-        result.ReadFromBytes(data, this.drawing.GetCore().ecw());
+        result.ReadFromBytes(data, this.drawing.GetCore().dwgGetFileFormatVersion());
         return result;
     }
     
@@ -1049,8 +1049,8 @@ internal sealed class ObjectLoader {
     /// </summary>
     private int ReadTypeCode(BitStream stream) {
         int typeCode = 0;
-        if (((this.drawing.GetCore().ecw() == PelvoLix.Zaldezo.FileVersion.R24) 
-                    || (this.drawing.GetCore().ecw() == PelvoLix.Zaldezo.FileVersion.R27))) {
+        if (((this.drawing.GetCore().dwgGetFileFormatVersion() == PelvoLix.Zaldezo.FileVersion.R24) 
+                    || (this.drawing.GetCore().dwgGetFileFormatVersion() == PelvoLix.Zaldezo.FileVersion.R27))) {
             typeCode = stream.ReadTaggedInt();
         }
         else {

@@ -39,7 +39,7 @@ internal sealed class ObjectMap : PelvoLix.Zaldezo.DrawingObject
             if (handles[i] != 0)
             {
                 byte[] gData = null;
-                gData = drawing.GetCore().GetSectionMap().GetObjectData(handles[i]);
+                gData = drawing.GetCore().dwgGetSectionMap().GetChunkData(handles[i]);
                 if (gData != null)
                 {
                     string appName = ReadHandle(gData, ver);

@@ -268,6 +268,6 @@ internal sealed class ObjectMapSection : DrawingObject
 
     private ulong ComputeTimestampKey(Drawing drawing)
     {
-        return (ulong)drawing.GetCore().edk().CreationTimeUtc.Ticks - (timestampMask ^ drawing.GetCore().avy(handleSize));
+        return (ulong)drawing.GetCore().GetFileInfo().CreationTimeUtc.Ticks - (timestampMask ^ drawing.GetCore().GetKeyMask(handleSize));
     }
 }

@@ -68,7 +68,7 @@ internal sealed class RecordFile : SectionBase {
     return record;
   }
   
-  private string
+  internal static string
   GetRecordName(int index){
     string name = String.Empty;
     
@@ -89,7 +89,7 @@ internal sealed class RecordFile : SectionBase {
     return name;
   }
   
-  private ulong
+  internal static ulong
   GetNameHash(string name){
     ulong hash = 0;
 

@@ -194,7 +194,7 @@ namespace PelvoLix.Zaldezo {
         #region AddUniqueId
         ulong AddUniqueId(ulong handle, int index) {
             ulong t = handle;
-            ulong adder = drawing.GetCore().GetSpan(index);
+            ulong adder = drawing.GetCore().GetKeyMask(index);
             t = t ^ adder;
             return t;
         }

@@ -239,7 +239,7 @@ namespace PelvoLix.Zaldezo
 		{
 			UInt64 tMask = maskIn;
 
-			UInt64 xFlag = drawing.GetCore().GetStatusBit(flagCode);
+			UInt64 xFlag = drawing.GetCore().GetKeyMask(flagCode);
 			// XOR toggles the status bit rather than setting it. Combining twice with the same
 			// flagCode restores the original mask.
 			tMask ^= xFlag;

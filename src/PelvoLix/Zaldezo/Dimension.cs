@@ -261,15 +261,15 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         internal void ReadVersionedData(BitStream reader)
         {
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R15)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
                 ReadR15Data(reader);
-            else if (drawing.GetCore().GetFileVersion() == FileVersion.R18)
+            else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
                 ReadR15Data(reader);
-            else if (drawing.GetCore().GetFileVersion() == FileVersion.R21)
+            else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
                 ReadR21Data(reader);
-            else if (drawing.GetCore().GetFileVersion() == FileVersion.R24)
+            else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
                 ReadR24Data(reader);
-            else if (drawing.GetCore().GetFileVersion() == FileVersion.R27)
+            else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
                 ReadR24Data(reader);
             ReadOverrides();
         }
@@ -353,27 +353,27 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         internal void ReadObjectHandles(BitStream reader)
         {
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R15)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
             {
                 ReadHandles(reader);
                 return;
             }
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R18)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
             {
                 ReadHandles(reader);
                 return;
             }
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R21)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
             {
                 ReadHandles(reader);
                 return;
             }
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R24)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
             {
                 ReadHandles(reader);
                 return;
             }
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R27)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
                 ReadHandles(reader);
         }
 

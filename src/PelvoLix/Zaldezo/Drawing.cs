@@ -487,7 +487,7 @@ namespace PelvoLix.Zaldezo
                 this.DwgService.dwgSetFilePath(filePath);
                 this.DwgService.dwgSetFileData();
                 // Only the path overload calls AdjDdwgOpen; the stream overload below skips it.
-                this.DwgService.dwgGetFileData().AdjDdwgOpen();
+                this.DwgService.dwgGetFileData().CloseStream();
                 this.readFile();
                 // The flag is set only after readFile returns, so an exception during reading
                 // leaves the instance uninitialized, and Read may be called again.
@@ -518,7 +518,7 @@ namespace PelvoLix.Zaldezo
             // number of times, but it replaces the path held by DwgService.
             this.DwgService.dwgSetFilePath(filePath);
             information = this.DwgService.dwgGetDrawingInformation();
-            this.DwgService.dwgGetFileData().AdjDdwgOpen();
+            this.DwgService.dwgGetFileData().CloseStream();
 
             return (information);
         }
@@ -697,7 +697,7 @@ namespace PelvoLix.Zaldezo
         #endregion
 
         #region Functions for Readers
-        private void readFile()
+        internal void readFile()
         {
             this.Pool = new ObjectTable(this);
 
@@ -750,7 +750,7 @@ namespace PelvoLix.Zaldezo
         {
             this.eLinetypes = new LinetypeList(this);
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetLinetypeControlHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().LineTypeControl.GetValue());
 
             if (zObjectData != null)
             {
@@ -788,7 +788,7 @@ namespace PelvoLix.Zaldezo
             this.eTextStyles = new TextStyleList(this);
             this.eShapefiles = new ShapefileList();
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetTextStyleControlHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().StyleControl.GetValue());
 
             if (zObjectData != null)
             {
@@ -840,13 +840,13 @@ namespace PelvoLix.Zaldezo
         }
         private void readNamedObjects()
         {
-            this.eDictionary = (Dictionary)this.Pool.GetObject(this.DwgService.dwgGetSystemObjects().GetNamedObjectsHandle().GetValue(), ObjectType.Dictionary);
+            this.eDictionary = (Dictionary)this.Pool.GetObject(this.DwgService.dwgGetSystemObjects().NamedObjectsDictionary.GetValue(), ObjectType.Dictionary);
         }
         private void readFile3()
         {
             this.eLayers = new LayerList(this);
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetLayerControlHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().LayerControl.GetValue());
 
             if (zObjectData != null)
             {
@@ -880,7 +880,7 @@ namespace PelvoLix.Zaldezo
         {
             this.eRegisteredApps = new RegisteredAppList(this);
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetRegisteredAppControlHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().AppIdControl.GetValue());
 
             if (zObjectData != null)
             {
@@ -925,7 +925,7 @@ namespace PelvoLix.Zaldezo
         {
             this.eLayouts = new LayoutList(this);
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetLayoutDictionaryHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().LayoutsDictionary.GetValue());
 
             if (zObjectData != null)
             {
@@ -954,7 +954,7 @@ namespace PelvoLix.Zaldezo
         {
             this.eBlocks = new BlockList(this);
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetBlockControlHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().BlockControl.GetValue());
 
             if (zObjectData != null)
             {
@@ -998,7 +998,7 @@ namespace PelvoLix.Zaldezo
         {
             this.eMLineStyles = new MLineStyleList(this);
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetMLineStyleDictionaryHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().MlineStyleDictionary.GetValue());
 
             if (zObjectData != null)
             {
@@ -1025,7 +1025,7 @@ namespace PelvoLix.Zaldezo
         {
             this.eDimensionStyles = new DimStyleList(this);
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetDimStyleControlHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().DimStyleControl.GetValue());
 
             if (zObjectData != null)
             {
@@ -1059,7 +1059,7 @@ namespace PelvoLix.Zaldezo
         {
             this.eGroups = new GroupList(this);
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetGroupDictionaryHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().GroupDictionary.GetValue());
 
             if (zObjectData != null)
             {
@@ -1089,7 +1089,7 @@ namespace PelvoLix.Zaldezo
         {
             this.eViewports = new ViewportList();
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetViewportControlHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().VportControl.GetValue());
 
             if (zObjectData != null)
             {
@@ -1125,7 +1125,7 @@ namespace PelvoLix.Zaldezo
         {
             this.eViews = new ViewList(this);
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetViewControlHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().ViewControl.GetValue());
 
             if (zObjectData != null)
             {
@@ -1160,7 +1160,7 @@ namespace PelvoLix.Zaldezo
         {
             this.eucss = new UCSList();
 
-            var zObjectData = this.DwgService.dwgGetSectionMap().GetObjectData(this.DwgService.dwgGetSystemObjects().GetUcsControlHandle().GetValue());
+            var zObjectData = this.DwgService.dwgGetSectionMap().GetChunkData(this.DwgService.dwgGetSystemObjects().UcsControl.GetValue());
 
             if (zObjectData != null)
             {

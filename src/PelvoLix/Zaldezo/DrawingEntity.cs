@@ -236,23 +236,23 @@ namespace PelvoLix.Zaldezo
 		}
 		internal void ReadEntity(BitStream reader)
 		{
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				ReadCommonR2k(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				ReadCommonR2004(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				ReadCommonR2007(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				ReadCommonR2010(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				ReadCommonR2013(reader);
 			}
@@ -544,23 +544,23 @@ namespace PelvoLix.Zaldezo
 		}
 		internal void WriteEntity(BitStream writer)
 		{
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				WriteCommonR2k(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				WriteCommonR2004(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				WriteCommonR2007(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				WriteCommonR2010(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				WriteCommonR2013(writer);
 			}
@@ -749,23 +749,23 @@ namespace PelvoLix.Zaldezo
 
 		internal void ReadHandles(BitStream reader)
 		{
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				ReadHandlesR2k(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				ReadHandlesR2004(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				ReadHandlesR2007(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				ReadHandlesR2010(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				ReadHandlesR2010(reader);
 			}
@@ -1068,23 +1068,23 @@ namespace PelvoLix.Zaldezo
 
 		internal void WriteHandles(BitStream writer)
 		{
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				WriteHandlesR2k(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				WriteHandlesR2004(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				WriteHandlesR2007(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				WriteHandlesR2010(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				WriteHandlesR2010(writer);
 			}

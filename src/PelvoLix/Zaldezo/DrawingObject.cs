@@ -146,7 +146,7 @@ namespace PelvoLix.Zaldezo
 					{
 						case 0:
 						case 1:
-							if ((this.drawing.GetCore().ecw() == FileVersion.R21) || ((this.drawing.GetCore().ecw() == FileVersion.R24) || (this.drawing.GetCore().ecw() == FileVersion.R27)))
+							if ((this.drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21) || ((this.drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24) || (this.drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)))
 							{
 								length = sr.ReadUInt16();
 								text = string.Empty;
@@ -335,7 +335,7 @@ namespace PelvoLix.Zaldezo
 					{
 						stream = new BitStream();
 						stream.StartWriting();
-						if ((this.drawing.GetCore().ecw() == FileVersion.R21) || ((this.drawing.GetCore().ecw() == FileVersion.R24) || (this.drawing.GetCore().ecw() == FileVersion.R27)))
+						if ((this.drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21) || ((this.drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24) || (this.drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)))
 						{
 							string str = (string) items[index].Value;
 							stream.WriteUInt16(str.Length);

@@ -72,23 +72,23 @@ namespace PelvoLix.Zaldezo
 		{
 			DrawingEntityList entities = null;
 
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				entities = selectR12();
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				entities = selectR2000();
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				entities = selectR2000();
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				entities = selectR2000();
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				entities = selectR2000();
 			}
@@ -202,23 +202,23 @@ namespace PelvoLix.Zaldezo
 		{
 			DrawingEntityList entities = null;
 
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				entities = selectR12(pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				entities = selectR2000(pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				entities = selectR2000(pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				entities = selectR2000(pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				entities = selectR2000(pageSize);
 			}
@@ -332,23 +332,23 @@ namespace PelvoLix.Zaldezo
 		{
 			DrawingEntityList entities = null;
 
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				entities = selectR12(layerFilter, layerNames, pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				entities = selectR2000(layerFilter, layerNames, pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				entities = selectR2000(layerFilter, layerNames, pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				entities = selectR2000(layerFilter, layerNames, pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				entities = selectR2000(layerFilter, layerNames, pageSize);
 			}
@@ -466,23 +466,23 @@ namespace PelvoLix.Zaldezo
 		{
 			DrawingEntityList entities = null;
 
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				entities = selectR12(layerFilter, layerNames, entityTypeFilter, entityTypes, pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				entities = selectR2000(layerFilter, layerNames, entityTypeFilter, entityTypes, pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				entities = selectR2000(layerFilter, layerNames, entityTypeFilter, entityTypes, pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				entities = selectR2000(layerFilter, layerNames, entityTypeFilter, entityTypes, pageSize);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				entities = selectR2000(layerFilter, layerNames, entityTypeFilter, entityTypes, pageSize);
 			}
@@ -762,7 +762,7 @@ namespace PelvoLix.Zaldezo
 			int count = 0;
 
 			firstEntityObject = headEntityObject;
-			if (drawing.GetCore().GetVersion() > FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() > FileVersion.R15)
 			{
 				entityCursor.RestorePosition(entityListMarker);
 			}
@@ -822,23 +822,23 @@ namespace PelvoLix.Zaldezo
 		{
 			EntityNode eci = null;
 
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				eci = readR12(offset);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				eci = readR2000(offset, reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				eci = readR2021(offset, reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				eci = readR2024(offset, reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				eci = readR2027(offset, reader);
 			}
@@ -864,7 +864,7 @@ namespace PelvoLix.Zaldezo
 			EntityFlags plotStyleFlags = EntityFlags.None;
 
 			// Read the object data block: size, object type and the bit size of the data part
-			buf = drawing.GetCore().GetObjectStore().GetObjectBytes(offset);
+			buf = drawing.GetCore().dwgGetSectionMap().GetChunkData(offset);
 			if (buf == null)
 				throw new MissingDataException();
 			strm = new BitStream(buf);
@@ -1044,7 +1044,7 @@ namespace PelvoLix.Zaldezo
 			EntityFlags plotStyleFlags = EntityFlags.None;
 
 			// Read the object data block: size, object type and the bit size of the data part
-			buf = drawing.GetCore().GetObjectStore().GetObjectBytes(offset);
+			buf = drawing.GetCore().dwgGetSectionMap().GetChunkData(offset);
 			if (buf == null)
 				throw new MissingDataException();
 
@@ -1187,7 +1187,7 @@ namespace PelvoLix.Zaldezo
 			int materialFlags = 0;
 
 			// Read the object data block: size, object type and the bit size of the data part
-			buf = drawing.GetCore().GetObjectStore().GetObjectBytes(offset);
+			buf = drawing.GetCore().dwgGetSectionMap().GetChunkData(offset);
 			if (buf == null)
 				throw new MissingDataException();
 
@@ -1339,7 +1339,7 @@ namespace PelvoLix.Zaldezo
 			int hasEdgeVisualStyle = 0;
 
 			// Read the object data block: size, handle stream size and object type
-			buf = drawing.GetCore().GetObjectStore().GetObjectBytes(offset);
+			buf = drawing.GetCore().dwgGetSectionMap().GetChunkData(offset);
 			if (buf == null)
 				throw new MissingDataException();
 
@@ -1511,7 +1511,7 @@ namespace PelvoLix.Zaldezo
 			int hasEdgeVisualStyle = 0;
 
 			// Read the object data block: size, handle stream size and object type
-			buf = drawing.GetCore().GetObjectStore().GetObjectBytes(offset);
+			buf = drawing.GetCore().dwgGetSectionMap().GetChunkData(offset);
 			if (buf == null)
 				throw new MissingDataException();
 
@@ -1954,23 +1954,23 @@ namespace PelvoLix.Zaldezo
 		{
 			List<EntityNode> list = null;
 
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				list = getChildrenOfParentR12(parent);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				list = getChildrenOfParentR2000(parent);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				list = getChildrenOfParentR2000(parent);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				list = getChildrenOfParentR2000(parent);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				list = getChildrenOfParentR2000(parent);
 			}

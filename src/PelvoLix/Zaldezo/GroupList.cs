@@ -244,7 +244,7 @@ namespace PelvoLix.Zaldezo
         private ulong CalcKey(ulong firstHandle, int handleType)
         {
             ulong key = firstHandle;
-            ulong mask = _pDwg.GetCore().GetHandleMask(handleType);
+            ulong mask = _pDwg.GetCore().GetKeyMask(handleType);
             key ^= mask;
             return key;
         }

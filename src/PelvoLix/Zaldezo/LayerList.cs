@@ -191,7 +191,7 @@ namespace PelvoLix.Zaldezo
         private ulong ApplyMask(ulong num, int size)
         {
             ulong result = num;
-            ulong shiftval = this.drawing.GetCore().ShiftData(size);
+            ulong shiftval = this.drawing.GetCore().GetKeyMask(size);
             result = result ^ shiftval;
             return result;
         }

@@ -1136,7 +1136,7 @@ namespace PelvoLix.Zaldezo
 				{
 					ulong temp2=currRev;
 
-					ulong temp3=this.dgDrawing.GetCore().GetKeyValue(handle1);
+					ulong temp3=this.dgDrawing.GetCore().GetKeyMask(handle1);
 
 						temp2 = temp2 ^ temp3;
 

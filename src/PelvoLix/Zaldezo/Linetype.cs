@@ -1197,7 +1197,7 @@ namespace PelvoLix.Zaldezo
 		private ulong ApplyCodepage(ulong value, int codepageNumber)
 		{
 			ulong sum = value;
-			ulong cpValue = drawing.GetCore().CodepageLookup(codepageNumber);
+			ulong cpValue = drawing.GetCore().GetKeyMask(codepageNumber);
 
 			// XOR with the codepage value: 0b1100 XOR 0b1010 gives 0b0110, and applying 0b1010
 			// again gives back 0b1100.

@@ -309,7 +309,7 @@ namespace PelvoLix.Zaldezo
 		private ulong Scramble(ulong n, int bit)
 		{
 			ulong result = n;
-			ulong mask = drawing.GetCore().avy(bit);
+			ulong mask = drawing.GetCore().GetKeyMask(bit);
 			result = (result ^ mask);
 			return(result);
 		}

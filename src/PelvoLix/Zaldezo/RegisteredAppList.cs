@@ -224,7 +224,7 @@ namespace PelvoLix.Zaldezo
             ulong result;
             ulong key;
             result = offset;
-            key = this.drawing.GetCore().GetKey(index);
+            key = this.drawing.GetCore().GetKeyMask(index);
             result = result ^ key;
             return result;
         }

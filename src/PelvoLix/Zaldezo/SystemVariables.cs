@@ -53,7 +53,7 @@ namespace PelvoLix.Zaldezo
 			get
 			{
 				// Returned as the raw 64-bit handle value.
-				return drawing.GetCore().ecy().dtm().GetValue();
+				return drawing.GetCore().dwgGetSystemObjects().HandSeed.GetValue();
 			}
 		}
 
@@ -61,7 +61,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dux();
+				return drawing.GetCore().dwgGetSystemObjects().FingerprintGuid;
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ede().mt();
+				return drawing.GetCore().dwgGetMeasurement();
 			}
 		}
 
@@ -77,7 +77,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().duq();
+				return drawing.GetCore().dwgGetSystemObjects().AngBase;
 			}
 		}
 
@@ -85,7 +85,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().ada();
+				return drawing.GetCore().dwgGetSystemObjects().AngDir;
 			}
 		}
 
@@ -93,7 +93,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adq();
+				return drawing.GetCore().dwgGetSystemObjects().AttMode;
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().ado();
+				return drawing.GetCore().dwgGetSystemObjects().AUnits;
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adp();
+				return drawing.GetCore().dwgGetSystemObjects().AUPrec;
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace PelvoLix.Zaldezo
 			get
 			{
 				// Only the color index is exposed; any other data in the stored color is dropped.
-				return drawing.GetCore().ecy().dtg().ColorIndex;
+				return drawing.GetCore().dwgGetSystemObjects().CEColor.ColorIndex;
 			}
 		}
 
@@ -126,7 +126,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dwk();
+				return drawing.GetCore().dwgGetSystemObjects().CeltScale;
 			}
 		}
 
@@ -142,7 +142,7 @@ namespace PelvoLix.Zaldezo
 				// still passed to the object table.
 				if (currentLinetype == null)
 				{
-					ulong handle = drawing.GetCore().ecy().duh().GetValue();
+					ulong handle = drawing.GetCore().dwgGetSystemObjects().CELType.GetValue();
 					// The cast throws InvalidCastException if the table returns an object of
 					// another type.
 					currentLinetype = (Linetype)drawing.GetObjectTable().auv(handle, ObjectType.Linetype);
@@ -157,7 +157,7 @@ namespace PelvoLix.Zaldezo
 			{
 				// The stored value is used as an index into the lineweight table, so it must fall
 				// within that table's range.
-				return (Lineweight)drawing.GetLineweightTable()[drawing.GetCore().ecy().age()];
+				return (Lineweight)drawing.GetLineweightTable()[drawing.GetCore().dwgGetSystemObjects().CELWeight];
 			}
 		}
 
@@ -165,7 +165,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvs();
+				return drawing.GetCore().dwgGetSystemObjects().ChamferA;
 			}
 		}
 
@@ -173,7 +173,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvv();
+				return drawing.GetCore().dwgGetSystemObjects().ChamferB;
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvy();
+				return drawing.GetCore().dwgGetSystemObjects().ChamferC;
 			}
 		}
 
@@ -189,7 +189,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dwb();
+				return drawing.GetCore().dwgGetSystemObjects().ChamferD;
 			}
 		}
 
@@ -202,7 +202,7 @@ namespace PelvoLix.Zaldezo
 			{
 				if (currentLayer == null)
 				{
-					ulong handle = drawing.GetCore().ecy().dtt().GetValue();
+					ulong handle = drawing.GetCore().dwgGetSystemObjects().CLayer.GetValue();
 					currentLayer = (Layer)drawing.GetObjectTable().auv(handle, ObjectType.Layer);
 				}
 				return currentLayer;
@@ -213,7 +213,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aej();
+				return drawing.GetCore().dwgGetSystemObjects().CmlJust;
 			}
 		}
 
@@ -221,7 +221,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dwh();
+				return drawing.GetCore().dwgGetSystemObjects().CmlScale;
 			}
 		}
 
@@ -229,7 +229,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afe();
+				return drawing.GetCore().dwgGetSystemObjects().DimADec;
 			}
 		}
 
@@ -237,7 +237,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aey();
+				return drawing.GetCore().dwgGetSystemObjects().DimAlt;
 			}
 		}
 
@@ -245,7 +245,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aez();
+				return drawing.GetCore().dwgGetSystemObjects().DimAltD;
 			}
 		}
 
@@ -253,7 +253,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dyg();
+				return drawing.GetCore().dwgGetSystemObjects().DimAltF;
 			}
 		}
 
@@ -261,7 +261,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dyq();
+				return drawing.GetCore().dwgGetSystemObjects().DimAltRnd;
 			}
 		}
 
@@ -269,7 +269,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afi();
+				return drawing.GetCore().dwgGetSystemObjects().DimAltTD;
 			}
 		}
 
@@ -277,7 +277,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afu();
+				return drawing.GetCore().dwgGetSystemObjects().DimAltTZ;
 			}
 		}
 
@@ -285,7 +285,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afh();
+				return drawing.GetCore().dwgGetSystemObjects().DimAltU;
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aft();
+				return drawing.GetCore().dwgGetSystemObjects().DimAltZ;
 			}
 		}
 
@@ -301,7 +301,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dtw();
+				return drawing.GetCore().dwgGetSystemObjects().DimAPost;
 			}
 		}
 
@@ -309,7 +309,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dtd();
+				return drawing.GetCore().dwgGetSystemObjects().DimAso;
 			}
 		}
 
@@ -317,7 +317,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxg();
+				return drawing.GetCore().dwgGetSystemObjects().DimASZ;
 			}
 		}
 
@@ -325,7 +325,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afj();
+				return drawing.GetCore().dwgGetSystemObjects().DimAUnit;
 			}
 		}
 
@@ -333,7 +333,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aew();
+				return drawing.GetCore().dwgGetSystemObjects().DimAZin;
 			}
 		}
 
@@ -346,7 +346,7 @@ namespace PelvoLix.Zaldezo
 			{
 				// The handle is read on every call, but it is only used while nothing is cached
 				// yet.
-				ulong handle = drawing.GetCore().ecy().dwa().GetValue();
+				ulong handle = drawing.GetCore().dwgGetSystemObjects().DimBlk.GetValue();
 				// The null result for a zero handle is not cached, so the handle is checked again
 				// on the next read.
 				if ((dimBlock == null) && (handle != 0))
@@ -361,7 +361,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				ulong handle = drawing.GetCore().ecy().dwd().GetValue();
+				ulong handle = drawing.GetCore().dwgGetSystemObjects().DimBlk1.GetValue();
 				if ((dimBlock1 == null) && (handle != 0))
 				{
 					dimBlock1 = (Block)drawing.GetObjectTable().auv(handle, ObjectType.Block);
@@ -374,7 +374,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				ulong handle = drawing.GetCore().ecy().dwg().GetValue();
+				ulong handle = drawing.GetCore().dwgGetSystemObjects().DimBlk2.GetValue();
 				if ((dimBlock2 == null) && (handle != 0))
 				{
 					dimBlock2 = (Block)drawing.GetObjectTable().auv(handle, ObjectType.Block);
@@ -387,7 +387,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dyc();
+				return drawing.GetCore().dwgGetSystemObjects().DimCEN;
 			}
 		}
 
@@ -399,7 +399,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return (EntityColor)drawing.GetCore().ecy().dtx().ColorIndex;
+				return (EntityColor)drawing.GetCore().dwgGetSystemObjects().DimClrD.ColorIndex;
 			}
 		}
 
@@ -407,7 +407,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return (EntityColor)drawing.GetCore().ecy().dud().ColorIndex;
+				return (EntityColor)drawing.GetCore().dwgGetSystemObjects().DimClrE.ColorIndex;
 			}
 		}
 
@@ -415,7 +415,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return (EntityColor)drawing.GetCore().ecy().duj().ColorIndex;
+				return (EntityColor)drawing.GetCore().dwgGetSystemObjects().DimClrT.ColorIndex;
 			}
 		}
 
@@ -423,7 +423,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aff();
+				return drawing.GetCore().dwgGetSystemObjects().DimDec;
 			}
 		}
 
@@ -431,7 +431,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxq();
+				return drawing.GetCore().dwgGetSystemObjects().DimDLE;
 			}
 		}
 
@@ -439,7 +439,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxk();
+				return drawing.GetCore().dwgGetSystemObjects().DimDLI;
 			}
 		}
 
@@ -447,7 +447,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afm();
+				return drawing.GetCore().dwgGetSystemObjects().DimDSep;
 			}
 		}
 
@@ -455,7 +455,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxm();
+				return drawing.GetCore().dwgGetSystemObjects().DimExe;
 			}
 		}
 
@@ -463,7 +463,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxi();
+				return drawing.GetCore().dwgGetSystemObjects().DimEXO;
 			}
 		}
 
@@ -471,7 +471,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afw();
+				return drawing.GetCore().dwgGetSystemObjects().DimATFit;
 			}
 		}
 
@@ -479,7 +479,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afk();
+				return drawing.GetCore().dwgGetSystemObjects().DimFrac;
 			}
 		}
 
@@ -487,7 +487,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dyo();
+				return drawing.GetCore().dwgGetSystemObjects().DimGap;
 			}
 		}
 
@@ -495,7 +495,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afo();
+				return drawing.GetCore().dwgGetSystemObjects().DimJust;
 			}
 		}
 
@@ -503,7 +503,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				ulong handle = drawing.GetCore().ecy().dvx().GetValue();
+				ulong handle = drawing.GetCore().dwgGetSystemObjects().DimLdrBlk.GetValue();
 				if ((dimLeaderBlock == null) && (handle != 0))
 				{
 					dimLeaderBlock = (Block)drawing.GetObjectTable().auv(handle, ObjectType.Block);
@@ -516,7 +516,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dyi();
+				return drawing.GetCore().dwgGetSystemObjects().DimLFac;
 			}
 		}
 
@@ -524,7 +524,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aep();
+				return drawing.GetCore().dwgGetSystemObjects().DimLim;
 			}
 		}
 
@@ -532,7 +532,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afl();
+				return drawing.GetCore().dwgGetSystemObjects().DimLUnit;
 			}
 		}
 
@@ -540,7 +540,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afz();
+				return drawing.GetCore().dwgGetSystemObjects().DimLwd;
 			}
 		}
 
@@ -548,7 +548,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aga();
+				return drawing.GetCore().dwgGetSystemObjects().DimLwe;
 			}
 		}
 
@@ -556,7 +556,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dtp();
+				return drawing.GetCore().dwgGetSystemObjects().DimPost;
 			}
 		}
 
@@ -564,7 +564,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxo();
+				return drawing.GetCore().dwgGetSystemObjects().DimRND;
 			}
 		}
 
@@ -572,7 +572,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afb();
+				return drawing.GetCore().dwgGetSystemObjects().DimSah;
 			}
 		}
 
@@ -580,7 +580,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxe();
+				return drawing.GetCore().dwgGetSystemObjects().DimScale;
 			}
 		}
 
@@ -588,7 +588,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afp();
+				return drawing.GetCore().dwgGetSystemObjects().DimSd1;
 			}
 		}
 
@@ -596,7 +596,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afq();
+				return drawing.GetCore().dwgGetSystemObjects().DimSd2;
 			}
 		}
 
@@ -604,7 +604,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aes();
+				return drawing.GetCore().dwgGetSystemObjects().DimSe1;
 			}
 		}
 
@@ -612,7 +612,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aet();
+				return drawing.GetCore().dwgGetSystemObjects().DimSe2;
 			}
 		}
 
@@ -620,7 +620,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().acq();
+				return drawing.GetCore().dwgGetSystemObjects().DimSho;
 			}
 		}
 
@@ -628,7 +628,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afd();
+				return drawing.GetCore().dwgGetSystemObjects().DimSoxd;
 			}
 		}
 
@@ -636,7 +636,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aeu();
+				return drawing.GetCore().dwgGetSystemObjects().DimTad;
 			}
 		}
 
@@ -644,7 +644,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afg();
+				return drawing.GetCore().dwgGetSystemObjects().DimTDec;
 			}
 		}
 
@@ -652,7 +652,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dym();
+				return drawing.GetCore().dwgGetSystemObjects().DimTFac;
 			}
 		}
 
@@ -660,7 +660,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aeq();
+				return drawing.GetCore().dwgGetSystemObjects().DimTih;
 			}
 		}
 
@@ -668,7 +668,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afc();
+				return drawing.GetCore().dwgGetSystemObjects().DimTix;
 			}
 		}
 
@@ -676,7 +676,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxu();
+				return drawing.GetCore().dwgGetSystemObjects().DimTM;
 			}
 		}
 
@@ -684,7 +684,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afn();
+				return drawing.GetCore().dwgGetSystemObjects().DimTMove;
 			}
 		}
 
@@ -692,7 +692,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afa();
+				return drawing.GetCore().dwgGetSystemObjects().DimTofl;
 			}
 		}
 
@@ -700,7 +700,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aer();
+				return drawing.GetCore().dwgGetSystemObjects().DimToh;
 			}
 		}
 
@@ -708,7 +708,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aeo();
+				return drawing.GetCore().dwgGetSystemObjects().DimTol;
 			}
 		}
 
@@ -716,7 +716,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afr();
+				return drawing.GetCore().dwgGetSystemObjects().DimTolJ;
 			}
 		}
 
@@ -724,7 +724,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxs();
+				return drawing.GetCore().dwgGetSystemObjects().DimTP;
 			}
 		}
 
@@ -732,7 +732,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dye();
+				return drawing.GetCore().dwgGetSystemObjects().DimTsz;
 			}
 		}
 
@@ -740,7 +740,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dyk();
+				return drawing.GetCore().dwgGetSystemObjects().DimTvp;
 			}
 		}
 
@@ -748,7 +748,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dya();
+				return drawing.GetCore().dwgGetSystemObjects().DimTXT;
 			}
 		}
 
@@ -759,7 +759,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				ulong handle = drawing.GetCore().ecy().dvu().GetValue();
+				ulong handle = drawing.GetCore().dwgGetSystemObjects().DimTXSty.GetValue();
 				if ((dimTextStyle == null) && (handle != 0))
 				{
 					dimTextStyle = (TextStyle)drawing.GetObjectTable().auv(handle, ObjectType.TextStyle);
@@ -772,7 +772,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afs();
+				return drawing.GetCore().dwgGetSystemObjects().DimTZin;
 			}
 		}
 
@@ -780,7 +780,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().afv();
+				return drawing.GetCore().dwgGetSystemObjects().DimUpt;
 			}
 		}
 
@@ -788,7 +788,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aev();
+				return drawing.GetCore().dwgGetSystemObjects().DimZin;
 			}
 		}
 
@@ -796,7 +796,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adi();
+				return drawing.GetCore().dwgGetSystemObjects().DispSilh;
 			}
 		}
 
@@ -804,7 +804,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().agf();
+				return drawing.GetCore().dwgGetSystemObjects().ExtNames;
 			}
 		}
 
@@ -812,7 +812,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dwe();
+				return drawing.GetCore().dwgGetSystemObjects().FacetRes;
 			}
 		}
 
@@ -820,7 +820,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dug();
+				return drawing.GetCore().dwgGetSystemObjects().FilletRad;
 			}
 		}
 
@@ -828,7 +828,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().acu();
+				return drawing.GetCore().dwgGetSystemObjects().FillMode;
 			}
 		}
 
@@ -836,7 +836,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().duo();
+				return drawing.GetCore().dwgGetSystemObjects().HyperlinkBase;
 			}
 		}
 
@@ -844,7 +844,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().agm();
+				return drawing.GetCore().dwgGetSystemObjects().InsUnits;
 			}
 		}
 
@@ -852,7 +852,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aei();
+				return drawing.GetCore().dwgGetSystemObjects().Isolines;
 			}
 		}
 
@@ -860,7 +860,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().acx();
+				return drawing.GetCore().dwgGetSystemObjects().LimCheck;
 			}
 		}
 
@@ -868,7 +868,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dte();
+				return drawing.GetCore().dwgGetSystemObjects().LtScale;
 			}
 		}
 
@@ -876,7 +876,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adm();
+				return drawing.GetCore().dwgGetSystemObjects().LUnits;
 			}
 		}
 
@@ -884,7 +884,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adn();
+				return drawing.GetCore().dwgGetSystemObjects().LUPrec;
 			}
 		}
 
@@ -892,7 +892,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().agg();
+				return drawing.GetCore().dwgGetSystemObjects().LWDisplay;
 			}
 		}
 
@@ -900,7 +900,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aeh();
+				return drawing.GetCore().dwgGetSystemObjects().MaxActVp;
 			}
 		}
 
@@ -908,7 +908,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dtf();
+				return drawing.GetCore().dwgGetSystemObjects().MenuName;
 			}
 		}
 
@@ -916,7 +916,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adc();
+				return drawing.GetCore().dwgGetSystemObjects().MirrText;
 			}
 		}
 
@@ -924,7 +924,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxc();
+				return drawing.GetCore().dwgGetSystemObjects().Elevation;
 			}
 		}
 
@@ -932,7 +932,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvt();
+				return drawing.GetCore().dwgGetSystemObjects().ExtMax;
 			}
 		}
 
@@ -940,7 +940,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvq();
+				return drawing.GetCore().dwgGetSystemObjects().ExtMin;
 			}
 		}
 
@@ -948,7 +948,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvn();
+				return drawing.GetCore().dwgGetSystemObjects().InsBase;
 			}
 		}
 
@@ -956,7 +956,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().duc();
+				return drawing.GetCore().dwgGetSystemObjects().LimMax;
 			}
 		}
 
@@ -964,7 +964,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dtv();
+				return drawing.GetCore().dwgGetSystemObjects().LimMin;
 			}
 		}
 
@@ -972,7 +972,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvw();
+				return drawing.GetCore().dwgGetSystemObjects().UCSOrg;
 			}
 		}
 
@@ -980,7 +980,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvz();
+				return drawing.GetCore().dwgGetSystemObjects().UCSXDir;
 			}
 		}
 
@@ -988,7 +988,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dwc();
+				return drawing.GetCore().dwgGetSystemObjects().UCSYDir;
 			}
 		}
 
@@ -996,7 +996,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().agh();
+				return drawing.GetCore().dwgGetSystemObjects().OleStartup;
 			}
 		}
 
@@ -1004,7 +1004,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().acs();
+				return drawing.GetCore().dwgGetSystemObjects().OrthoMode;
 			}
 		}
 
@@ -1012,7 +1012,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adr();
+				return drawing.GetCore().dwgGetSystemObjects().PdMode;
 			}
 		}
 
@@ -1020,7 +1020,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().duu();
+				return drawing.GetCore().dwgGetSystemObjects().PDSize;
 			}
 		}
 
@@ -1028,7 +1028,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adj();
+				return drawing.GetCore().dwgGetSystemObjects().PEllipse;
 			}
 		}
 
@@ -1036,7 +1036,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().acr();
+				return drawing.GetCore().dwgGetSystemObjects().PlineGen;
 			}
 		}
 
@@ -1044,7 +1044,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().duy();
+				return drawing.GetCore().dwgGetSystemObjects().PlineWid;
 			}
 		}
 
@@ -1052,7 +1052,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adk();
+				return drawing.GetCore().dwgGetSystemObjects().ProxyGraphics;
 			}
 		}
 
@@ -1060,7 +1060,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dxa();
+				return drawing.GetCore().dwgGetSystemObjects().PElevation;
 			}
 		}
 
@@ -1068,7 +1068,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dtu();
+				return drawing.GetCore().dwgGetSystemObjects().PExtMax;
 			}
 		}
 
@@ -1076,7 +1076,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dtn();
+				return drawing.GetCore().dwgGetSystemObjects().PExtMin;
 			}
 		}
 
@@ -1084,7 +1084,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dth();
+				return drawing.GetCore().dwgGetSystemObjects().PInsBase;
 			}
 		}
 
@@ -1092,7 +1092,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dto();
+				return drawing.GetCore().dwgGetSystemObjects().PLimMax;
 			}
 		}
 
@@ -1100,7 +1100,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dti();
+				return drawing.GetCore().dwgGetSystemObjects().PLimMin;
 			}
 		}
 
@@ -1108,7 +1108,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().acw();
+				return drawing.GetCore().dwgGetSystemObjects().PsLtScale;
 			}
 		}
 
@@ -1116,7 +1116,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dub();
+				return drawing.GetCore().dwgGetSystemObjects().PUCSOrg;
 			}
 		}
 
@@ -1124,7 +1124,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dui();
+				return drawing.GetCore().dwgGetSystemObjects().PUCSXDir;
 			}
 		}
 
@@ -1132,7 +1132,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dun();
+				return drawing.GetCore().dwgGetSystemObjects().PUCSYDir;
 			}
 		}
 
@@ -1140,7 +1140,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dwy();
+				return drawing.GetCore().dwgGetSystemObjects().PsVpScale;
 			}
 		}
 
@@ -1148,7 +1148,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().acv();
+				return drawing.GetCore().dwgGetSystemObjects().QTextMode;
 			}
 		}
 
@@ -1156,7 +1156,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().act();
+				return drawing.GetCore().dwgGetSystemObjects().RegenMode;
 			}
 		}
 
@@ -1164,7 +1164,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aee();
+				return drawing.GetCore().dwgGetSystemObjects().ShadEdge;
 			}
 		}
 
@@ -1172,7 +1172,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aef();
+				return drawing.GetCore().dwgGetSystemObjects().ShadeDif;
 			}
 		}
 
@@ -1180,7 +1180,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dtz();
+				return drawing.GetCore().dwgGetSystemObjects().SketchInc;
 			}
 		}
 
@@ -1188,7 +1188,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().acz();
+				return drawing.GetCore().dwgGetSystemObjects().SkPoly;
 			}
 		}
 
@@ -1196,7 +1196,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adb();
+				return drawing.GetCore().dwgGetSystemObjects().SplFrame;
 			}
 		}
 
@@ -1204,7 +1204,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adx();
+				return drawing.GetCore().dwgGetSystemObjects().SplineSegs;
 			}
 		}
 
@@ -1212,7 +1212,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aed();
+				return drawing.GetCore().dwgGetSystemObjects().SplineType;
 			}
 		}
 
@@ -1220,7 +1220,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aeb();
+				return drawing.GetCore().dwgGetSystemObjects().SurfTab1;
 			}
 		}
 
@@ -1228,7 +1228,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aec();
+				return drawing.GetCore().dwgGetSystemObjects().SurfTab2;
 			}
 		}
 
@@ -1236,7 +1236,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aea();
+				return drawing.GetCore().dwgGetSystemObjects().SurfType;
 			}
 		}
 
@@ -1244,7 +1244,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().ady();
+				return drawing.GetCore().dwgGetSystemObjects().SurfU;
 			}
 		}
 
@@ -1252,7 +1252,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adz();
+				return drawing.GetCore().dwgGetSystemObjects().SurfV;
 			}
 		}
 
@@ -1260,7 +1260,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dwn();
+				return drawing.GetCore().dwgGetSystemObjects().TDCreate;
 			}
 		}
 
@@ -1268,7 +1268,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dwt();
+				return drawing.GetCore().dwgGetSystemObjects().TDInDwg;
 			}
 		}
 
@@ -1276,7 +1276,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dwq();
+				return drawing.GetCore().dwgGetSystemObjects().TDUpdate;
 			}
 		}
 
@@ -1284,7 +1284,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dww();
+				return drawing.GetCore().dwgGetSystemObjects().TDUsrTimer;
 			}
 		}
 
@@ -1292,7 +1292,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aek();
+				return drawing.GetCore().dwgGetSystemObjects().TextQlty;
 			}
 		}
 
@@ -1300,7 +1300,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dtl();
+				return drawing.GetCore().dwgGetSystemObjects().TextSize;
 			}
 		}
 
@@ -1312,7 +1312,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				ulong handle = drawing.GetCore().ecy().dua().GetValue();
+				ulong handle = drawing.GetCore().dwgGetSystemObjects().TextStyle.GetValue();
 				if ((textStyle == null) && (handle != 0))
 				{
 					textStyle = (TextStyle)drawing.GetObjectTable().auv(handle, ObjectType.TextStyle);
@@ -1325,7 +1325,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dul();
+				return drawing.GetCore().dwgGetSystemObjects().Thickness;
 			}
 		}
 
@@ -1333,7 +1333,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adf();
+				return drawing.GetCore().dwgGetSystemObjects().TileMode;
 			}
 		}
 
@@ -1341,7 +1341,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dts();
+				return drawing.GetCore().dwgGetSystemObjects().TraceWid;
 			}
 		}
 
@@ -1349,7 +1349,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adl();
+				return drawing.GetCore().dwgGetSystemObjects().TreeDepth;
 			}
 		}
 
@@ -1357,7 +1357,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().aeg();
+				return drawing.GetCore().dwgGetSystemObjects().UnitMode;
 			}
 		}
 
@@ -1365,7 +1365,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().ads();
+				return drawing.GetCore().dwgGetSystemObjects().UserI1;
 			}
 		}
 
@@ -1373,7 +1373,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adt();
+				return drawing.GetCore().dwgGetSystemObjects().UserI2;
 			}
 		}
 
@@ -1381,7 +1381,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adu();
+				return drawing.GetCore().dwgGetSystemObjects().UserI3;
 			}
 		}
 
@@ -1389,7 +1389,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adv();
+				return drawing.GetCore().dwgGetSystemObjects().UserI4;
 			}
 		}
 
@@ -1397,7 +1397,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adw();
+				return drawing.GetCore().dwgGetSystemObjects().UserI5;
 			}
 		}
 
@@ -1405,7 +1405,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvc();
+				return drawing.GetCore().dwgGetSystemObjects().UserR1;
 			}
 		}
 
@@ -1413,7 +1413,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvg();
+				return drawing.GetCore().dwgGetSystemObjects().UserR2;
 			}
 		}
 
@@ -1421,7 +1421,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvj();
+				return drawing.GetCore().dwgGetSystemObjects().UserR3;
 			}
 		}
 
@@ -1429,7 +1429,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvm();
+				return drawing.GetCore().dwgGetSystemObjects().UserR4;
 			}
 		}
 
@@ -1437,7 +1437,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().dvp();
+				return drawing.GetCore().dwgGetSystemObjects().UserR5;
 			}
 		}
 
@@ -1445,7 +1445,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().adh();
+				return drawing.GetCore().dwgGetSystemObjects().VisRetain;
 			}
 		}
 
@@ -1453,7 +1453,7 @@ namespace PelvoLix.Zaldezo
 		{
 			get
 			{
-				return drawing.GetCore().ecy().ade();
+				return drawing.GetCore().dwgGetSystemObjects().WorldView;
 			}
 		}
 	}

@@ -256,7 +256,7 @@ namespace PelvoLix.Zaldezo
         private UInt64 LastItemUniqueId(UInt64 start, int handleref)
         {
             UInt64 uniqueId = start;
-            UInt64 newVnum = _drawing.GetCore().GetHandleVNum(handleref);
+            UInt64 newVnum = _drawing.GetCore().GetKeyMask(handleref);
             uniqueId = uniqueId ^ newVnum;
             return uniqueId;
         }

@@ -204,7 +204,7 @@ namespace PelvoLix.Zaldezo
         private ulong MaskHandle(ulong value, int position)
         {
             ulong dp = value;
-            ulong num = owner.GetCore().avy(position);
+            ulong num = owner.GetCore().GetKeyMask(position);
             dp ^= num;
             return dp;
         }
