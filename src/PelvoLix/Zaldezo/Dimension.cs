@@ -91,7 +91,7 @@ namespace PelvoLix.Zaldezo
                     if (_HandleDimStyle == 0)
                         _DimStyle = drawing.DimStyles[0];
                     else
-                        _DimStyle = (DimStyle)drawing.GetObjectTable().GetObjectByHandle(_HandleDimStyle, ObjectType.DimStyle);
+                        _DimStyle = (DimStyle)drawing.GetObjectTable().GetObjectOfType(_HandleDimStyle, ObjectType.DimStyle);
                 }
                 return _DimStyle;
             }
@@ -108,7 +108,7 @@ namespace PelvoLix.Zaldezo
             get
             {
                 if (_AnonymousBlock == null)
-                    _AnonymousBlock = (Block)drawing.GetObjectTable().GetObjectByHandle(_HandleAnonBlock, ObjectType.Block);
+                    _AnonymousBlock = (Block)drawing.GetObjectTable().GetObjectOfType(_HandleAnonBlock, ObjectType.Block);
                 return _AnonymousBlock;
             }
         }
@@ -261,15 +261,15 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         internal void ReadVersionedData(BitStream reader)
         {
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R15)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
                 ReadR15Data(reader);
-            else if (drawing.GetCore().GetFileVersion() == FileVersion.R18)
+            else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
                 ReadR15Data(reader);
-            else if (drawing.GetCore().GetFileVersion() == FileVersion.R21)
+            else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
                 ReadR21Data(reader);
-            else if (drawing.GetCore().GetFileVersion() == FileVersion.R24)
+            else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
                 ReadR24Data(reader);
-            else if (drawing.GetCore().GetFileVersion() == FileVersion.R27)
+            else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
                 ReadR24Data(reader);
             ReadOverrides();
         }
@@ -353,27 +353,27 @@ namespace PelvoLix.Zaldezo
         /// </summary>
         internal void ReadObjectHandles(BitStream reader)
         {
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R15)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
             {
                 ReadHandles(reader);
                 return;
             }
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R18)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
             {
                 ReadHandles(reader);
                 return;
             }
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R21)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
             {
                 ReadHandles(reader);
                 return;
             }
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R24)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
             {
                 ReadHandles(reader);
                 return;
             }
-            if (drawing.GetCore().GetFileVersion() == FileVersion.R27)
+            if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
                 ReadHandles(reader);
         }
 
@@ -558,31 +558,31 @@ namespace PelvoLix.Zaldezo
                 case 340:
                     handle = (ulong)objValue;
                     if (handle != 0)
-                        obj = (TextStyle)drawing.GetObjectTable().GetObjectByHandle(handle, ObjectType.TextStyle);
+                        obj = (TextStyle)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.TextStyle);
                     isObject = true;
                     break;
                 case 341:
                     handle = (ulong)objValue;
                     if (handle != 0)
-                        obj = (Block)drawing.GetObjectTable().GetObjectByHandle(handle, ObjectType.Block);
+                        obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     isObject = true;
                     break;
                 case 342:
                     handle = (ulong)objValue;
                     if (handle != 0)
-                        obj = (Block)drawing.GetObjectTable().GetObjectByHandle(handle, ObjectType.Block);
+                        obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     isObject = true;
                     break;
                 case 343:
                     handle = (ulong)objValue;
                     if (handle != 0)
-                        obj = (Block)drawing.GetObjectTable().GetObjectByHandle(handle, ObjectType.Block);
+                        obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     isObject = true;
                     break;
                 case 344:
                     handle = (ulong)objValue;
                     if (handle != 0)
-                        obj = (Block)drawing.GetObjectTable().GetObjectByHandle(handle, ObjectType.Block);
+                        obj = (Block)drawing.GetObjectTable().GetObjectOfType(handle, ObjectType.Block);
                     isObject = true;
                     break;
                 default:

@@ -76,7 +76,7 @@ namespace PelvoLix.Zaldezo
 				// by ReadFromBytes.
 				if(this.dbBlock==null)
 				{
-                    this.dbBlock = (Block)this.drawing.GetObjectTable().LookupItem(this.ulBlockUniqueId, ObjectType.Block);
+                    this.dbBlock = (Block)this.drawing.GetObjectTable().GetObjectOfType(this.ulBlockUniqueId, ObjectType.Block);
 				}
 
 				return this.dbBlock;
@@ -1136,7 +1136,7 @@ namespace PelvoLix.Zaldezo
 				{
 					ulong temp2=currRev;
 
-					ulong temp3=this.dgDrawing.GetCore().GetKeyValue(handle1);
+					ulong temp3=this.dgDrawing.GetCore().GetKeyMask(handle1);
 
 						temp2 = temp2 ^ temp3;
 
