@@ -128,7 +128,7 @@ namespace PelvoLix.Zaldezo
 			{
 				if (this.layer == null)
 				{
-					this.layer = (Layer)this.drawing.GetObjectTable().Item(this.layerHandle, ObjectType.Layer);
+					this.layer = (Layer)this.drawing.GetObjectTable().GetObjectOfType(this.layerHandle, ObjectType.Layer);
 				}
 				return this.layer;
 			}
@@ -156,7 +156,7 @@ namespace PelvoLix.Zaldezo
 					}
 					else
 					{
-						this.linetype = (Linetype)this.drawing.GetObjectTable().Item(this.linetypeHandle, ObjectType.Linetype);
+						this.linetype = (Linetype)this.drawing.GetObjectTable().GetObjectOfType(this.linetypeHandle, ObjectType.Linetype);
 					}
 				}
 				return this.linetype;
@@ -236,23 +236,23 @@ namespace PelvoLix.Zaldezo
 		}
 		internal void ReadEntity(BitStream reader)
 		{
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				ReadCommonR2k(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				ReadCommonR2004(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				ReadCommonR2007(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				ReadCommonR2010(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				ReadCommonR2013(reader);
 			}
@@ -544,23 +544,23 @@ namespace PelvoLix.Zaldezo
 		}
 		internal void WriteEntity(BitStream writer)
 		{
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				WriteCommonR2k(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				WriteCommonR2004(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				WriteCommonR2007(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				WriteCommonR2010(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				WriteCommonR2013(writer);
 			}
@@ -749,23 +749,23 @@ namespace PelvoLix.Zaldezo
 
 		internal void ReadHandles(BitStream reader)
 		{
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				ReadHandlesR2k(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				ReadHandlesR2004(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				ReadHandlesR2007(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				ReadHandlesR2010(reader);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				ReadHandlesR2010(reader);
 			}
@@ -853,7 +853,7 @@ namespace PelvoLix.Zaldezo
 				objhan.ReadValue(reader);
 				this.linetypeHandle = objhan.GetValue();
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				objhan.ReadValue(reader);
 				this.plotStyleHandle = objhan.GetValue();
@@ -897,7 +897,7 @@ namespace PelvoLix.Zaldezo
 			{
 				objhan.ReadValue(reader);
 				this.colorBookHandle = objhan.GetValue();
-				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().Item(this.colorBookHandle, ObjectType.DbColor, false);
+				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().GetObjectOfTypeCached(this.colorBookHandle, ObjectType.DbColor, false);
 				this.color = colorObject.GetColor();
 			}
 			objhan.ReadValue(reader);
@@ -907,7 +907,7 @@ namespace PelvoLix.Zaldezo
 				objhan.ReadValue(reader);
 				this.linetypeHandle = objhan.GetValue();
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				string d = string.Empty;
 				objhan.ReadValue(reader);
@@ -951,7 +951,7 @@ namespace PelvoLix.Zaldezo
 			{
 				objhan.ReadValue(reader);
 				this.colorBookHandle = objhan.GetValue();
-				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().Item(this.colorBookHandle, ObjectType.DbColor, false);
+				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().GetObjectOfTypeCached(this.colorBookHandle, ObjectType.DbColor, false);
 				this.color = colorObject.GetColor();
 			}
 			objhan.ReadValue(reader);
@@ -967,7 +967,7 @@ namespace PelvoLix.Zaldezo
 				this.materialHandle = objhan.GetValue();
 
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				string d = string.Empty;
 				objhan.ReadValue(reader);
@@ -1011,7 +1011,7 @@ namespace PelvoLix.Zaldezo
 			{
 				objhan.ReadValue(reader);
 				this.colorBookHandle = objhan.GetValue();
-				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().Item(this.colorBookHandle, ObjectType.DbColor, false);
+				ColorDrawingObject colorObject = (ColorDrawingObject) this.drawing.GetObjectTable().GetObjectOfTypeCached(this.colorBookHandle, ObjectType.DbColor, false);
 				this.color = colorObject.GetColor();
 			}
 			objhan.ReadValue(reader);
@@ -1027,7 +1027,7 @@ namespace PelvoLix.Zaldezo
 				this.materialHandle = objhan.GetValue();
 
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				string d = string.Empty;
 				objhan.ReadValue(reader);
@@ -1068,23 +1068,23 @@ namespace PelvoLix.Zaldezo
 
 		internal void WriteHandles(BitStream writer)
 		{
-			if (drawing.GetCore().GetVersion() == FileVersion.R15)
+			if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R15)
 			{
 				WriteHandlesR2k(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R18)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R18)
 			{
 				WriteHandlesR2004(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R21)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R21)
 			{
 				WriteHandlesR2007(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R24)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R24)
 			{
 				WriteHandlesR2010(writer);
 			}
-			else if (drawing.GetCore().GetVersion() == FileVersion.R27)
+			else if (drawing.GetCore().dwgGetFileFormatVersion() == FileVersion.R27)
 			{
 				WriteHandlesR2010(writer);
 			}
@@ -1122,7 +1122,7 @@ namespace PelvoLix.Zaldezo
 				objhan.WriteValue(writer);
 			}
 
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				objhan.SetWidth(5);
 				objhan.SetValue(this.plotStyleHandle);
@@ -1163,7 +1163,7 @@ namespace PelvoLix.Zaldezo
 				objhan.SetValue(this.linetypeHandle);
 				objhan.WriteValue(writer);
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				objhan.SetWidth(5);
 				objhan.SetValue(this.plotStyleHandle);
@@ -1209,7 +1209,7 @@ namespace PelvoLix.Zaldezo
 				objhan.SetValue(this.materialHandle);
 				objhan.WriteValue(writer);
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				objhan.SetWidth(5);
 				objhan.SetValue(this.plotStyleHandle);
@@ -1255,7 +1255,7 @@ namespace PelvoLix.Zaldezo
 				objhan.SetValue(this.materialHandle);
 				objhan.WriteValue(writer);
 			}
-			if (this.plotStyleFlags == EntityFlags.DependentObject)
+			if (this.plotStyleFlags == EntityFlags.HandlePresent)
 			{
 				objhan.SetWidth(5);
 				objhan.SetValue(this.plotStyleHandle);
@@ -1422,7 +1422,7 @@ namespace PelvoLix.Zaldezo
 			}
 			else if ((data & 0xff000000) == 0x00000000)
 			{
-				transparency.SetValue();
+				transparency.SetByLayer();
 			}
 			else
 				transparency.SetValue(0xff);
