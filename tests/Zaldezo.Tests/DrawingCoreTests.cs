@@ -115,7 +115,7 @@ namespace PelvoLix.Zaldezo.Tests
                 byte[] section = new byte[16 + 4 + bytes.Length + 2];
                 BitConverter.GetBytes(bytes.Length).CopyTo(section, 16);
                 bytes.CopyTo(section, 20);
-                int crc = new Crc16Calculator(section, 16L, bytes.Length + 4, 0xC0C1).aya();
+                int crc = new Crc16Calculator(section, 16L, bytes.Length + 4, 0xC0C1).ComputeSum();
                 BitConverter.GetBytes((ushort)crc).CopyTo(section, 20 + bytes.Length);
                 return section;
             }

@@ -248,7 +248,7 @@ namespace PelvoLix.Zaldezo
 				// The style is looked up lazily and cached; if the lookup yields null, it is tried
 				// again on every access.
 				if (m_sty == null)
-					m_sty = (PelvoLix.Zaldezo.TextStyle) drawing.GetObjectTable ().GetObject (m_xws, ObjectType.TextStyle);
+					m_sty = (PelvoLix.Zaldezo.TextStyle) drawing.GetObjectTable ().GetObjectOfType (m_xws, ObjectType.TextStyle);
 
 				return m_sty;
 			}
