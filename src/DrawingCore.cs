@@ -132,10 +132,18 @@ internal sealed class DrawingCore
                 {
                         return;
                 }
-                systemObjects = new DrawingDocument(ReadSection(HeaderRecord), version, maintenanceVersion, checkLevel);
-                classes = new Classes(ReadSection(ClassesRecord), version, maintenanceVersion, checkLevel);
-                ReadObjects(ReadSection(HandlesRecord));
+                ReadSections(ReadSection(HeaderRecord), ReadSection(ClassesRecord), ReadSection(HandlesRecord));
                 ReadMeasurement(ReadSection(TemplateRecord));
+        }
+
+        /// <summary>
+        /// Parses the header-variables, classes and object-map sections of the open file.
+        /// </summary>
+        internal void ReadSections(byte[] header, byte[] classBytes, byte[] handles)
+        {
+                systemObjects = new DrawingDocument(header, version, maintenanceVersion, checkLevel);
+                classes = new Classes(classBytes, version, maintenanceVersion, checkLevel);
+                ReadObjects(handles);
         }
 
         /// <summary>
