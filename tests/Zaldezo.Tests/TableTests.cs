@@ -56,5 +56,78 @@ namespace PelvoLix.Zaldezo.Tests
             // The control's names by handle, which extended data looks its app names up in.
             Assert.Equal("ZETA", drawing.GetHandleName(0x11));
         }
+
+        /// <summary>
+        /// A layer (type 51) as Layer.LayerR15 reads it. No extended data: with it, the transparency
+        /// lookup goes through StringLookup.
+        /// </summary>
+        static byte[] Layer(ulong handle, string name, int flags, int color)
+        {
+            return TestDrawing.Object(51, handle, s =>
+            {
+                s.WriteSmallTagged(0);                  // reactors
+                s.WriteLengthPrefixedString(name);
+                s.WriteOneBit(0);                       // 64-flag
+                s.WriteCompactSmallInt(0);              // xref index + 1
+                s.WriteOneBit(0);                       // xdep
+                s.WriteCompactSmallInt(flags);
+                s.WriteCompactSmallInt(color);
+                TestDrawing.Handle(s, 2, 4);            // owner
+                TestDrawing.Handle(s, 0, 3);            // extension dictionary
+                TestDrawing.Handle(s, 0, 5);            // xref block
+                TestDrawing.Handle(s, 0, 5);            // plot style
+                TestDrawing.Handle(s, 0x15, 5);         // linetype
+            });
+        }
+
+        [Fact]
+        public void LayersCarryTheirFlagsColorAndLineweight()
+        {
+            // Flag bits as Layer reads them: 1 frozen, 2 off, 4 frozen in new viewports, 8 locked,
+            // 16 plottable, bits 5-9 the lineweight index (5 gives the table's 0.18 mm).
+            Drawing drawing = Read(new TestDrawing.Header { LayerControl = 0x02 }, new Dictionary<ulong, byte[]>
+            {
+                { 0x02, TestDrawing.Control(50, 0x02, 0x10, 0, 0x0F) },
+                { 0x0F, Layer(0x0F, "0", 2 | 4 | 16, 7) },
+                { 0x10, Layer(0x10, "Walls", 1 | 8 | (5 << 5), 3) },
+            });
+
+            Assert.Equal(2, drawing.Layers.Count);
+            Layer zero = drawing.Layers[0];
+            Assert.Equal("0", zero.Name);
+            Assert.Equal(0x0FUL, zero.UniqueId);
+            Assert.False(zero.IsLayerOn);
+            Assert.True(zero.IsFrozenDefault);
+            Assert.True(zero.IsPlottable);
+            Assert.False(zero.IsFrozen);
+            Assert.Equal(7, zero.Color.ColorIndex);
+            Layer walls = drawing.Layers[1];
+            Assert.Equal("Walls", walls.Name);
+            Assert.True(walls.IsFrozen);
+            Assert.True(walls.IsLocked);
+            Assert.True(walls.IsLayerOn);
+            Assert.False(walls.IsPlottable);
+            Assert.Equal(3, walls.Color.ColorIndex);
+            Assert.Equal(Lineweight.mm018, walls.Lineweight);
+        }
+
+        [Fact]
+        public void NamedObjectsKeepNamedEntriesAndLoadThemByHandle()
+        {
+            // An entry with a zero handle is left out of the keys.
+            Drawing drawing = Read(new TestDrawing.Header(), new Dictionary<ulong, byte[]>
+            {
+                { NamedObjects, TestDrawing.Dictionary(NamedObjects, ("GROUPS", 0x0D), ("EMPTY", 0), ("STYLES", 0x0E)) },
+                { 0x0D, TestDrawing.Dictionary(0x0D) },
+                { 0x0E, TestDrawing.Dictionary(0x0E, ("STANDARD", 0x18)) },
+            });
+
+            Assert.Equal(NamedObjects, drawing.NamedObjects.UniqueId);
+            Assert.Equal(new[] { "GROUPS", "STYLES" }, drawing.NamedObjects.Keys);
+            Dictionary styles = (Dictionary)drawing.NamedObjects["STYLES"];
+            Assert.Equal(0x0EUL, styles.UniqueId);
+            Assert.Equal(new[] { "STANDARD" }, styles.Keys);
+            Assert.Same(styles, drawing.GetObjectTable().GetObject(0x0E));
+        }
     }
 }
