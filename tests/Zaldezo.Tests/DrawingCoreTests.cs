@@ -12,7 +12,7 @@ namespace PelvoLix.Zaldezo.Tests
         /// Small DWG files built in code. The headers carry no section records, so the readers stay
         /// off RecordFile's section naming, which goes through StringLookup.
         /// </summary>
-        static class TestFiles
+        internal static class TestFiles
         {
             internal static string Write(byte[] bytes)
             {

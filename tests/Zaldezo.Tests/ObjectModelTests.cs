@@ -264,5 +264,79 @@ namespace PelvoLix.Zaldezo.Tests
         }
 
         #endregion
+
+        #region transparency
+
+        /// <summary>
+        /// The common entity data of an R18 entity up to the lineweight: handle, no extended data,
+        /// no preview, no extension dictionary, colour index 1 (with the 0x2000 flag and the BL
+        /// transparency when one is given), then linetype scale, flags, plot style, visibility,
+        /// lineweight.
+        /// </summary>
+        static byte[] R18EntityCommonData(int? transparency)
+        {
+            BitStream writer = new BitStream();
+            writer.StartWriting();
+            CompactInteger handle = new CompactInteger();
+            handle.SetValue(0x51);
+            handle.WriteValue(writer);
+            writer.WriteCompactSmallInt(0);
+            writer.WriteOneBit(0);
+            writer.WriteTwoBits(0);
+            writer.WriteSmallTagged(0);
+            writer.WriteOneBit(1);
+            writer.WriteCompactSmallInt(transparency.HasValue ? 0x2000 | 1 : 1);
+            if (transparency.HasValue)
+            {
+                writer.WriteSmallTagged(transparency.Value);
+            }
+            writer.WriteDoubleTagged(1.0);
+            writer.WriteTwoBits(0);
+            // Plot style 3 (by handle): by layer and by block name the plot style through
+            // StringLookup, so the test stays on the handle case.
+            writer.WriteTwoBits(3);
+            writer.WriteCompactSmallInt(0);
+            writer.WriteByte(0x1D);
+            return writer.FinishWriting();
+        }
+
+        [Fact]
+        public void EntityTransparencyIsByLayerByBlockOrAnAlphaValue()
+        {
+            // The entity reader picks the layout by the drawing's version, so the drawing first
+            // reads the header of a small R18 file.
+            Drawing drawing = new Drawing();
+            drawing.GetCore().SetIntegrityCheckLevel(IntegrityCheckLevel.None);
+            string path = DrawingCoreTests.TestFiles.Write(DrawingCoreTests.TestFiles.R18());
+            drawing.GetCore().dwgSetFilePath(path);
+            drawing.GetCore().dwgGetDrawingInformation();
+            drawing.GetCore().dwgGetFileData().CloseStream();
+            System.IO.File.Delete(path);
+
+            // Top byte 2: alpha in the low byte; 1: by block; no transparency flag: by layer.
+            // Writing the entity back gives the same bytes.
+            byte[] byValue = R18EntityCommonData(0x020000B3);
+            byte[] byBlock = R18EntityCommonData(0x01000000);
+            byte[] byLayer = R18EntityCommonData(null);
+            Point[] points = new Point[3];
+            byte[][] inputs = { byValue, byBlock, byLayer };
+            for (int i = 0; i < 3; i++)
+            {
+                points[i] = new Point(drawing);
+                points[i].ReadEntity(new BitStream(inputs[i]));
+                BitStream writer = new BitStream();
+                writer.StartWriting();
+                points[i].WriteEntity(writer);
+                Assert.Equal(inputs[i], writer.FinishWriting());
+            }
+
+            Assert.True(points[0].Transparency.IsByValue);
+            Assert.Equal(0xB3, points[0].Transparency.Value);
+            Assert.True(points[1].Transparency.IsByBlock);
+            Assert.True(points[2].Transparency.IsByLayer);
+            Assert.Equal(1, points[2].Color.ColorIndex);
+        }
+
+        #endregion
     }
 }
