@@ -356,5 +356,56 @@ namespace PelvoLix.Zaldezo.Tests
             File.Delete(path);
             return drawing;
         }
+
+        /// <summary>
+        /// An R15 object record for readers that seek to the handle stream: the data stream (type,
+        /// RL, handle, extended data, the object's own data) is padded to a byte, the RL holds its
+        /// length in bits counted from the type code, and the handle stream follows. Extended data,
+        /// when given, takes the place of the zero BS size and ends with its own zero size.
+        /// </summary>
+        internal static byte[] ObjectWithHandleStream(int type, ulong handle, Action<BitStream> data,
+            Action<BitStream> handles, Action<BitStream> extendedData = null)
+        {
+            Func<int, byte[]> dataStream = bits =>
+            {
+                BitStream s = new BitStream();
+                s.StartWriting();
+                s.WriteCompactSmallInt(type);
+                s.WriteInt32(bits);
+                Handle(s, handle);
+                if (extendedData == null) s.WriteCompactSmallInt(0);
+                else extendedData(s);
+                data(s);
+                return s.FinishWriting();
+            };
+            BitStream handleStream = new BitStream();
+            handleStream.StartWriting();
+            handles(handleStream);
+            byte[] body = dataStream(dataStream(0).Length * 8).Concat(handleStream.FinishWriting()).ToArray();
+
+            byte[] record = new BitStream().EncodeCompactInt32(body.Length).Concat(body).Concat(new byte[2]).ToArray();
+            ushort crc = new Crc16Calculator(record, record.Length - 2, 0xC0C1).ComputeSum();
+            BitConverter.GetBytes(crc).CopyTo(record, record.Length - 2);
+            return record;
+        }
+
+        /// <summary>
+        /// A table control object for the control readers that seek to the handle stream: reactor
+        /// and entry counts in the data stream; owner, extension dictionary and entry handles in the
+        /// handle stream.
+        /// </summary>
+        internal static byte[] ControlWithHandleStream(int type, ulong handle, params ulong[] entries)
+        {
+            return ObjectWithHandleStream(type, handle, s =>
+            {
+                s.WriteSmallTagged(0);
+                s.WriteSmallTagged(entries.Length);
+            }, s =>
+            {
+                Handle(s, 0, 4);
+                Handle(s, 0, 3);
+                foreach (ulong entry in entries) Handle(s, entry, 2);
+            });
+        }
     }
 }
