@@ -25,7 +25,7 @@ namespace PelvoLix.Zaldezo.Tests
 
         /// <summary>
         /// A table control whose entry handles are followed by two more, as the linetype control
-        /// (BYLAYER, BYBLOCK) and the block control (model space, paper space) carry them.
+        /// (BYBLOCK, BYLAYER) and the block control (model space, paper space) carry them.
         /// </summary>
         static byte[] Control(int type, ulong handle, ulong[] entries, ulong first, ulong second)
         {
@@ -72,7 +72,7 @@ namespace PelvoLix.Zaldezo.Tests
         }
 
         [Fact]
-        public void LinetypeControlListsItsEntriesThenByLayerAndByBlock()
+        public void LinetypeControlListsItsEntriesThenTheByBlockAndByLayerHandles()
         {
             // Every linetype entry goes through Linetype.ApplyName, which compares the name with
             // StringLookup strings; so the control readFile1 reads here has zero handles, which
