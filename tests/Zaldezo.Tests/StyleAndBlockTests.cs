@@ -12,16 +12,6 @@ namespace PelvoLix.Zaldezo.Tests
     /// </summary>
     public class StyleAndBlockTests
     {
-        const ulong NamedObjects = 0x0C;
-
-        static Drawing Read(TestDrawing.Header header, Dictionary<ulong, byte[]> objects)
-        {
-            header.NamedObjectsDictionary = NamedObjects;
-            if (!objects.ContainsKey(NamedObjects)) objects.Add(NamedObjects, TestDrawing.Dictionary(NamedObjects));
-            Drawing drawing = TestDrawing.Open(header, objects);
-            drawing.readFile();
-            return drawing;
-        }
 
         /// <summary>
         /// A table control whose entry handles are followed by two more, as the linetype control
@@ -41,43 +31,13 @@ namespace PelvoLix.Zaldezo.Tests
             });
         }
 
-        /// <summary>
-        /// An R15 object whose handles are read from the bit its RL names (counted from the type
-        /// field, as SeekBitPosition adds the MS size): MS size, BS type, RL, the handle, a zero
-        /// extended-data size, the data, the handles at that bit, then the CRC.
-        /// </summary>
-        static byte[] Record(int type, ulong handle, Action<BitStream> data, Action<BitStream> handles)
-        {
-            int handleBit = 0;
-            byte[] body = null;
-            // The RL is a fixed 32 bits, so a second pass with the measured value keeps every
-            // position in place.
-            for (int pass = 0; pass < 2; pass++)
-            {
-                BitStream s = new BitStream();
-                s.StartWriting();
-                s.WriteCompactSmallInt(type);
-                s.WriteInt32(handleBit);
-                TestDrawing.Handle(s, handle);
-                s.WriteCompactSmallInt(0);
-                data(s);
-                handleBit = s.GetBitPosition();
-                handles(s);
-                body = s.FinishWriting();
-            }
-            byte[] record = new BitStream().EncodeCompactInt32(body.Length).Concat(body).Concat(new byte[2]).ToArray();
-            ushort crc = new Crc16Calculator(record, record.Length - 2, 0xC0C1).ComputeSum();
-            BitConverter.GetBytes(crc).CopyTo(record, record.Length - 2);
-            return record;
-        }
-
         [Fact]
         public void LinetypeControlListsItsEntriesThenTheByBlockAndByLayerHandles()
         {
             // Every linetype entry goes through Linetype.ApplyName, which compares the name with
             // StringLookup strings; so the control readFile1 reads here has zero handles, which
             // it skips, and the control with real entries is read the way readFile1 reads it.
-            Drawing drawing = Read(new TestDrawing.Header { LineTypeControl = 0x04 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { LineTypeControl = 0x04 }, new Dictionary<ulong, byte[]>
             {
                 { 0x04, Control(56, 0x04, new ulong[] { 0 }, 0, 0) },
                 { 0x30, Control(56, 0x30, new ulong[] { 0x14, 0x15 }, 0x16, 0x17) },
@@ -120,7 +80,7 @@ namespace PelvoLix.Zaldezo.Tests
         public void StyleControlSplitsTextStylesFromShapeFiles()
         {
             // Generation bits as TextStyle reads them: 2 backward, 4 upside down.
-            Drawing drawing = Read(new TestDrawing.Header { StyleControl = 0x05 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { StyleControl = 0x05 }, new Dictionary<ulong, byte[]>
             {
                 { 0x05, TestDrawing.Control(52, 0x05, 0x60, 0x61, 0x62) },
                 { 0x60, TextStyle(0x60, "Standard", false, false, 0.0, 1.0, 0, "txt") },
@@ -195,7 +155,7 @@ namespace PelvoLix.Zaldezo.Tests
         static byte[] Entity(int type, ulong handle, int color, ulong owner, ulong previous, ulong next,
             ulong plotStyle, Action<BitStream> data)
         {
-            return Record(type, handle, s =>
+            return TestDrawing.ObjectWithHandleStream(type, handle, s =>
             {
                 s.WriteOneBit(0);                       // no graphics
                 s.WriteTwoBits(0);                      // entity mode: owner handle follows
@@ -222,10 +182,10 @@ namespace PelvoLix.Zaldezo.Tests
         [Fact]
         public void BlocksComeWithModelAndPaperSpaceAndReachTheirEntities()
         {
-            Drawing drawing = Read(new TestDrawing.Header { BlockControl = 0x01 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { BlockControl = 0x01 }, new Dictionary<ulong, byte[]>
             {
                 // The plot style handles are looked up by name in the ACAD_COLOR dictionary.
-                { NamedObjects, TestDrawing.Dictionary(NamedObjects, ("ACAD_COLOR", 0x41)) },
+                { TestDrawing.NamedObjects, TestDrawing.Dictionary(TestDrawing.NamedObjects, ("ACAD_COLOR", 0x41)) },
                 { 0x41, TestDrawing.Dictionary(0x41, ("Thin", 0x40)) },
                 { 0x01, Control(48, 0x01, new ulong[] { 0x20 }, 0x1F, 0x1E) },
                 { 0x1F, BlockRecord(0x1F, "*Model_Space", new Point3d(), string.Empty, false, 0, 0, 0x22) },
@@ -344,11 +304,11 @@ namespace PelvoLix.Zaldezo.Tests
         [Fact]
         public void DimStylesAreReadThroughTheirControlWithTheirTextStyle()
         {
-            Drawing drawing = Read(new TestDrawing.Header { DimStyleControl = 0x03, StyleControl = 0x05 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { DimStyleControl = 0x03, StyleControl = 0x05 }, new Dictionary<ulong, byte[]>
             {
                 // The DIMSTYLE control's byte after the entry count is stepped over: its reader
                 // seeks to the handles from the RL.
-                { 0x03, Record(68, 0x03, s =>
+                { 0x03, TestDrawing.ObjectWithHandleStream(68, 0x03, s =>
                     {
                         s.WriteSmallTagged(0);          // reactors
                         s.WriteSmallTagged(2);
@@ -417,7 +377,7 @@ namespace PelvoLix.Zaldezo.Tests
         {
             // Flag bits as MLineStyle reads them: 1 miters, 2 fill, 16/32/64 start line/outer
             // arc/inner arc caps, 256/512/1024 the matching end caps.
-            Drawing drawing = Read(new TestDrawing.Header { MlineStyleDictionary = 0x07 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { MlineStyleDictionary = 0x07 }, new Dictionary<ulong, byte[]>
             {
                 { 0x07, TestDrawing.Dictionary(0x07, ("STANDARD", 0x70), ("WALL", 0x71)) },
                 { 0x70, MLineStyle(0x70, "STANDARD", 0, (0.5, 256), (-0.5, 256)) },

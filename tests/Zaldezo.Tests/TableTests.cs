@@ -10,16 +10,6 @@ namespace PelvoLix.Zaldezo.Tests
     /// </summary>
     public class TableTests
     {
-        const ulong NamedObjects = 0x0C;
-
-        static Drawing Read(TestDrawing.Header header, Dictionary<ulong, byte[]> objects)
-        {
-            header.NamedObjectsDictionary = NamedObjects;
-            if (!objects.ContainsKey(NamedObjects)) objects.Add(NamedObjects, TestDrawing.Dictionary(NamedObjects));
-            Drawing drawing = TestDrawing.Open(header, objects);
-            drawing.readFile();
-            return drawing;
-        }
 
         /// <summary>A registered app (APPID, type 67) as RegisteredApp.ReadR15 reads it.</summary>
         static byte[] RegisteredApp(ulong handle, string name)
@@ -41,7 +31,7 @@ namespace PelvoLix.Zaldezo.Tests
         [Fact]
         public void RegisteredAppsAreReadThroughTheirControlAndSortedByName()
         {
-            Drawing drawing = Read(new TestDrawing.Header { AppIdControl = 0x09 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { AppIdControl = 0x09 }, new Dictionary<ulong, byte[]>
             {
                 { 0x09, TestDrawing.Control(66, 0x09, 0x11, 0x12) },
                 { 0x11, RegisteredApp(0x11, "ZETA") },
@@ -85,7 +75,7 @@ namespace PelvoLix.Zaldezo.Tests
         {
             // Flag bits as Layer reads them: 1 frozen, 2 off, 4 frozen in new viewports, 8 locked,
             // 16 plottable, bits 5-9 the lineweight index (5 gives the table's 0.18 mm).
-            Drawing drawing = Read(new TestDrawing.Header { LayerControl = 0x02 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { LayerControl = 0x02 }, new Dictionary<ulong, byte[]>
             {
                 { 0x02, TestDrawing.Control(50, 0x02, 0x10, 0, 0x0F) },
                 { 0x0F, Layer(0x0F, "0", 2 | 4 | 16, 7) },
@@ -115,14 +105,14 @@ namespace PelvoLix.Zaldezo.Tests
         public void NamedObjectsKeepNamedEntriesAndLoadThemByHandle()
         {
             // An entry with a zero handle is left out of the keys.
-            Drawing drawing = Read(new TestDrawing.Header(), new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header(), new Dictionary<ulong, byte[]>
             {
-                { NamedObjects, TestDrawing.Dictionary(NamedObjects, ("GROUPS", 0x0D), ("EMPTY", 0), ("STYLES", 0x0E)) },
+                { TestDrawing.NamedObjects, TestDrawing.Dictionary(TestDrawing.NamedObjects, ("GROUPS", 0x0D), ("EMPTY", 0), ("STYLES", 0x0E)) },
                 { 0x0D, TestDrawing.Dictionary(0x0D) },
                 { 0x0E, TestDrawing.Dictionary(0x0E, ("STANDARD", 0x18)) },
             });
 
-            Assert.Equal(NamedObjects, drawing.NamedObjects.UniqueId);
+            Assert.Equal(TestDrawing.NamedObjects, drawing.NamedObjects.UniqueId);
             Assert.Equal(new[] { "GROUPS", "STYLES" }, drawing.NamedObjects.Keys);
             Dictionary styles = (Dictionary)drawing.NamedObjects["STYLES"];
             Assert.Equal(0x0EUL, styles.UniqueId);

@@ -407,5 +407,21 @@ namespace PelvoLix.Zaldezo.Tests
                 foreach (ulong entry in entries) Handle(s, entry, 2);
             });
         }
+
+        /// <summary>The named-objects dictionary's handle in the drawings that ReadTables builds.</summary>
+        internal const ulong NamedObjects = 0x0C;
+
+        /// <summary>
+        /// Opens the drawing and runs readFile. readFile always loads the named-objects dictionary,
+        /// so an empty one is added when the objects hold none.
+        /// </summary>
+        internal static Drawing ReadTables(Header header, System.Collections.Generic.Dictionary<ulong, byte[]> objects)
+        {
+            header.NamedObjectsDictionary = NamedObjects;
+            if (!objects.ContainsKey(NamedObjects)) objects.Add(NamedObjects, Dictionary(NamedObjects));
+            Drawing drawing = Open(header, objects);
+            drawing.readFile();
+            return drawing;
+        }
     }
 }

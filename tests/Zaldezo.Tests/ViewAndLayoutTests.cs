@@ -14,16 +14,6 @@ namespace PelvoLix.Zaldezo.Tests
     /// </summary>
     public class ViewAndLayoutTests
     {
-        const ulong NamedObjects = 0x0C;
-
-        static Drawing Read(TestDrawing.Header header, Dictionary<ulong, byte[]> objects)
-        {
-            header.NamedObjectsDictionary = NamedObjects;
-            if (!objects.ContainsKey(NamedObjects)) objects.Add(NamedObjects, TestDrawing.Dictionary(NamedObjects));
-            Drawing drawing = TestDrawing.Open(header, objects);
-            drawing.readFile();
-            return drawing;
-        }
 
         static void Point3(BitStream s, double x, double y, double z)
         {
@@ -110,7 +100,7 @@ namespace PelvoLix.Zaldezo.Tests
         [Fact]
         public void ViewsCarryTheirViewDataAndResolveTheirNamedUcs()
         {
-            Drawing drawing = Read(new TestDrawing.Header { ViewControl = 0x04 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { ViewControl = 0x04 }, new Dictionary<ulong, byte[]>
             {
                 { 0x04, TestDrawing.ControlWithHandleStream(60, 0x04, 0x20) },
                 { 0x20, View(0x20, "PLAN", 0x30) },
@@ -196,7 +186,7 @@ namespace PelvoLix.Zaldezo.Tests
         [Fact]
         public void ViewportsAreReadThroughTheirControlWithTheirDisplaySettings()
         {
-            Drawing drawing = Read(new TestDrawing.Header { VportControl = 0x08 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { VportControl = 0x08 }, new Dictionary<ulong, byte[]>
             {
                 { 0x08, TestDrawing.ControlWithHandleStream(64, 0x08, 0x21) },
                 { 0x21, Viewport(0x21, "*ACTIVE") },
@@ -229,7 +219,7 @@ namespace PelvoLix.Zaldezo.Tests
         [Fact]
         public void UcssAreReadThroughTheirControlAndSortedByName()
         {
-            Drawing drawing = Read(new TestDrawing.Header { UcsControl = 0x05 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { UcsControl = 0x05 }, new Dictionary<ulong, byte[]>
             {
                 { 0x05, TestDrawing.ControlWithHandleStream(62, 0x05, 0x31, 0, 0x30) },
                 { 0x30, Ucs(0x30, "SIDE", 0x3F) },
@@ -304,7 +294,7 @@ namespace PelvoLix.Zaldezo.Tests
         public void LayoutsComeFromTheLayoutDictionarySortedByName()
         {
             // Plot layout flag bits as Layout reads them: 1024 model space, 16 standard scale.
-            Drawing drawing = Read(new TestDrawing.Header { LayoutsDictionary = 0x0B }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { LayoutsDictionary = 0x0B }, new Dictionary<ulong, byte[]>
             {
                 { 0x0B, TestDrawing.Dictionary(0x0B, ("Model", 0x22), ("Layout1", 0x23)) },
                 { 0x22, Layout(0x22, "Model", 1024 | 16, 0) },
@@ -375,7 +365,7 @@ namespace PelvoLix.Zaldezo.Tests
         [Fact]
         public void GroupsTakeTheirNamesFromTheGroupDictionaryAndListTheirEntities()
         {
-            Drawing drawing = Read(new TestDrawing.Header { GroupDictionary = 0x0D }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { GroupDictionary = 0x0D }, new Dictionary<ulong, byte[]>
             {
                 { 0x0D, TestDrawing.Dictionary(0x0D, ("DOORS", 0x40)) },
                 { 0x40, Group(0x40, "front doors", 0x50, 0x51) },
@@ -442,7 +432,7 @@ namespace PelvoLix.Zaldezo.Tests
             items.Add(5);
             items.AddRange(new byte[] { 0, 0, 0, 0, 0, 0, 0, 0x1F });
 
-            Drawing drawing = Read(new TestDrawing.Header { AppIdControl = 0x09, UcsControl = 0x05 }, new Dictionary<ulong, byte[]>
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { AppIdControl = 0x09, UcsControl = 0x05 }, new Dictionary<ulong, byte[]>
             {
                 { 0x09, TestDrawing.Control(66, 0x09, 0x11, 0x12) },
                 { 0x11, RegisteredApp(0x11, "ZALDEZO") },
@@ -489,7 +479,7 @@ namespace PelvoLix.Zaldezo.Tests
         [Fact]
         public void SystemVariablesReadTheHeaderAndResolveTheCurrentLayer()
         {
-            Drawing drawing = Read(new TestDrawing.Header
+            Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header
             {
                 OrthoMode = 1,
                 TreeDepth = 3020,
