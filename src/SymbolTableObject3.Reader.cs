@@ -37,28 +37,10 @@ internal sealed partial class SymbolTableObject3
                 reader.ReadCompactSmallInt();
                 reader.ReadInt32();
                 CompactInteger value = new CompactInteger();
-                value.ReadValue(reader);
-                uniqueId = value.GetValue();
-                int xdataSize = reader.ReadCompactSmallInt();
-                if (xdataSize == 0)
-                {
-                        hasXData = false;
-                }
-                else
-                {
-                        ReadExtendedData(xdataSize, reader);
-                        hasXData = true;
-                }
+                ReadHandleAndExtendedData(reader, value);
                 reader.ReadSmallTagged();
                 int count = reader.ReadSmallTagged();
-                value.ReadValue(reader);
-                value.ReadValue(reader);
-                Handles = new List<ulong>();
-                for (int i = 0; i < count; i++)
-                {
-                        value.ReadValue(reader);
-                        Handles.Add(value.GetValue());
-                }
+                ReadEntryHandles(reader, value, true, count);
         }
 
         /// <summary>
@@ -72,32 +54,11 @@ internal sealed partial class SymbolTableObject3
                 reader.ReadCompactSmallInt();
                 reader.ReadInt32();
                 CompactInteger value = new CompactInteger();
-                value.ReadValue(reader);
-                uniqueId = value.GetValue();
-                int xdataSize = reader.ReadCompactSmallInt();
-                if (xdataSize == 0)
-                {
-                        hasXData = false;
-                }
-                else
-                {
-                        ReadExtendedData(xdataSize, reader);
-                        hasXData = true;
-                }
+                ReadHandleAndExtendedData(reader, value);
                 reader.ReadSmallTagged();
                 bool hasDictionary = reader.ReadOneBit() == 0;
                 int count = reader.ReadSmallTagged();
-                value.ReadValue(reader);
-                if (hasDictionary)
-                {
-                        value.ReadValue(reader);
-                }
-                Handles = new List<ulong>();
-                for (int i = 0; i < count; i++)
-                {
-                        value.ReadValue(reader);
-                        Handles.Add(value.GetValue());
-                }
+                ReadEntryHandles(reader, value, hasDictionary, count);
         }
 
         /// <summary>
@@ -110,33 +71,12 @@ internal sealed partial class SymbolTableObject3
                 reader.ReadCompactSmallInt();
                 reader.ReadInt32();
                 CompactInteger value = new CompactInteger();
-                value.ReadValue(reader);
-                uniqueId = value.GetValue();
-                int xdataSize = reader.ReadCompactSmallInt();
-                if (xdataSize == 0)
-                {
-                        hasXData = false;
-                }
-                else
-                {
-                        ReadExtendedData(xdataSize, reader);
-                        hasXData = true;
-                }
+                ReadHandleAndExtendedData(reader, value);
                 reader.ReadSmallTagged();
                 bool hasDictionary = reader.ReadOneBit() == 0;
                 int count = reader.ReadSmallTagged();
                 reader.ReadOneBit();
-                value.ReadValue(reader);
-                if (hasDictionary)
-                {
-                        value.ReadValue(reader);
-                }
-                Handles = new List<ulong>();
-                for (int i = 0; i < count; i++)
-                {
-                        value.ReadValue(reader);
-                        Handles.Add(value.GetValue());
-                }
+                ReadEntryHandles(reader, value, hasDictionary, count);
         }
 
         /// <summary>
@@ -150,33 +90,12 @@ internal sealed partial class SymbolTableObject3
                 reader.ReadVarUInt64();
                 reader.ReadTaggedInt();
                 CompactInteger value = new CompactInteger();
-                value.ReadValue(reader);
-                uniqueId = value.GetValue();
-                int xdataSize = reader.ReadCompactSmallInt();
-                if (xdataSize == 0)
-                {
-                        hasXData = false;
-                }
-                else
-                {
-                        ReadExtendedData(xdataSize, reader);
-                        hasXData = true;
-                }
+                ReadHandleAndExtendedData(reader, value);
                 reader.ReadSmallTagged();
                 bool hasDictionary = reader.ReadOneBit() == 0;
                 int count = reader.ReadSmallTagged();
                 reader.ReadOneBit();
-                value.ReadValue(reader);
-                if (hasDictionary)
-                {
-                        value.ReadValue(reader);
-                }
-                Handles = new List<ulong>();
-                for (int i = 0; i < count; i++)
-                {
-                        value.ReadValue(reader);
-                        Handles.Add(value.GetValue());
-                }
+                ReadEntryHandles(reader, value, hasDictionary, count);
         }
 
         /// <summary>
@@ -189,23 +108,21 @@ internal sealed partial class SymbolTableObject3
                 reader.ReadVarUInt64();
                 reader.ReadTaggedInt();
                 CompactInteger value = new CompactInteger();
-                value.ReadValue(reader);
-                uniqueId = value.GetValue();
-                int xdataSize = reader.ReadCompactSmallInt();
-                if (xdataSize == 0)
-                {
-                        hasXData = false;
-                }
-                else
-                {
-                        ReadExtendedData(xdataSize, reader);
-                        hasXData = true;
-                }
+                ReadHandleAndExtendedData(reader, value);
                 reader.ReadSmallTagged();
                 bool hasDictionary = reader.ReadOneBit() == 0;
                 reader.ReadOneBit();
                 int count = reader.ReadSmallTagged();
                 reader.ReadOneBit();
+                ReadEntryHandles(reader, value, hasDictionary, count);
+        }
+
+        /// <summary>
+        /// The owner handle, the extension dictionary handle when it is stored (always in R15),
+        /// then one handle per layer entry, kept in stream order.
+        /// </summary>
+        private void ReadEntryHandles(BitStream reader, CompactInteger value, bool hasDictionary, int count)
+        {
                 value.ReadValue(reader);
                 if (hasDictionary)
                 {

@@ -490,6 +490,49 @@ namespace PelvoLix.Zaldezo
 			}
 		}
 
+		/// <summary>
+		/// Reads the object's handle into uniqueId, then its extended data, as every object record
+		/// carries them after the type code.
+		/// </summary>
+		internal void ReadHandleAndExtendedData(BitStream stream, CompactInteger handle)
+		{
+			handle.ReadValue(stream);
+			uniqueId = handle.GetValue();
+			int xDataSize = stream.ReadCompactSmallInt();
+			if (xDataSize == 0)
+			{
+				hasXData = false;
+			}
+			else
+			{
+				ReadExtendedData(xDataSize, stream);
+				hasXData = true;
+			}
+		}
+
+		/// <summary>
+		/// Reads the owner and reactor handles, which are not kept, and then the extension
+		/// dictionary handle, which from R18 on is stored only when the flag says so.
+		/// </summary>
+		internal void ReadOwnerHandles(BitStream stream, CompactInteger handle, int reactorCount, bool hasDictionaryHandle)
+		{
+			handle.ReadValue(stream);
+			for (int i = 0; i < reactorCount; i++)
+			{
+				handle.ReadValue(stream);
+			}
+			if (hasDictionaryHandle)
+			{
+				handle.ReadValue(stream);
+				extensionDictionaryHandle = handle.GetValue();
+				hasExtensionDictionary = true;
+			}
+			else
+			{
+				hasExtensionDictionary = false;
+			}
+		}
+
 		internal BitStream SeekRecordStart(int uBits, int uStartByte, byte[] pData)
 		{
 			BitStream stream = this.SeekBitPosition(uBits - 1, uStartByte, pData);

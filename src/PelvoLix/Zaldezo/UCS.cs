@@ -118,11 +118,11 @@ namespace PelvoLix.Zaldezo
             }
             else if (version == FileVersion.R24)
             {
-                this.ReadR24(data);
+                this.ReadR24(data, version);
             }
             else if (version == FileVersion.R27)
             {
-                this.ReadR27(data);
+                this.ReadR24(data, version);
             }
         }
 
@@ -137,18 +137,7 @@ namespace PelvoLix.Zaldezo
             stream.ReadCompactSmallInt();
             var handleBits = stream.ReadInt32();
             var handle = new CompactInteger();
-            handle.ReadValue(stream);
-            uniqueId = handle.GetValue();
-            int xDataSize = stream.ReadCompactSmallInt();
-            if (xDataSize == 0)
-            {
-                hasXData = false;
-            }
-            else
-            {
-                this.ReadExtendedData(xDataSize, stream);
-                hasXData = true;
-            }
+            this.ReadHandleAndExtendedData(stream, handle);
             int reactorCount = stream.ReadSmallTagged();
             this.name = stream.ReadString();
             // The 64-flag, the xref index and the xref-dependent bit are read only to keep the
@@ -190,18 +179,7 @@ namespace PelvoLix.Zaldezo
             stream.ReadCompactSmallInt();
             var handleBits = stream.ReadInt32();
             var handle = new CompactInteger();
-            handle.ReadValue(stream);
-            uniqueId = handle.GetValue();
-            int xDataSize = stream.ReadCompactSmallInt();
-            if (xDataSize == 0)
-            {
-                hasXData = false;
-            }
-            else
-            {
-                this.ReadExtendedData(xDataSize, stream);
-                hasXData = true;
-            }
+            this.ReadHandleAndExtendedData(stream, handle);
             int reactorCount = stream.ReadSmallTagged();
             // An inverted flag: a 0 bit means the extension dictionary handle is stored.
             bool hasDictionaryHandle = stream.ReadOneBit() == 0;
@@ -226,18 +204,7 @@ namespace PelvoLix.Zaldezo
             stream.ReadCompactSmallInt();
             var handleBits = stream.ReadInt32();
             var handle = new CompactInteger();
-            handle.ReadValue(stream);
-            uniqueId = handle.GetValue();
-            int xDataSize = stream.ReadCompactSmallInt();
-            if (xDataSize == 0)
-            {
-                hasXData = false;
-            }
-            else
-            {
-                this.ReadExtendedData(xDataSize, stream);
-                hasXData = true;
-            }
+            this.ReadHandleAndExtendedData(stream, handle);
             int reactorCount = stream.ReadSmallTagged();
             bool hasDictionaryHandle = stream.ReadOneBit() == 0;
             stream.ReadCompactSmallInt();
@@ -253,9 +220,9 @@ namespace PelvoLix.Zaldezo
 
         /// <summary>
         /// R24 computes the handle and string positions from the stored bit length of the handle
-        /// region instead of a stored int.
+        /// region instead of a stored int. R27 has one more bit after the extension dictionary flag.
         /// </summary>
-        private void ReadR24(byte[] data)
+        private void ReadR24(byte[] data, FileVersion version)
         {
             BitStream stream = new BitStream(data);
             int objectSize = stream.ReadCompactInt32WithLength(out var sizeLength);
@@ -264,57 +231,13 @@ namespace PelvoLix.Zaldezo
             int handleBits = objectSize * 8 - lengthInBits;
             stream.ReadTaggedInt();
             var handle = new CompactInteger();
-            handle.ReadValue(stream);
-            uniqueId = handle.GetValue();
-            int xDataSize = stream.ReadCompactSmallInt();
-            if (xDataSize == 0)
-            {
-                hasXData = false;
-            }
-            else
-            {
-                this.ReadExtendedData(xDataSize, stream);
-                hasXData = true;
-            }
+            this.ReadHandleAndExtendedData(stream, handle);
             int reactorCount = stream.ReadSmallTagged();
             bool hasDictionaryHandle = stream.ReadOneBit() == 0;
-            stream.ReadCompactSmallInt();
-            this.ReadCoordinateSystem(stream);
-            stream = this.SeekRecordStart(handleBits, startOffset, data);
-            this.name = stream.ReadStringWide();
-            stream = this.SeekBitPosition(handleBits, startOffset, data);
-            this.ReadOwnerHandles(stream, handle, reactorCount, hasDictionaryHandle);
-            this.ReadUcsHandles(stream, handle);
-        }
-
-        /// <summary>
-        /// Identical to R24 except for one extra bit that is skipped after the extension dictionary
-        /// flag.
-        /// </summary>
-        private void ReadR27(byte[] data)
-        {
-            BitStream stream = new BitStream(data);
-            int objectSize = stream.ReadCompactInt32WithLength(out var sizeLength);
-            int lengthInBits = (int)stream.ReadVarUInt64WithLength(out var handleSizeLength);
-            int startOffset = sizeLength + handleSizeLength;
-            int handleBits = objectSize * 8 - lengthInBits;
-            stream.ReadTaggedInt();
-            var handle = new CompactInteger();
-            handle.ReadValue(stream);
-            uniqueId = handle.GetValue();
-            int xDataSize = stream.ReadCompactSmallInt();
-            if (xDataSize == 0)
+            if (version == FileVersion.R27)
             {
-                hasXData = false;
+                stream.ReadOneBit();
             }
-            else
-            {
-                this.ReadExtendedData(xDataSize, stream);
-                hasXData = true;
-            }
-            int reactorCount = stream.ReadSmallTagged();
-            bool hasDictionaryHandle = stream.ReadOneBit() == 0;
-            stream.ReadOneBit();
             stream.ReadCompactSmallInt();
             this.ReadCoordinateSystem(stream);
             stream = this.SeekRecordStart(handleBits, startOffset, data);
@@ -341,29 +264,6 @@ namespace PelvoLix.Zaldezo
             {
                 this.orthographicTypes.Add((OrthographicViewType)stream.ReadCompactSmallInt());
                 this.orthographicOrigins.Add(stream.ReadPoint3dDouble());
-            }
-        }
-
-        /// <summary>
-        /// Reads the owner and reactor handles, which are not kept, and then the extension
-        /// dictionary handle, which from R18 on is stored only when the flag says so.
-        /// </summary>
-        private void ReadOwnerHandles(BitStream stream, CompactInteger handle, int reactorCount, bool hasDictionaryHandle)
-        {
-            handle.ReadValue(stream);
-            for (int i = 0; i < reactorCount; i++)
-            {
-                handle.ReadValue(stream);
-            }
-            if (hasDictionaryHandle)
-            {
-                handle.ReadValue(stream);
-                extensionDictionaryHandle = handle.GetValue();
-                hasExtensionDictionary = true;
-            }
-            else
-            {
-                hasExtensionDictionary = false;
             }
         }
 

@@ -57,11 +57,11 @@ namespace PelvoLix.Zaldezo
 			}
 			else if (fileVersion == FileVersion.R24)
 			{
-				ReadR24(bytes);
+				ReadR24(bytes, fileVersion);
 			}
 			else if (fileVersion == FileVersion.R27)
 			{
-				ReadR27(bytes);
+				ReadR24(bytes, fileVersion);
 			}
 		}
 
@@ -77,18 +77,7 @@ namespace PelvoLix.Zaldezo
 			dataStream.ReadCompactSmallInt();
 			int handleBits = dataStream.ReadInt32();
 			CompactInteger handle = new CompactInteger();
-			handle.ReadValue(dataStream);
-			uniqueId = handle.GetValue();
-			int xDataSize = dataStream.ReadCompactSmallInt();
-			if (xDataSize == 0)
-			{
-				hasXData = false;
-			}
-			else
-			{
-				ReadExtendedData(xDataSize, dataStream);
-				hasXData = true;
-			}
+			ReadHandleAndExtendedData(dataStream, handle);
 			int reactorCount = dataStream.ReadSmallTagged();
 			ReadRecordData(dataStream);
 			dataStream = SeekBitPosition(handleBits, headerLength, bytes);
@@ -121,18 +110,7 @@ namespace PelvoLix.Zaldezo
 			dataStream.ReadCompactSmallInt();
 			int handleBits = dataStream.ReadInt32();
 			CompactInteger handle = new CompactInteger();
-			handle.ReadValue(dataStream);
-			uniqueId = handle.GetValue();
-			int xDataSize = dataStream.ReadCompactSmallInt();
-			if (xDataSize == 0)
-			{
-				hasXData = false;
-			}
-			else
-			{
-				ReadExtendedData(xDataSize, dataStream);
-				hasXData = true;
-			}
+			ReadHandleAndExtendedData(dataStream, handle);
 			int reactorCount = dataStream.ReadSmallTagged();
 			bool hasDictionaryHandle = dataStream.ReadOneBit() == 0;
 			ReadRecordData(dataStream);
@@ -141,9 +119,10 @@ namespace PelvoLix.Zaldezo
 		}
 
 		/// <summary>
-		/// The handle region is located from its stored bit length instead of a stored int.
+		/// The handle region is located from its stored bit length instead of a stored int. R27 has
+		/// one more bit after the extension dictionary flag.
 		/// </summary>
-		void ReadR24(byte[] bytes)
+		void ReadR24(byte[] bytes, FileVersion fileVersion)
 		{
 			BitStream dataStream = new BitStream(bytes);
 			int sizeLength;
@@ -154,54 +133,13 @@ namespace PelvoLix.Zaldezo
 			int handleBits = objectSize * 8 - handleStreamBits;
 			dataStream.ReadTaggedInt();
 			CompactInteger handle = new CompactInteger();
-			handle.ReadValue(dataStream);
-			uniqueId = handle.GetValue();
-			int xDataSize = dataStream.ReadCompactSmallInt();
-			if (xDataSize == 0)
-			{
-				hasXData = false;
-			}
-			else
-			{
-				ReadExtendedData(xDataSize, dataStream);
-				hasXData = true;
-			}
+			ReadHandleAndExtendedData(dataStream, handle);
 			int reactorCount = dataStream.ReadSmallTagged();
 			bool hasDictionaryHandle = dataStream.ReadOneBit() == 0;
-			ReadRecordData(dataStream);
-			dataStream = SeekBitPosition(handleBits, headerLength, bytes);
-			ReadOwnerHandles(dataStream, handle, reactorCount, hasDictionaryHandle);
-		}
-
-		/// <summary>
-		/// Same as R24 with one more bit after the extension dictionary flag.
-		/// </summary>
-		void ReadR27(byte[] bytes)
-		{
-			BitStream dataStream = new BitStream(bytes);
-			int sizeLength;
-			int objectSize = dataStream.ReadCompactInt32WithLength(out sizeLength);
-			int handleSizeLength;
-			int handleStreamBits = (int)dataStream.ReadVarUInt64WithLength(out handleSizeLength);
-			int headerLength = sizeLength + handleSizeLength;
-			int handleBits = objectSize * 8 - handleStreamBits;
-			dataStream.ReadTaggedInt();
-			CompactInteger handle = new CompactInteger();
-			handle.ReadValue(dataStream);
-			uniqueId = handle.GetValue();
-			int xDataSize = dataStream.ReadCompactSmallInt();
-			if (xDataSize == 0)
+			if (fileVersion == FileVersion.R27)
 			{
-				hasXData = false;
+				dataStream.ReadOneBit();
 			}
-			else
-			{
-				ReadExtendedData(xDataSize, dataStream);
-				hasXData = true;
-			}
-			int reactorCount = dataStream.ReadSmallTagged();
-			bool hasDictionaryHandle = dataStream.ReadOneBit() == 0;
-			dataStream.ReadOneBit();
 			ReadRecordData(dataStream);
 			dataStream = SeekBitPosition(handleBits, headerLength, bytes);
 			ReadOwnerHandles(dataStream, handle, reactorCount, hasDictionaryHandle);
@@ -219,30 +157,6 @@ namespace PelvoLix.Zaldezo
 				data[i] = (byte)dataStream.ReadByte();
 			}
 			cloningFlag = dataStream.ReadCompactSmallInt();
-		}
-
-		/// <summary>
-		/// The owner and reactor handles (not kept) and, when the flag says it is stored, the
-		/// extension dictionary handle. The handles of the objects the data refers to follow; they
-		/// are not read.
-		/// </summary>
-		void ReadOwnerHandles(BitStream dataStream, CompactInteger handle, int reactorCount, bool hasDictionaryHandle)
-		{
-			handle.ReadValue(dataStream);
-			for (int i = 0; i < reactorCount; i++)
-			{
-				handle.ReadValue(dataStream);
-			}
-			if (hasDictionaryHandle)
-			{
-				handle.ReadValue(dataStream);
-				extensionDictionaryHandle = handle.GetValue();
-				hasExtensionDictionary = true;
-			}
-			else
-			{
-				hasExtensionDictionary = false;
-			}
 		}
 	}
 }
