@@ -160,16 +160,9 @@ internal sealed class DrawingCore
                         return info;
                 }
                 info.SetFormatMaintVersion(maintenanceVersion);
-                if (version == FileVersion.R15)
-                {
-                        info.SetAcadVersion(((HeaderR15)fileHeader).GetAcadVersion());
-                        info.SetAcadMaintVersion(((HeaderR15)fileHeader).GetAcadMaintVersion());
-                }
-                else
-                {
-                        info.SetAcadVersion(((HeaderLegacy)fileHeader).GetAcadVersion());
-                        info.SetAcadMaintVersion(((HeaderLegacy)fileHeader).GetAcadMaintVersion());
-                }
+                // HeaderLegacy keeps the R15 header's fields.
+                info.SetAcadVersion(((HeaderR15)fileHeader).GetAcadVersion());
+                info.SetAcadMaintVersion(((HeaderR15)fileHeader).GetAcadMaintVersion());
                 byte[] bytes = ReadSection(HeaderRecord);
                 if (bytes != null)
                 {

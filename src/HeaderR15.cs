@@ -4,9 +4,9 @@ using System;
 /// The R15 file header at offset 0: the version string, the maintenance version at 0x0B, the
 /// preview address at 0x0D, the writing application's version and maintenance version at 0x11 and
 /// 0x12, and the code page at 0x13. The section locator records that follow are read by
-/// FileHeader5 and RecordTable.
+/// FileHeader5 and RecordTable. The later headers keep these fields at the same offsets.
 /// </summary>
-internal sealed class HeaderR15
+internal class HeaderR15
 {
     private int maintVersion;
     private int previewAddress;
