@@ -237,30 +237,12 @@ namespace PelvoLix.Zaldezo.Tests
         /// <summary>
         /// An R15 object record: MS size, then BS type, RL size in bits, the handle and a zero BS
         /// extended-data size (the common start every reader skips or reads), then the object's
-        /// own data, then the CRC. Non-entity objects go on with the BL reactor count.
+        /// own data, then the CRC. Non-entity objects go on with the BL reactor count. Its handles,
+        /// if any, are written in the data.
         /// </summary>
         internal static byte[] Object(int type, ulong handle, Action<BitStream> data)
         {
-            BitStream rest = new BitStream();
-            rest.StartWriting();
-            Handle(rest, handle);
-            rest.WriteCompactSmallInt(0);
-            data(rest);
-            int bits = rest.FinishWriting().Length * 8;
-
-            BitStream s = new BitStream();
-            s.StartWriting();
-            s.WriteCompactSmallInt(type);
-            s.WriteInt32(bits);
-            Handle(s, handle);
-            s.WriteCompactSmallInt(0);
-            data(s);
-            byte[] body = s.FinishWriting();
-
-            byte[] record = new BitStream().EncodeCompactInt32(body.Length).Concat(body).Concat(new byte[2]).ToArray();
-            ushort crc = new Crc16Calculator(record, record.Length - 2, 0xC0C1).ComputeSum();
-            BitConverter.GetBytes(crc).CopyTo(record, record.Length - 2);
-            return record;
+            return ObjectWithHandleStream(type, handle, data, s => { });
         }
 
         /// <summary>
