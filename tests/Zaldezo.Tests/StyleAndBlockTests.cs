@@ -110,75 +110,6 @@ namespace PelvoLix.Zaldezo.Tests
             Assert.Equal(0x62UL, drawing.Shapefiles[0].UniqueId);
         }
 
-        /// <summary>
-        /// A block record (BLOCK_HEADER, type 49) as Block.ReadR13 reads it: the handles after
-        /// the extension dictionary are NULL, the BLOCK entity, the first and last entity (for a
-        /// block that is no external reference), the ENDBLK entity and the layout.
-        /// </summary>
-        static byte[] BlockRecord(ulong handle, string name, Point3d origin, string description,
-            bool hasAttributes, ulong firstEntity, ulong lastEntity, ulong layout)
-        {
-            return TestDrawing.Object(49, handle, s =>
-            {
-                s.WriteSmallTagged(0);                  // reactors
-                s.WriteLengthPrefixedString(name);
-                s.WriteOneBit(0);                       // 64-flag
-                s.WriteCompactSmallInt(0);              // xref index + 1
-                s.WriteOneBit(0);                       // xdep
-                s.WriteOneBit(0);                       // anonymous
-                s.WriteOneBit(hasAttributes ? 1 : 0);
-                s.WriteOneBit(0);                       // external reference
-                s.WriteOneBit(0);                       // overlay
-                s.WriteOneBit(0);                       // loaded
-                s.WritePoint3dDouble(origin);
-                s.WriteLengthPrefixedString(string.Empty);  // xref path
-                s.WriteByte(0);                         // no inserts
-                s.WriteLengthPrefixedString(description);
-                s.WriteSmallTagged(0);                  // preview size
-                TestDrawing.Handle(s, 0x01, 4);         // owner
-                TestDrawing.Handle(s, 0, 3);            // extension dictionary
-                TestDrawing.Handle(s, 0, 5);            // NULL
-                TestDrawing.Handle(s, handle + 0x100, 3);   // BLOCK entity
-                TestDrawing.Handle(s, firstEntity, 4);
-                TestDrawing.Handle(s, lastEntity, 4);
-                TestDrawing.Handle(s, handle + 0x200, 3);   // ENDBLK entity
-                TestDrawing.Handle(s, layout, 5);
-            });
-        }
-
-        /// <summary>
-        /// An entity as DrawingEntity.ReadCommonR2k and ReadHandlesR2k read it, with its own
-        /// fields in between: owned by the block (mode 0), linked to its neighbours, on a layer,
-        /// with plot-style flags 3 so that a plot style handle follows (0 and 1 name the style
-        /// through StringLookup).
-        /// </summary>
-        static byte[] Entity(int type, ulong handle, int color, ulong owner, ulong previous, ulong next,
-            ulong plotStyle, Action<BitStream> data)
-        {
-            return TestDrawing.ObjectWithHandleStream(type, handle, s =>
-            {
-                s.WriteOneBit(0);                       // no graphics
-                s.WriteTwoBits(0);                      // entity mode: owner handle follows
-                s.WriteSmallTagged(0);                  // reactors
-                s.WriteOneBit(0);                       // links follow
-                s.WriteCompactSmallInt(color);
-                s.WriteDoubleTagged(1.0);               // linetype scale
-                s.WriteTwoBits(0);                      // linetype flags
-                s.WriteTwoBits(3);                      // plot-style flags
-                s.WriteCompactSmallInt(0);              // visible
-                s.WriteByte(0);                         // lineweight index
-                data(s);
-            }, s =>
-            {
-                TestDrawing.Handle(s, owner, 4);
-                TestDrawing.Handle(s, 0, 3);            // extension dictionary
-                TestDrawing.Handle(s, previous, 4);
-                TestDrawing.Handle(s, next, 4);
-                TestDrawing.Handle(s, 0x0F, 5);         // layer
-                TestDrawing.Handle(s, plotStyle, 5);
-            });
-        }
-
         [Fact]
         public void BlocksComeWithModelAndPaperSpaceAndReachTheirEntities()
         {
@@ -188,10 +119,10 @@ namespace PelvoLix.Zaldezo.Tests
                 { TestDrawing.NamedObjects, TestDrawing.Dictionary(TestDrawing.NamedObjects, ("ACAD_COLOR", 0x41)) },
                 { 0x41, TestDrawing.Dictionary(0x41, ("Thin", 0x40)) },
                 { 0x01, Control(48, 0x01, new ulong[] { 0x20 }, 0x1F, 0x1E) },
-                { 0x1F, BlockRecord(0x1F, "*Model_Space", new Point3d(), string.Empty, false, 0, 0, 0x22) },
-                { 0x1E, BlockRecord(0x1E, "*Paper_Space", new Point3d(), string.Empty, false, 0, 0, 0x23) },
-                { 0x20, BlockRecord(0x20, "WALLS", new Point3d(1, 2, 0), "outer walls", true, 0x30, 0x31, 0) },
-                { 0x30, Entity(19, 0x30, 1, 0x20, 0, 0x31, 0x40, s =>
+                { 0x1F, TestDrawing.BlockRecord(0x1F, "*Model_Space", new Point3d(), string.Empty, false, 0, 0, 0x22) },
+                { 0x1E, TestDrawing.BlockRecord(0x1E, "*Paper_Space", new Point3d(), string.Empty, false, 0, 0, 0x23) },
+                { 0x20, TestDrawing.BlockRecord(0x20, "WALLS", new Point3d(1, 2, 0), "outer walls", true, 0x30, 0x31, 0) },
+                { 0x30, TestDrawing.Entity(19, 0x30, 1, 0x20, 0, 0x31, 0x40, s =>
                     {
                         s.WriteOneBit(1);                   // both z are zero
                         s.WriteDouble(1.0);
@@ -201,7 +132,7 @@ namespace PelvoLix.Zaldezo.Tests
                         s.WriteOptionalDouble(0.0);         // thickness
                         s.WriteOptionalUnitZ(new Point3d(0, 0, 1));
                     }) },
-                { 0x31, Entity(18, 0x31, 5, 0x20, 0x30, 0, 0x42, s =>
+                { 0x31, TestDrawing.Entity(18, 0x31, 5, 0x20, 0x30, 0, 0x42, s =>
                     {
                         s.WritePoint3dDouble(new Point3d(3, 4, 0));
                         s.WriteDoubleTagged(2.5);

@@ -47,29 +47,6 @@ namespace PelvoLix.Zaldezo.Tests
             Assert.Equal("ZETA", drawing.GetHandleName(0x11));
         }
 
-        /// <summary>
-        /// A layer (type 51) as Layer.LayerR15 reads it. No extended data: with it, the transparency
-        /// lookup goes through StringLookup.
-        /// </summary>
-        static byte[] Layer(ulong handle, string name, int flags, int color)
-        {
-            return TestDrawing.Object(51, handle, s =>
-            {
-                s.WriteSmallTagged(0);                  // reactors
-                s.WriteLengthPrefixedString(name);
-                s.WriteOneBit(0);                       // 64-flag
-                s.WriteCompactSmallInt(0);              // xref index + 1
-                s.WriteOneBit(0);                       // xdep
-                s.WriteCompactSmallInt(flags);
-                s.WriteCompactSmallInt(color);
-                TestDrawing.Handle(s, 2, 4);            // owner
-                TestDrawing.Handle(s, 0, 3);            // extension dictionary
-                TestDrawing.Handle(s, 0, 5);            // xref block
-                TestDrawing.Handle(s, 0, 5);            // plot style
-                TestDrawing.Handle(s, 0x15, 5);         // linetype
-            });
-        }
-
         [Fact]
         public void LayersCarryTheirFlagsColorAndLineweight()
         {
@@ -78,8 +55,8 @@ namespace PelvoLix.Zaldezo.Tests
             Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { LayerControl = 0x02 }, new Dictionary<ulong, byte[]>
             {
                 { 0x02, TestDrawing.Control(50, 0x02, 0x10, 0, 0x0F) },
-                { 0x0F, Layer(0x0F, "0", 2 | 4 | 16, 7) },
-                { 0x10, Layer(0x10, "Walls", 1 | 8 | (5 << 5), 3) },
+                { 0x0F, TestDrawing.Layer(0x0F, "0", 2 | 4 | 16, 7) },
+                { 0x10, TestDrawing.Layer(0x10, "Walls", 1 | 8 | (5 << 5), 3) },
             });
 
             Assert.Equal(2, drawing.Layers.Count);

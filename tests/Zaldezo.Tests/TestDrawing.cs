@@ -390,6 +390,101 @@ namespace PelvoLix.Zaldezo.Tests
             });
         }
 
+        /// <summary>Name, 64-flag, xref index + 1 and xdep, as every table entry starts.</summary>
+        internal static void EntryName(BitStream s, string name)
+        {
+            s.WriteSmallTagged(0);                      // reactors
+            s.WriteLengthPrefixedString(name);
+            s.WriteOneBit(0);
+            s.WriteCompactSmallInt(0);
+            s.WriteOneBit(0);
+        }
+
+        /// <summary>
+        /// A block record (BLOCK_HEADER, type 49) as Block.ReadR13 reads it: the handles after
+        /// the extension dictionary are NULL, the BLOCK entity, the first and last entity (for a
+        /// block that is no external reference), the ENDBLK entity and the layout.
+        /// </summary>
+        internal static byte[] BlockRecord(ulong handle, string name, Point3d origin, string description,
+            bool hasAttributes, ulong firstEntity, ulong lastEntity, ulong layout)
+        {
+            return Object(49, handle, s =>
+            {
+                EntryName(s, name);
+                s.WriteOneBit(0);                       // anonymous
+                s.WriteOneBit(hasAttributes ? 1 : 0);
+                s.WriteOneBit(0);                       // external reference
+                s.WriteOneBit(0);                       // overlay
+                s.WriteOneBit(0);                       // loaded
+                s.WritePoint3dDouble(origin);
+                s.WriteLengthPrefixedString(string.Empty);  // xref path
+                s.WriteByte(0);                         // no inserts
+                s.WriteLengthPrefixedString(description);
+                s.WriteSmallTagged(0);                  // preview size
+                Handle(s, 0x01, 4);             // owner
+                Handle(s, 0, 3);                // extension dictionary
+                Handle(s, 0, 5);                // NULL
+                Handle(s, handle + 0x100, 3);   // BLOCK entity
+                Handle(s, firstEntity, 4);
+                Handle(s, lastEntity, 4);
+                Handle(s, handle + 0x200, 3);   // ENDBLK entity
+                Handle(s, layout, 5);
+            });
+        }
+
+        /// <summary>
+        /// An entity as DrawingEntity.ReadCommonR2k and ReadHandlesR2k read it, with its own
+        /// fields in between: owned by the block (mode 0), linked to its neighbours, on a layer,
+        /// with plot-style flags 3 so that a plot style handle follows (0 and 1 name the style
+        /// through StringLookup). The entity's own handles, if any, follow.
+        /// </summary>
+        internal static byte[] Entity(int type, ulong handle, int color, ulong owner, ulong previous, ulong next,
+            ulong plotStyle, Action<BitStream> data, Action<BitStream> handles = null)
+        {
+            return ObjectWithHandleStream(type, handle, s =>
+            {
+                s.WriteOneBit(0);                       // no graphics
+                s.WriteTwoBits(0);                      // entity mode: owner handle follows
+                s.WriteSmallTagged(0);                  // reactors
+                s.WriteOneBit(0);                       // links follow
+                s.WriteCompactSmallInt(color);
+                s.WriteDoubleTagged(1.0);               // linetype scale
+                s.WriteTwoBits(0);                      // linetype flags
+                s.WriteTwoBits(3);                      // plot-style flags
+                s.WriteCompactSmallInt(0);              // visible
+                s.WriteByte(0);                         // lineweight index
+                data(s);
+            }, s =>
+            {
+                Handle(s, owner, 4);
+                Handle(s, 0, 3);                // extension dictionary
+                Handle(s, previous, 4);
+                Handle(s, next, 4);
+                Handle(s, 0x0F, 5);             // layer
+                Handle(s, plotStyle, 5);
+                handles?.Invoke(s);
+            });
+        }
+
+        /// <summary>
+        /// A layer (type 51) as Layer.LayerR15 reads it. No extended data: with it, the transparency
+        /// lookup goes through StringLookup.
+        /// </summary>
+        internal static byte[] Layer(ulong handle, string name, int flags, int color)
+        {
+            return Object(51, handle, s =>
+            {
+                EntryName(s, name);
+                s.WriteCompactSmallInt(flags);
+                s.WriteCompactSmallInt(color);
+                Handle(s, 2, 4);                // owner
+                Handle(s, 0, 3);                // extension dictionary
+                Handle(s, 0, 5);                // xref block
+                Handle(s, 0, 5);                // plot style
+                Handle(s, 0x15, 5);             // linetype
+            });
+        }
+
         /// <summary>The named-objects dictionary's handle in the drawings that ReadTables builds.</summary>
         internal const ulong NamedObjects = 0x0C;
 

@@ -27,22 +27,12 @@ namespace PelvoLix.Zaldezo.Tests
             for (int i = 0; i < n; i++) write();
         }
 
-        /// <summary>Name, 64-flag, xref index + 1 and xdep, as every table entry here starts.</summary>
-        static void EntryName(BitStream s, string name)
-        {
-            s.WriteSmallTagged(0);                      // reactors
-            s.WriteLengthPrefixedString(name);
-            s.WriteOneBit(0);
-            s.WriteCompactSmallInt(0);
-            s.WriteOneBit(0);
-        }
-
         /// <summary>A VIEW (type 61) as View.ReadR15 reads it, with an associated UCS.</summary>
         static byte[] View(ulong handle, string name, ulong namedUcs)
         {
             return TestDrawing.ObjectWithHandleStream(61, handle, s =>
             {
-                EntryName(s, name);
+                TestDrawing.EntryName(s, name);
                 s.WriteDoubleTagged(10.0);              // height
                 s.WriteDoubleTagged(20.0);              // width
                 s.WriteDouble(5.0);                     // center
@@ -80,7 +70,7 @@ namespace PelvoLix.Zaldezo.Tests
         {
             return TestDrawing.ObjectWithHandleStream(63, handle, s =>
             {
-                EntryName(s, name);
+                TestDrawing.EntryName(s, name);
                 Point3(s, 1, 2, 3);                     // origin
                 Point3(s, 0, 1, 0);                     // X axis
                 Point3(s, -1, 0, 0);                    // Y axis
@@ -133,7 +123,7 @@ namespace PelvoLix.Zaldezo.Tests
         {
             return TestDrawing.ObjectWithHandleStream(65, handle, s =>
             {
-                EntryName(s, name);
+                TestDrawing.EntryName(s, name);
                 s.WriteDoubleTagged(12.0);              // view height
                 s.WriteDoubleTagged(18.0);              // view width
                 s.WriteDouble(6.0);                     // view center
@@ -391,7 +381,7 @@ namespace PelvoLix.Zaldezo.Tests
         {
             return TestDrawing.Object(67, handle, s =>
             {
-                EntryName(s, name);
+                TestDrawing.EntryName(s, name);
                 s.WriteByte(0);
                 TestDrawing.Handle(s, 9, 4);            // owner
                 TestDrawing.Handle(s, 0, 3);            // extension dictionary
@@ -460,22 +450,6 @@ namespace PelvoLix.Zaldezo.Tests
             Assert.Equal(2.5, tagged.Elevation);
         }
 
-        /// <summary>A layer (type 51) as Layer.LayerR15 reads it, with no extended data.</summary>
-        static byte[] Layer(ulong handle, string name)
-        {
-            return TestDrawing.Object(51, handle, s =>
-            {
-                EntryName(s, name);
-                s.WriteCompactSmallInt(0);              // flags
-                s.WriteCompactSmallInt(7);              // color
-                TestDrawing.Handle(s, 2, 4);            // owner
-                TestDrawing.Handle(s, 0, 3);            // extension dictionary
-                TestDrawing.Handle(s, 0, 5);            // xref block
-                TestDrawing.Handle(s, 0, 5);            // plot style
-                TestDrawing.Handle(s, 0, 5);            // linetype
-            });
-        }
-
         [Fact]
         public void SystemVariablesReadTheHeaderAndResolveTheCurrentLayer()
         {
@@ -489,8 +463,8 @@ namespace PelvoLix.Zaldezo.Tests
             }, new Dictionary<ulong, byte[]>
             {
                 { 0x02, TestDrawing.Control(50, 0x02, 0x0F, 0x10) },
-                { 0x0F, Layer(0x0F, "0") },
-                { 0x10, Layer(0x10, "Walls") },
+                { 0x0F, TestDrawing.Layer(0x0F, "0", 0, 7) },
+                { 0x10, TestDrawing.Layer(0x10, "Walls", 0, 7) },
             });
 
             SystemVariables variables = drawing.SystemVariables;

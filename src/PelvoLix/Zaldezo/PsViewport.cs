@@ -494,6 +494,7 @@ namespace PelvoLix.Zaldezo
 			{
 				ReadR24(bytes);
 			}
+			ResolveFrozenLayers();
 		}
 
 		void ReadR15(byte[] bytes)
