@@ -56,11 +56,7 @@ namespace PelvoLix.Zaldezo.Tests
         {
             return TestDrawing.Object(53, handle, s =>
             {
-                s.WriteSmallTagged(0);                  // reactors
-                s.WriteLengthPrefixedString(name);
-                s.WriteOneBit(0);                       // 64-flag
-                s.WriteCompactSmallInt(0);              // xref index + 1
-                s.WriteOneBit(0);                       // xdep
+                TestDrawing.EntryName(s, name);
                 s.WriteOneBit(shapeFile ? 1 : 0);
                 s.WriteOneBit(vertical ? 1 : 0);
                 s.WriteDoubleTagged(height);
@@ -190,11 +186,7 @@ namespace PelvoLix.Zaldezo.Tests
         {
             return TestDrawing.Object(69, handle, s =>
             {
-                s.WriteSmallTagged(0);                  // reactors
-                s.WriteLengthPrefixedString(name);
-                s.WriteOneBit(0);                       // 64-flag
-                s.WriteCompactSmallInt(0);              // xref index + 1
-                s.WriteOneBit(0);                       // xdep
+                TestDrawing.EntryName(s, name);
                 s.WriteLengthPrefixedString("mm");      // DIMPOST
                 s.WriteLengthPrefixedString(string.Empty);  // DIMAPOST
                 s.WriteDoubleTagged(scale);             // DIMSCALE

@@ -11,31 +11,14 @@ namespace PelvoLix.Zaldezo.Tests
     public class TableTests
     {
 
-        /// <summary>A registered app (APPID, type 67) as RegisteredApp.ReadR15 reads it.</summary>
-        static byte[] RegisteredApp(ulong handle, string name)
-        {
-            return TestDrawing.Object(67, handle, s =>
-            {
-                s.WriteSmallTagged(0);                  // reactors
-                s.WriteLengthPrefixedString(name);
-                s.WriteOneBit(0);                       // 64-flag
-                s.WriteCompactSmallInt(0);              // xref index + 1
-                s.WriteOneBit(0);                       // xdep
-                s.WriteByte(0);
-                TestDrawing.Handle(s, 1, 4);            // owner
-                TestDrawing.Handle(s, 0, 3);            // extension dictionary
-                TestDrawing.Handle(s, 0, 5);
-            });
-        }
-
         [Fact]
         public void RegisteredAppsAreReadThroughTheirControlAndSortedByName()
         {
             Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { AppIdControl = 0x09 }, new Dictionary<ulong, byte[]>
             {
                 { 0x09, TestDrawing.Control(66, 0x09, 0x11, 0x12) },
-                { 0x11, RegisteredApp(0x11, "ZETA") },
-                { 0x12, RegisteredApp(0x12, "ALPHA") },
+                { 0x11, TestDrawing.RegisteredApp(0x11, "ZETA") },
+                { 0x12, TestDrawing.RegisteredApp(0x12, "ALPHA") },
             });
 
             Assert.Equal(2, drawing.RegisteredApps.Count);

@@ -400,6 +400,19 @@ namespace PelvoLix.Zaldezo.Tests
             s.WriteOneBit(0);
         }
 
+        /// <summary>A registered app (APPID, type 67) as RegisteredApp.ReadR15 reads it.</summary>
+        internal static byte[] RegisteredApp(ulong handle, string name)
+        {
+            return Object(67, handle, s =>
+            {
+                EntryName(s, name);
+                s.WriteByte(0);
+                Handle(s, 9, 4);                // owner
+                Handle(s, 0, 3);                // extension dictionary
+                Handle(s, 0, 5);
+            });
+        }
+
         /// <summary>
         /// A block record (BLOCK_HEADER, type 49) as Block.ReadR13 reads it: the handles after
         /// the extension dictionary are NULL, the BLOCK entity, the first and last entity (for a

@@ -376,19 +376,6 @@ namespace PelvoLix.Zaldezo.Tests
             Assert.Equal(4.0, ((Point)entities[1]).Coordinate.X);
         }
 
-        /// <summary>A registered app (APPID, type 67) as RegisteredApp.ReadR15 reads it.</summary>
-        static byte[] RegisteredApp(ulong handle, string name)
-        {
-            return TestDrawing.Object(67, handle, s =>
-            {
-                TestDrawing.EntryName(s, name);
-                s.WriteByte(0);
-                TestDrawing.Handle(s, 9, 4);            // owner
-                TestDrawing.Handle(s, 0, 3);            // extension dictionary
-                TestDrawing.Handle(s, 0, 5);
-            });
-        }
-
         /// <summary>
         /// Extended data as DrawingObject.ReadExtendedData reads it: per app the BS byte count, the
         /// app handle, then the items, each a type byte and its raw value; a zero count ends it.
@@ -425,8 +412,8 @@ namespace PelvoLix.Zaldezo.Tests
             Drawing drawing = TestDrawing.ReadTables(new TestDrawing.Header { AppIdControl = 0x09, UcsControl = 0x05 }, new Dictionary<ulong, byte[]>
             {
                 { 0x09, TestDrawing.Control(66, 0x09, 0x11, 0x12) },
-                { 0x11, RegisteredApp(0x11, "ZALDEZO") },
-                { 0x12, RegisteredApp(0x12, "ACAD") },
+                { 0x11, TestDrawing.RegisteredApp(0x11, "ZALDEZO") },
+                { 0x12, TestDrawing.RegisteredApp(0x12, "ACAD") },
                 { 0x05, TestDrawing.ControlWithHandleStream(62, 0x05, 0x30) },
                 { 0x30, Ucs(0x30, "TAGGED", 0, s => ExtendedData(s, (0x11, items.ToArray()), (0x12, new byte[] { 70, 1, 0 }))) },
             });
