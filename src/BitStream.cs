@@ -1760,7 +1760,7 @@ internal sealed class BitStream
     {
         ushort end = (ushort)value;
         end = (ushort)(end << (8 - index));
-        cache = (ushort)(cache | end);
+        cache = (ushort)((cache & ~(0xFF00 >> index)) | end);
         this.NextIndexW(8);
     }
 
