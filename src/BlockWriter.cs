@@ -286,7 +286,13 @@ internal sealed class BlockWriter : EntityWriterBase
         test = _catalog.ToBytes();
         bytes.AddRange(test);
 
-        // No padding is written here; the size reserved above covers the alignment.
+        // Padding fills the page up to the size reserved above.
+        if (bytes.Count < mapSize)
+        {
+            Scrambler _bfH = new Scrambler();
+            byte[] padData = _bfH.GenerateSequence(1, mapSize - bytes.Count);
+            bytes.AddRange(padData);
+        }
         WriteRecordBytes(bytes.ToArray());
     }
 
