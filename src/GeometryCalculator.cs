@@ -73,10 +73,10 @@ internal sealed class GeometryCalculator
     {
         Double _fn;
         Boolean _m;
-        if (alpha > 180)
+        if (alpha > Math.PI)
         {
             _m = true;
-            alpha = alpha - 180;
+            alpha = 2 * Math.PI - alpha;
         }
         else
         {
