@@ -43,7 +43,7 @@ sealed class HashState
         crcArr[3] = RotateLeft(crcArr[2], crcArr[2]);
         crcArr[4] = RotateLeft(keyCRC, crcArr[3]);
         crcArr[5] = RotateLeft(crcArr[4], crcArr[4]);
-        crcArr[6] = RotateLeft(crcArr[5], crcArr[5]);
+        crcArr[6] = RotateLeft(indexKeyCRC, crcArr[5]);
         crcArr[7] = RotateLeft(crcArr[6], crcArr[6]);
 
         var lb = new List<byte>();
