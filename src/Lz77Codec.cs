@@ -55,7 +55,7 @@ internal sealed class Lz77Codec
         previousOffset = 0u;
         matchLength = 0u;
         matchOffset = 0u;
-        while (sourcePosition < sourceLength - 19u)
+        while (sourcePosition + 19u < sourceLength)
         {
             if (FindMatch(ref matchLength, ref matchOffset))
             {
