@@ -27,6 +27,7 @@ internal sealed class LzCodec
     public byte[] Decompress(byte[] source, int sourceLength, int outputLength)
     {
         this.input = source;
+        this.inputLength = sourceLength;
         this.position = 0;
         this.output = new byte[outputLength];
         int num;
@@ -364,6 +365,11 @@ internal sealed class LzCodec
     {
         int num;
         int num2 = this.opcode >> 4;
+        int need = (num2 == 2) ? (((this.opcode & 8) != 0) ? 4 : 3) : ((num2 < 2) ? 2 : 1);
+        if (((this.position + need) > this.inputLength) || ((this.position + need) > this.input.Length))
+        {
+            throw new FileCorruptException(StringLookup.GetString(-704705055));
+        }
         if (num2 == 0)
         {
             this.length = (this.opcode & 15) + 0x13;
@@ -496,7 +502,7 @@ internal sealed class LzCodec
         {
             this.hashTable[num3] = -1;
         }
-        num2 = this.ComputeHash();
+        num2 = (this.inputLength >= 3) ? this.ComputeHash() : 0;
         // Position 0 is recorded and counted as a literal before the loop, so a match never starts
         // at the first byte.
         this.hashTable[num2] = this.position++;
