@@ -94,7 +94,7 @@ internal sealed class ObjectDataReader : ObjectReaderBase
 			ret = new byte[map.GetOffset()];
 			count = 0;
 			where = map.GetSize();
-			for(i=0; i<map.GetBlocks().Count; i++)
+			for(i=0; i<map.GetBlocks().Count && count < map.GetOffset(); i++)
 			{
 				bytes = GetAllocationBytes(map.GetBlocks()[i], where, entries);
 				for(l=0; l<bytes.Length; l++)
