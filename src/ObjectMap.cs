@@ -330,7 +330,6 @@ internal sealed class ObjectMap : PelvoLix.Zaldezo.DrawingObject
         r.ReadInt32();
         CompactInteger rs = new CompactInteger();
         rs.ReadValue(r);
-        uniqueId = rs.GetValue();
 
         // Read Extended Entity Data
         Int32 numEED = r.ReadCompactSmallInt();
@@ -361,7 +360,6 @@ internal sealed class ObjectMap : PelvoLix.Zaldezo.DrawingObject
         r.ReadInt32();
         CompactInteger rs = new CompactInteger();
         rs.ReadValue(r);
-        uniqueId = rs.GetValue();
 
         // Read Extended Entity Data
         Int32 numEED = r.ReadCompactSmallInt();
