@@ -187,6 +187,10 @@ namespace PelvoLix.Zaldezo
 			this.startAngle = stream.ReadDoubleTagged();
 			this.endAngle = stream.ReadDoubleTagged();
 			this.totalAngle = this.endAngle - this.startAngle;
+			if (this.totalAngle < 0.0)
+			{
+				this.totalAngle += Math.PI * 2.0;
+			}
 			this.arcLength = Math.Abs(this.totalAngle * this.radius);
 			point3d = new Point3d();
 			point3d.X = Math.Cos(this.startAngle) * this.radius + this.center.X;
@@ -222,6 +226,10 @@ namespace PelvoLix.Zaldezo
 			this.startAngle = stream.ReadDoubleTagged();
 			this.endAngle = stream.ReadDoubleTagged();
 			this.totalAngle = this.endAngle - this.startAngle;
+			if (this.totalAngle < 0.0)
+			{
+				this.totalAngle += Math.PI * 2.0;
+			}
 			this.arcLength = Math.Abs(this.totalAngle * this.radius);
 			point3d = new Point3d();
 			point3d.X = Math.Cos(this.startAngle) * this.radius + this.center.X;

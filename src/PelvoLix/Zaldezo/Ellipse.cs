@@ -95,6 +95,10 @@ namespace PelvoLix.Zaldezo
 				// at that radius.
 				double	radius = Math.Sqrt(this.majorRadius * this.minorRadius) ;
 				double	sweep = this.endAngle - this.startAngle ;
+				if (sweep < 0.0)
+				{
+					sweep += Math.PI * 2.0 ;
+				}
 				calculator = new	GeometryCalculator() ;
 				area = calculator.CircularSegmentArea(sweep, radius) ;
 				calculator = null ;
