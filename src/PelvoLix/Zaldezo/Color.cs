@@ -164,6 +164,7 @@ namespace PelvoLix.Zaldezo
             // The RGB value always comes from the palette table, so TrueColor holds the palette
             // color of an ACI color.
             this.trueColor = cu.GetRgbValue(colorIndex);
+            this.namesCount = 0;
             this.bookName = string.Empty;
             this.colorName = string.Empty;
         }
@@ -204,6 +205,7 @@ namespace PelvoLix.Zaldezo
             // Red, Green and Blue read the masked field, so this must come after the assignment
             // above.
             this.colorIndex = cu.FindNearestIndex(this.Red, this.Green, this.Blue);
+            this.namesCount = 0;
             this.bookName = string.Empty;
             this.colorName = string.Empty;
         }
@@ -225,6 +227,7 @@ namespace PelvoLix.Zaldezo
             this.isByLayer = false;
 
             this.colorIndex = colorIndex;
+            this.namesCount = 0;
             this.bookName = string.Empty;
             this.colorName = string.Empty;
         }
@@ -309,6 +312,7 @@ namespace PelvoLix.Zaldezo
 
             PaletteTable cu = new PaletteTable();
             this.colorIndex = cu.FindNearestIndex(red, green, blue);
+            this.namesCount = 0;
             this.bookName = string.Empty;
             this.colorName = string.Empty;
         }
@@ -324,6 +328,7 @@ namespace PelvoLix.Zaldezo
             this.SetTrueColor(red, green, blue);
             this.bookName = bookName;
             this.colorName = colorName;
+            this.namesCount = (string.IsNullOrEmpty(colorName) ? 0 : 1) | (string.IsNullOrEmpty(bookName) ? 0 : 2);
             this.isNamedColor = true;
             this.isTrueColor = false;
         }
@@ -337,6 +342,7 @@ namespace PelvoLix.Zaldezo
             this.SetTrueColorValue(trueColor);
             this.bookName = bookName;
             this.colorName = colorName;
+            this.namesCount = (string.IsNullOrEmpty(colorName) ? 0 : 1) | (string.IsNullOrEmpty(bookName) ? 0 : 2);
             this.isNamedColor = true;
             this.isTrueColor = false;
         }
