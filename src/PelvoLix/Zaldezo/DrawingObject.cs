@@ -152,8 +152,7 @@ namespace PelvoLix.Zaldezo
 								text = string.Empty;
 								for (index = 0; index < length; index++)
 								{
-									text = text + Convert.ToChar(sr.ReadByte());
-									sr.ReadByte();
+									text = text + (char)(sr.ReadByte() | (sr.ReadByte() << 8));
 								}
 							}
 							else
@@ -341,8 +340,8 @@ namespace PelvoLix.Zaldezo
 							stream.WriteUInt16(str.Length);
 							for (charIndex = 0; charIndex < str.Length; charIndex++)
 							{
-								stream.WriteByte((byte) str[charIndex]);
-								stream.WriteByte((byte) 0);
+								stream.WriteByte((byte) (str[charIndex] & 0xff));
+								stream.WriteByte((byte) (str[charIndex] >> 8));
 							}
 						}
 						else
