@@ -1394,7 +1394,10 @@ namespace PelvoLix.Zaldezo
 					usesColorBook = false;
 				}
 				else // using color book color
+				{
+					idr.ReadSmallTagged();
 					usesColorBook = true;
+				}
 			}
 			uint dword2;
 			if ((flags & 0x2000) != 0) // has transparency info.
@@ -1451,8 +1454,7 @@ namespace PelvoLix.Zaldezo
 					flags |= 0x8000;
 					if (c.IsNamedColor)
 						flags |= 0x4000;
-					else
-						saveTrueCol = true;
+					saveTrueCol = true;
 				}
 			}
 

@@ -1684,6 +1684,7 @@ namespace PelvoLix.Zaldezo
 			}
 			else
 			{
+				rgb = (uint)strm.ReadSmallTagged();
 				byBlock = true;
 			}
 
