@@ -357,9 +357,9 @@ internal sealed class SummaryInfo
             writeMetaDataPropertyR18(bitwriter, m_metaDataProperties[i].GetValue());
         }
 
-        // The two trailing integers are always written as zero, not the stored values.
-        bitwriter.WriteInt32(0);
-        bitwriter.WriteInt32(0);
+        // The two trailing integers are the stored revision count and flags.
+        bitwriter.WriteInt32(m_iMaintenanceVersionNumber);
+        bitwriter.WriteInt32(m_iEditingUsageTimer);
 
         result = bitwriter.FinishWriting();
 
@@ -413,8 +413,8 @@ internal sealed class SummaryInfo
             writeMetaDataPropertyR21(bitwriter, m_metaDataProperties[i].GetValue());
         }
 
-        bitwriter.WriteInt32(0);
-        bitwriter.WriteInt32(0);
+        bitwriter.WriteInt32(m_iMaintenanceVersionNumber);
+        bitwriter.WriteInt32(m_iEditingUsageTimer);
 
         result = bitwriter.FinishWriting();
 
