@@ -44,6 +44,20 @@ namespace PelvoLix.Zaldezo.Tests
             });
         }
 
+        /// <summary>An ARC (type 17): center (1, 1), radius 2, thickness, normal, start and end angles.</summary>
+        static byte[] Arc(ulong handle, double startAngle, double endAngle)
+        {
+            return Entity(17, handle, s =>
+            {
+                s.WritePoint3dDouble(new Point3d(1, 1, 0));
+                s.WriteDoubleTagged(2.0);
+                s.WriteOptionalDouble(0.0);
+                s.WriteOptionalUnitZ(new Point3d(0, 0, 1));
+                s.WriteDoubleTagged(startAngle);
+                s.WriteDoubleTagged(endAngle);
+            });
+        }
+
         [Fact]
         public void Polyline2dFollowsItsVertexChainAndArcComputesItsEnds()
         {
@@ -68,16 +82,9 @@ namespace PelvoLix.Zaldezo.Tests
                     }) },
                 { 0x51, Vertex2d(0x51, 0x52, new Point3d(0, 0, 0), -2.0, null, 0.5) },
                 { 0x52, Vertex2d(0x52, 0, new Point3d(10, 0, 0), 2.0, 2.0, 0.0) },
-                // ARC (type 17): center, radius, thickness, normal, start and end angles.
-                { 0x60, Entity(17, 0x60, s =>
-                    {
-                        s.WritePoint3dDouble(new Point3d(1, 1, 0));
-                        s.WriteDoubleTagged(2.0);
-                        s.WriteOptionalDouble(0.0);
-                        s.WriteOptionalUnitZ(new Point3d(0, 0, 1));
-                        s.WriteDoubleTagged(0.0);
-                        s.WriteDoubleTagged(Math.PI / 2);
-                    }) },
+                { 0x60, Arc(0x60, 0.0, Math.PI / 2) },
+                // Counterclockwise from 3pi/2 across angle zero to 0: a quarter turn as well.
+                { 0x61, Arc(0x61, 3 * Math.PI / 2, 0.0) },
             });
 
             ObjectLoader pool = drawing.GetObjectTable();
@@ -99,6 +106,9 @@ namespace PelvoLix.Zaldezo.Tests
             Assert.Equal(1.0, arc.StartPoint.Y);
             Assert.Equal(1.0, arc.EndPoint.X, 12);
             Assert.Equal(3.0, arc.EndPoint.Y);
+            Arc acrossZero = Assert.IsType<Arc>(pool.GetEntity(0x61));
+            Assert.Equal(Math.PI / 2, acrossZero.TotalAngle, 12);
+            Assert.Equal(Math.PI, acrossZero.ArcLength, 12);
         }
 
         [Fact]

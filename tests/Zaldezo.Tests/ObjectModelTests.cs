@@ -269,11 +269,11 @@ namespace PelvoLix.Zaldezo.Tests
 
         /// <summary>
         /// The common entity data of an R18 entity up to the lineweight: handle, no extended data,
-        /// no preview, no extension dictionary, colour index 1 (with the 0x2000 flag and the BL
-        /// transparency when one is given), then linetype scale, flags, plot style, visibility,
-        /// lineweight.
+        /// no preview, no extension dictionary, colour index 1 (with the 0xC000 flags and the BL
+        /// RGB value of a colour-book colour, and the 0x2000 flag and the BL transparency, when
+        /// given), then linetype scale, flags, plot style, visibility, lineweight.
         /// </summary>
-        static byte[] R18EntityCommonData(int? transparency)
+        static byte[] R18EntityCommonData(int? transparency, int? bookColorRgb = null)
         {
             BitStream writer = new BitStream();
             writer.StartWriting();
@@ -285,7 +285,11 @@ namespace PelvoLix.Zaldezo.Tests
             writer.WriteTwoBits(0);
             writer.WriteSmallTagged(0);
             writer.WriteOneBit(1);
-            writer.WriteCompactSmallInt(transparency.HasValue ? 0x2000 | 1 : 1);
+            writer.WriteCompactSmallInt((transparency.HasValue ? 0x2000 | 1 : 1) | (bookColorRgb.HasValue ? 0xC000 : 0));
+            if (bookColorRgb.HasValue)
+            {
+                writer.WriteSmallTagged(bookColorRgb.Value);
+            }
             if (transparency.HasValue)
             {
                 writer.WriteSmallTagged(transparency.Value);
@@ -335,6 +339,12 @@ namespace PelvoLix.Zaldezo.Tests
             Assert.True(points[1].Transparency.IsByBlock);
             Assert.True(points[2].Transparency.IsByLayer);
             Assert.Equal(1, points[2].Color.ColorIndex);
+
+            // A colour-book colour keeps its RGB value in the entity before the transparency.
+            Point bookColored = new Point(drawing);
+            bookColored.ReadEntity(new BitStream(R18EntityCommonData(0x020000B3, unchecked((int)0xC2F93822))));
+            Assert.True(bookColored.Transparency.IsByValue);
+            Assert.Equal(0xB3, bookColored.Transparency.Value);
         }
 
         #endregion
