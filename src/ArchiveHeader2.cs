@@ -20,96 +20,92 @@ internal sealed class ArchiveHeader2
         {
         }
 
-        // The accessors share names across types: hk/hl/hm/hn set the four strings and, with an
-        // int or bool argument, major, minor, build, isValid and flags; without an argument they
-        // return the strings, and dqo/dqq/dqr/dqp/dqs return the numbers and the flag.
-
-        public string hk()
+        public string GetName()
         {
                 return name;
         }
 
-        public void hk(string value)
+        public void SetName(string value)
         {
                 name = value;
         }
 
-        public string hl()
+        public string GetVersion()
         {
                 return version;
         }
 
-        public void hl(string value)
+        public void SetVersion(string value)
         {
                 version = value;
         }
 
-        public string hm()
+        public string GetProduct()
         {
                 return product;
         }
 
-        public void hm(string value)
+        public void SetProduct(string value)
         {
                 product = value;
         }
 
-        public string hn()
+        public string GetComment()
         {
                 return comment;
         }
 
-        public void hn(string value)
+        public void SetComment(string value)
         {
                 comment = value;
         }
 
-        public int dqo()
+        public int GetMajor()
         {
                 return major;
         }
 
-        public void hk(int value)
+        public void SetMajor(int value)
         {
                 major = value;
         }
 
-        public int dqq()
+        public int GetMinor()
         {
                 return minor;
         }
 
-        public void hl(int value)
+        public void SetMinor(int value)
         {
                 minor = value;
         }
 
-        public int dqr()
+        public int GetBuild()
         {
                 return build;
         }
 
-        public void hm(int value)
+        public void SetBuild(int value)
         {
                 build = value;
         }
 
-        public bool dqp()
+        public bool GetIsValid()
         {
                 return isValid;
         }
 
-        public void hk(bool value)
+        public void SetIsValid(bool value)
         {
                 isValid = value;
         }
 
-        public int dqs()
+        public int GetFlags()
         {
                 return flags;
         }
 
-        public void hn(int value)
+        public void SetFlags(int value)
         {
                 flags = value;
         }

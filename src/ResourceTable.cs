@@ -86,16 +86,16 @@ internal sealed class ResourceTable
 		for (i = 0; i < entryCount; i++)
 		{
 			ArchiveHeader2 entry = new ArchiveHeader2();
-			entry.hk(ReadNarrowString(reader));
-			entry.hl(ReadNarrowString(reader));
-			entry.hm(ReadNarrowString(reader));
-			entry.hn(ReadNarrowString(reader));
-			entry.hk(reader.ReadInt32());
-			entry.hl(reader.ReadInt32());
-			entry.hm(reader.ReadInt32());
+			entry.SetName(ReadNarrowString(reader));
+			entry.SetVersion(ReadNarrowString(reader));
+			entry.SetProduct(ReadNarrowString(reader));
+			entry.SetComment(ReadNarrowString(reader));
+			entry.SetMajor(reader.ReadInt32());
+			entry.SetMinor(reader.ReadInt32());
+			entry.SetBuild(reader.ReadInt32());
 			// Only a value of 1 reads as true; every other value reads as false.
-			entry.hk(reader.ReadUInt16() == 1 ? true : false);
-			entry.hn(reader.ReadInt32());
+			entry.SetIsValid(reader.ReadUInt16() == 1 ? true : false);
+			entry.SetFlags(reader.ReadInt32());
 			entries.Add(entry);
 		}
 	}
@@ -115,15 +115,15 @@ internal sealed class ResourceTable
 		for (i = 0; i < entryCount; i++)
 		{
 			ArchiveHeader2 entry = new ArchiveHeader2();
-			entry.hk(ReadWideString(reader));
-			entry.hl(ReadWideString(reader));
-			entry.hm(ReadWideString(reader));
-			entry.hn(ReadWideString(reader));
-			entry.hk(reader.ReadInt32());
-			entry.hl(reader.ReadInt32());
-			entry.hm(reader.ReadInt32());
-			entry.hk(reader.ReadUInt16() == 1 ? true : false);
-			entry.hn(reader.ReadInt32());
+			entry.SetName(ReadWideString(reader));
+			entry.SetVersion(ReadWideString(reader));
+			entry.SetProduct(ReadWideString(reader));
+			entry.SetComment(ReadWideString(reader));
+			entry.SetMajor(reader.ReadInt32());
+			entry.SetMinor(reader.ReadInt32());
+			entry.SetBuild(reader.ReadInt32());
+			entry.SetIsValid(reader.ReadUInt16() == 1 ? true : false);
+			entry.SetFlags(reader.ReadInt32());
 			entries.Add(entry);
 		}
 	}
@@ -170,15 +170,15 @@ internal sealed class ResourceTable
 		writer.WriteInt32(entries.Count);
 		for (int i = 0; i < entries.Count; i++)
 		{
-			WriteNarrowString(entries[i].hk(), writer);
-			WriteNarrowString(entries[i].hl(), writer);
-			WriteNarrowString(entries[i].hm(), writer);
-			WriteNarrowString(entries[i].hn(), writer);
-			writer.WriteInt32(entries[i].dqo());
-			writer.WriteInt32(entries[i].dqq());
-			writer.WriteInt32(entries[i].dqr());
-			writer.WriteUInt16(entries[i].dqp() == true ? 1 : 0);
-			writer.WriteInt32(entries[i].dqs());
+			WriteNarrowString(entries[i].GetName(), writer);
+			WriteNarrowString(entries[i].GetVersion(), writer);
+			WriteNarrowString(entries[i].GetProduct(), writer);
+			WriteNarrowString(entries[i].GetComment(), writer);
+			writer.WriteInt32(entries[i].GetMajor());
+			writer.WriteInt32(entries[i].GetMinor());
+			writer.WriteInt32(entries[i].GetBuild());
+			writer.WriteUInt16(entries[i].GetIsValid() == true ? 1 : 0);
+			writer.WriteInt32(entries[i].GetFlags());
 		}
 		result = writer.FinishWriting();
 		return result;
@@ -197,15 +197,15 @@ internal sealed class ResourceTable
 		writer.WriteInt32(entries.Count);
 		for (int i = 0; i < entries.Count; i++)
 		{
-			WriteWideString(entries[i].hk(), writer);
-			WriteWideString(entries[i].hl(), writer);
-			WriteWideString(entries[i].hm(), writer);
-			WriteWideString(entries[i].hn(), writer);
-			writer.WriteInt32(entries[i].dqo());
-			writer.WriteInt32(entries[i].dqq());
-			writer.WriteInt32(entries[i].dqr());
-			writer.WriteUInt16(entries[i].dqp() == true ? 1 : 0);
-			writer.WriteInt32(entries[i].dqs());
+			WriteWideString(entries[i].GetName(), writer);
+			WriteWideString(entries[i].GetVersion(), writer);
+			WriteWideString(entries[i].GetProduct(), writer);
+			WriteWideString(entries[i].GetComment(), writer);
+			writer.WriteInt32(entries[i].GetMajor());
+			writer.WriteInt32(entries[i].GetMinor());
+			writer.WriteInt32(entries[i].GetBuild());
+			writer.WriteUInt16(entries[i].GetIsValid() == true ? 1 : 0);
+			writer.WriteInt32(entries[i].GetFlags());
 		}
 		result = writer.FinishWriting();
 		return result;
