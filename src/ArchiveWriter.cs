@@ -40,7 +40,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		padSource = new PadSource();
         // The pad source is seeded from the random seed, which is also written into the header, so
         // every later fill byte depends on it.
-        padSource.nq(seed);
+        padSource.SetSeed(seed);
     }
 
     /// <summary>
@@ -157,7 +157,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		// The encoded output is then padded to a multiple of 32 with pad-source bytes, unlike the
 		// zero padding above.
 		padding = GetPadding(encoded.Length, 32);
-		byte[] fill = padSource.nq(padding);
+		byte[] fill = padSource.NextBytes(padding);
 		byte[] output = new byte[padding + encoded.Length];
 		for (i = 0; i < encoded.Length; i++)
 		{
@@ -353,7 +353,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		interleaved = null;
 		// The fill brings the output to exactly sectionSize; this relies on the encoded length
 		// never exceeding it.
-		byte[] fill = padSource.nq((int)(sectionSize - encoded.Length));
+		byte[] fill = padSource.NextBytes((int)(sectionSize - encoded.Length));
 		List<byte> output = new List<byte>();
 		output.AddRange(encoded);
 		output.AddRange(fill);
@@ -498,7 +498,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		byte[] paddedBody;
 		byte[] packetBytes = packet.ToBytes();
 		padding = GetPadding(body.Length, 8);
-		byte[] fill = padSource.nq(padding);
+		byte[] fill = padSource.NextBytes(padding);
 		paddedBody = new byte[padding + body.Length];
 		for (i = 0; i < body.Length; i++)
 		{
@@ -525,7 +525,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		{
 			repeated.AddRange(blockBytes);
 		}
-		fill = padSource.nq(padding);
+		fill = padSource.NextBytes(padding);
 		repeated.AddRange(fill);
 		byte[] message = repeated.ToArray();
 		blockBytes = null;
@@ -536,7 +536,7 @@ internal sealed class ArchiveWriter : EntityWriterBase
 		message = null;
 		interleaved = null;
 		// 219 fill bytes follow the encoded block and come before the state bytes.
-		fill = padSource.nq(219);
+		fill = padSource.NextBytes(219);
 		List<byte> output = new List<byte>();
 		byte[] outputBytes;
 		byte[] stateBytes = state.ToBytes();

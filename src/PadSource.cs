@@ -15,7 +15,7 @@ internal sealed class PadSource
     /// <summary>
     /// Seeds the generator; the same seed gives the same sequence of values and bytes.
     /// </summary>
-    public void nq(ulong seed)
+    public void SetSeed(ulong seed)
     {
         state = seed;
     }
@@ -34,7 +34,7 @@ internal sealed class PadSource
     /// Returns count fill bytes, one per step, each the top byte of the new state (the low bits of
     /// such a generator repeat with short periods).
     /// </summary>
-    public byte[] nq(int count)
+    public byte[] NextBytes(int count)
     {
         byte[] fill = new byte[count];
         for (int index = 0; index < count; index++)
@@ -49,7 +49,7 @@ internal sealed class PadSource
     /// </summary>
     public ulong ReadUInt64(int offset)
     {
-        byte[] fill = nq(offset + 8);
+        byte[] fill = NextBytes(offset + 8);
         return BitConverter.ToUInt64(fill, offset);
     }
 }

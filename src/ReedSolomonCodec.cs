@@ -120,7 +120,7 @@ internal class ReedSolomonCodec
 			int padIndex = 0;
 			// Padding is requested only for a partial final block; padding.nq must return at least
 			// 239 - remainder bytes.
-			byte[] pad = padding.nq(239 - remainder);
+			byte[] pad = padding.NextBytes(239 - remainder);
 			for (index = remainder; index < 239; index++)
 			{
 				block[index] = pad[padIndex];

@@ -144,7 +144,7 @@ internal sealed class ReedSolomonCodec2
                                 globalCounter++;
                         }
                         // padSource must return at least 251 - remainder bytes.
-                        byte[] dummyBlock = padSource.nq(251 - remainder);
+                        byte[] dummyBlock = padSource.NextBytes(251 - remainder);
                         Int32 dummyBlockCount = 0;
                         for ( J = remainder; J < 251; J++)
                         {

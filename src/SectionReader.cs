@@ -325,6 +325,6 @@ sealed class SectionReader : ObjectReaderBase
 	public void SetSeed(ulong seed)
 	{
 		padSource = new PadSource();
-		padSource.nq(seed);
+		padSource.SetSeed(seed);
 	}
 }

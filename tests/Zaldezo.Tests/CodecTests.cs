@@ -147,7 +147,7 @@ namespace PelvoLix.Zaldezo.Tests
                 data[i] = (byte)(i * 13 + 5);
             }
             var padSource = new PadSource();
-            padSource.nq(0x1234UL);
+            padSource.SetSeed(0x1234UL);
             var codec = new ReedSolomonCodec(361);
             byte[] encoded = codec.EncodeBlocks(codec.PrepareBlocks(data, padSource), true);
             Assert.Equal(2 * 255, encoded.Length);
