@@ -30,7 +30,7 @@ internal sealed partial class SymbolTableObject3
         /// R15: size, type and size in bits, the handle, extended data and the reactor count, then
         /// the entry count; two handles (owner and extension dictionary) come before the entries.
         /// </summary>
-        private void ls(byte[] data)
+        private void ReadR15(byte[] data)
         {
                 BitStream reader = new BitStream(data);
                 reader.ReadCompactInt32();
@@ -47,7 +47,7 @@ internal sealed partial class SymbolTableObject3
         /// R18: as R15, but a bit before the entry count tells whether the extension dictionary
         /// handle is present (a zero bit means it is).
         /// </summary>
-        private void lu(byte[] data)
+        private void ReadR18(byte[] data)
         {
                 BitStream reader = new BitStream(data);
                 reader.ReadCompactInt32();
@@ -64,7 +64,7 @@ internal sealed partial class SymbolTableObject3
         /// <summary>
         /// R21: as R18, plus one bit after the entry count that is read only to stay aligned.
         /// </summary>
-        private void lv(byte[] data)
+        private void ReadR21(byte[] data)
         {
                 BitStream reader = new BitStream(data);
                 reader.ReadCompactInt32();
@@ -83,7 +83,7 @@ internal sealed partial class SymbolTableObject3
         /// R24: as R21, except that the header has a variable-length handle-stream size and a
         /// tagged type code in place of the compact type and 32-bit size in bits.
         /// </summary>
-        private void lw(byte[] data)
+        private void ReadR24(byte[] data)
         {
                 BitStream reader = new BitStream(data);
                 reader.ReadCompactInt32();
@@ -101,7 +101,7 @@ internal sealed partial class SymbolTableObject3
         /// <summary>
         /// R27: as R24, plus one more bit before the entry count.
         /// </summary>
-        private void lx(byte[] data)
+        private void ReadR27(byte[] data)
         {
                 BitStream reader = new BitStream(data);
                 reader.ReadCompactInt32();

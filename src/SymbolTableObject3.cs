@@ -24,14 +24,14 @@ internal sealed partial class SymbolTableObject3 : DrawingObject
         {
                 //Decode per version
                 if (v == FileVersion.R15)
-                        ls(data);
+                        ReadR15(data);
                 if (v == FileVersion.R18)
-                        lu(data);
+                        ReadR18(data);
                 if (v == FileVersion.R21)
-                        lv(data);
+                        ReadR21(data);
                 if (v == FileVersion.R24)
-                        lw(data);
+                        ReadR24(data);
                 if (v == FileVersion.R27)
-                        lx(data);
+                        ReadR27(data);
         }
 }
