@@ -7,7 +7,7 @@ internal sealed partial class FrameDecoder
         /// <summary>
         /// Clears the counters; input, window and isValid are kept.
         /// </summary>
-        void dqz()
+        void Reset()
         {
                 sourceIndex = 0;
                 targetIndex = 0;
@@ -26,7 +26,7 @@ internal sealed partial class FrameDecoder
         /// three bytes of the last copy instruction are kept in window, and resultSize holds the
         /// decompressed length reached.
         /// </summary>
-        void dra()
+        void Decode()
         {
                 opcode1 = 0;
                 while (sourceIndex < sourceLength)

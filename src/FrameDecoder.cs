@@ -50,7 +50,7 @@ internal sealed partial class FrameDecoder
                 // Three-byte window.
                 window = new byte[3];
                 isValid = true;
-                dqz();
+                Reset();
         }
 
         /// <summary>
@@ -61,12 +61,12 @@ internal sealed partial class FrameDecoder
                 input = data;
                 window = new byte[3];
                 isValid = true;
-                dqz();
+                Reset();
                 // Any exception during decoding is swallowed and only marks the decoder invalid,
                 // so callers must check isValid rather than expect a throw.
                 try
                 {
-                        dra();
+                        Decode();
                 }
                 catch
                 {
