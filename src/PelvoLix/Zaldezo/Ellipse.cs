@@ -87,7 +87,7 @@ namespace PelvoLix.Zaldezo
 				// A closed ellipse uses the full pi*a*b, for example pi*5*2.5 = 39.27.
 				if (this.closed)
 				{
-					area = 3.141592653589793 * this.majorRadius * this.minorRadius ;
+					area = Math.PI * this.majorRadius * this.minorRadius ;
 					return area ;
 				}
 				// An open ellipse is measured as a circle of the same area, with radius sqrt(a*b).
@@ -323,18 +323,18 @@ namespace PelvoLix.Zaldezo
 			double	rotation = Math.Abs(Math.Atan(this.majorAxis.Y / this.majorAxis.X)) ;
 			if (this.majorAxis.X > 0.0 && this.majorAxis.Y > 0.0)
 			{
-				rotation = 3.141592653589793 + rotation ;
+				rotation = Math.PI + rotation ;
 			}
 			else if (this.majorAxis.X <= 0.0 && this.majorAxis.Y > 0.0)
 			{
 				// Positive Y with X at or below zero gives 2*pi minus the angle. For (-3, 4) that
 				// is 6.283 - 0.927 = 5.356. When both parts are at or below zero, no branch runs
 				// and the plain angle is kept.
-				rotation = 1.5 * 3.141592653589793 + 1.5707963267948966 - rotation ;
+				rotation = 1.5 * Math.PI + Math.PI / 2 - rotation ;
 			}
 			else if (this.majorAxis.X > 0.0 && this.majorAxis.Y <= 0.0)
 			{
-				rotation = 3.141592653589793 - rotation ;
+				rotation = Math.PI - rotation ;
 			}
 			Point3d	rotated = new	Point3d() ;
 			rotated.X = this.center.X + (unrotated.X - this.center.X) * Math.Cos(rotation) - (unrotated.Y - this.center.Y) * Math.Sin(rotation) ;
@@ -351,15 +351,15 @@ namespace PelvoLix.Zaldezo
 				rotation = Math.Abs(Math.Atan(this.majorAxis.Y / this.majorAxis.X)) ;
 				if (this.majorAxis.X > 0.0 && this.majorAxis.Y > 0.0)
 				{
-					rotation = 3.141592653589793 + rotation ;
+					rotation = Math.PI + rotation ;
 				}
 				else if (this.majorAxis.X <= 0.0 && this.majorAxis.Y > 0.0)
 				{
-					rotation = 1.5 * 3.141592653589793 + 1.5707963267948966 - rotation ;
+					rotation = 1.5 * Math.PI + Math.PI / 2 - rotation ;
 				}
 				else if (this.majorAxis.X > 0.0 && this.majorAxis.Y <= 0.0)
 				{
-					rotation = 3.141592653589793 - rotation ;
+					rotation = Math.PI - rotation ;
 				}
 				rotated = new	Point3d() ;
 				rotated.X = this.center.X + (unrotated.X - this.center.X) * Math.Cos(rotation) - (unrotated.Y - this.center.Y) * Math.Sin(rotation) ;
@@ -438,15 +438,15 @@ namespace PelvoLix.Zaldezo
 			double	rotation = Math.Abs(Math.Atan(this.majorAxis.Y / this.majorAxis.X)) ;
 			if (this.majorAxis.X > 0.0 && this.majorAxis.Y > 0.0)
 			{
-				rotation = 3.141592653589793 + rotation ;
+				rotation = Math.PI + rotation ;
 			}
 			else if (this.majorAxis.X <= 0.0 && this.majorAxis.Y > 0.0)
 			{
-				rotation = 1.5 * 3.141592653589793 + 1.5707963267948966 - rotation ;
+				rotation = 1.5 * Math.PI + Math.PI / 2 - rotation ;
 			}
 			else if (this.majorAxis.X > 0.0 && this.majorAxis.Y <= 0.0)
 			{
-				rotation = 3.141592653589793 - rotation ;
+				rotation = Math.PI - rotation ;
 			}
 			Point3d	rotated = new	Point3d() ;
 			rotated.X = this.center.X + (unrotated.X - this.center.X) * Math.Cos(rotation) - (unrotated.Y - this.center.Y) * Math.Sin(rotation) ;
@@ -463,15 +463,15 @@ namespace PelvoLix.Zaldezo
 				rotation = Math.Abs(Math.Atan(this.majorAxis.Y / this.majorAxis.X)) ;
 				if (this.majorAxis.X > 0.0 && this.majorAxis.Y > 0.0)
 				{
-					rotation = 3.141592653589793 + rotation ;
+					rotation = Math.PI + rotation ;
 				}
 				else if (this.majorAxis.X <= 0.0 && this.majorAxis.Y > 0.0)
 				{
-					rotation = 1.5 * 3.141592653589793 + 1.5707963267948966 - rotation ;
+					rotation = 1.5 * Math.PI + Math.PI / 2 - rotation ;
 				}
 				else if (this.majorAxis.X > 0.0 && this.majorAxis.Y <= 0.0)
 				{
-					rotation = 3.141592653589793 - rotation ;
+					rotation = Math.PI - rotation ;
 				}
 				rotated = new	Point3d() ;
 				rotated.X = this.center.X + (unrotated.X - this.center.X) * Math.Cos(rotation) - (unrotated.Y - this.center.Y) * Math.Sin(rotation) ;
