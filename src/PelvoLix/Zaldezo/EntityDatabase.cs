@@ -1684,7 +1684,7 @@ namespace PelvoLix.Zaldezo
 			}
 			else
 			{
-				rgb = (uint)strm.ReadSmallTagged();
+				strm.ReadSmallTagged();
 				byBlock = true;
 			}
 
