@@ -85,6 +85,31 @@ namespace PelvoLix.Zaldezo.Tests
         }
 
         [Fact]
+        public void R21ClassesSectionSizesALongStringStreamInTwoWords()
+        {
+            string[] names = new string[150];
+            for (int i = 0; i < names.Length; i++) names[i] = "CLASS" + i.ToString("D25");
+            byte[] section = new Classes(TestDrawing.Classes(names), FileVersion.R15, 0, IntegrityCheckLevel.None).WriteR21Classes();
+
+            // Read back as DrawingDocument finds a string stream: the flag bit ends the data, whose
+            // bit size is counted from byte 20; the size words stand before the flag.
+            int flag = 160 + BitConverter.ToInt32(section, 20) - 1;
+            int low = At(section, flag - 16).ReadUInt16();
+            BitStream strings = At(section, flag - 32 - (At(section, flag - 32).ReadUInt16() << 15 | low & 0x7fff));
+
+            Assert.Equal(0x8000, low & 0x8000);
+            Assert.Equal(string.Empty, strings.ReadStringWide());
+            Assert.Equal(names[0], strings.ReadStringWide());
+        }
+
+        static BitStream At(byte[] data, int bit)
+        {
+            BitStream stream = new BitStream(data, bit / 8);
+            for (int i = 0; i < bit % 8; i++) stream.ReadOneBit();
+            return stream;
+        }
+
+        [Fact]
         public void ObjectBytesByHandleComeThroughTheObjectMap()
         {
             // Objects at absolute offsets 90 and 100 (R15): MS size, data, CRC.

@@ -670,8 +670,13 @@ namespace PelvoLix.Zaldezo
 			//Data
 			int classes_data_size = classes_size_end - classes_size;
 
-			// A 16-bit field can hold counts only up to 65535. The bit after it is always written
-			// as 1.
+			// Past 15 bits, the size takes two 16-bit words: the high bits first, then the low 15
+			// bits with the top bit set. The bit after it is always written as 1.
+			if (classes_data_size > 0x7fff)
+			{
+				FsRd.WriteUInt16(classes_data_size >> 15);
+				classes_data_size = classes_data_size & 0x7fff | 0x8000;
+			}
 			FsRd.WriteUInt16(classes_data_size);
 			FsRd.WriteOneBit(0x01);
 
@@ -948,6 +953,11 @@ namespace PelvoLix.Zaldezo
 			//Data
 			int classes_data_size = classes_size_end - classes_size;
 
+			if (classes_data_size > 0x7fff)
+			{
+				FsRd.WriteUInt16(classes_data_size >> 15);
+				classes_data_size = classes_data_size & 0x7fff | 0x8000;
+			}
 			FsRd.WriteUInt16(classes_data_size);
 			FsRd.WriteOneBit(0x01);
 
