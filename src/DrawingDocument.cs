@@ -2932,6 +2932,7 @@ internal sealed class DrawingDocument
 		// From R18 on, the full color record is written through Color.WriteTo in place of the bare
 		// index.
 		ceColor.WriteTo(bs);
+		ceColor.WriteNames(bs, FileVersion.R18);
 		this.handSeed.WriteValue(bs);
 		this.cLayer.WriteValue(bs);
 		this.textStyle.WriteValue(bs);
@@ -3013,8 +3014,11 @@ internal sealed class DrawingDocument
 		bs.WriteOneBit(dimTix);
 		bs.WriteOneBit(dimSoxd);
 		dimClrD.WriteTo(bs);
+		dimClrD.WriteNames(bs, FileVersion.R18);
 		dimClrE.WriteTo(bs);
+		dimClrE.WriteNames(bs, FileVersion.R18);
 		dimClrT.WriteTo(bs);
+		dimClrT.WriteNames(bs, FileVersion.R18);
 		bs.WriteCompactSmallInt(dimADec);
 		bs.WriteCompactSmallInt(dimDec);
 		bs.WriteCompactSmallInt(dimTDec);
@@ -3967,13 +3971,19 @@ internal sealed class DrawingDocument
 		bs.WriteStringWide(string.Empty);
 		bs.WriteStringWide(string.Empty);
 		bs.WriteStringWide(menuName);
+		ceColor.WriteNames(bs, FileVersion.R21);
 		bs.WriteStringWide(dimPost);
 		bs.WriteStringWide(dimAPost);
+		dimTFillClr.WriteNames(bs, FileVersion.R21);
+		dimClrD.WriteNames(bs, FileVersion.R21);
+		dimClrE.WriteNames(bs, FileVersion.R21);
+		dimClrT.WriteNames(bs, FileVersion.R21);
 		bs.WriteStringWide(hyperlinkBase);
 		bs.WriteStringWide(styleSheet);
 		bs.WriteStringWide(fingerprintGuid);
 		bs.WriteStringWide(versionGuid);
 		bs.WriteStringWide(projectName);
+		interfereColor.WriteNames(bs, FileVersion.R21);
 		stringEnd = bs.GetBitPosition();
 		stringLength = stringEnd - stringStart;
 		// The size and then a 1 flag bit end the fixed data, in the order CreateStringStreamReader
@@ -4844,8 +4854,13 @@ internal sealed class DrawingDocument
 		bs.WriteStringWide(string.Empty);
 		bs.WriteStringWide(string.Empty);
 		bs.WriteStringWide(menuName);
+		ceColor.WriteNames(bs, FileVersion.R24);
 		bs.WriteStringWide(dimPost);
 		bs.WriteStringWide(dimAPost);
+		dimTFillClr.WriteNames(bs, FileVersion.R24);
+		dimClrD.WriteNames(bs, FileVersion.R24);
+		dimClrE.WriteNames(bs, FileVersion.R24);
+		dimClrT.WriteNames(bs, FileVersion.R24);
 		bs.WriteStringWide(dimAltMzs);
 		bs.WriteStringWide(dimMzs);
 		bs.WriteStringWide(hyperlinkBase);
@@ -4853,6 +4868,7 @@ internal sealed class DrawingDocument
 		bs.WriteStringWide(fingerprintGuid);
 		bs.WriteStringWide(versionGuid);
 		bs.WriteStringWide(projectName);
+		interfereColor.WriteNames(bs, FileVersion.R24);
 		stringEnd = bs.GetBitPosition();
 		stringLength = stringEnd - stringStart;
 		bs.WriteUInt16(stringLength);

@@ -500,6 +500,34 @@ namespace PelvoLix.Zaldezo
             dwgWriter.WriteByte((byte)this.namesCount);
         }
 
+        /// <summary>
+        /// Mirrors ReadNames: the color name, then the book name, each only if its flag is set;
+        /// narrow strings for R18 and wide ones after it.
+        /// </summary>
+        internal void WriteNames(BitStream dwgWriter, FileVersion versionNo)
+        {
+            if ((this.namesCount & 1) != 0)
+            {
+                WriteName(dwgWriter, versionNo, this.colorName);
+            }
+            if ((this.namesCount & 2) != 0)
+            {
+                WriteName(dwgWriter, versionNo, this.bookName);
+            }
+        }
+
+        private static void WriteName(BitStream dwgWriter, FileVersion versionNo, string name)
+        {
+            if (versionNo == FileVersion.R18)
+            {
+                dwgWriter.WriteLengthPrefixedString(name);
+            }
+            else
+            {
+                dwgWriter.WriteStringWide(name);
+            }
+        }
+
         #endregion
     }
 
