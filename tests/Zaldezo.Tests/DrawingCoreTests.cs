@@ -104,8 +104,8 @@ namespace PelvoLix.Zaldezo.Tests
 
         static BitStream At(byte[] data, int bit)
         {
-            BitStream stream = new BitStream(data, bit / 8);
-            for (int i = 0; i < bit % 8; i++) stream.ReadOneBit();
+            BitStream stream = new BitStream();
+            stream.StartReadingAtBit(data, bit);
             return stream;
         }
 
